@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+
+sealed partial class HostReference
+{
+    public readonly ScopedItem Item;
+
+    public HostReference(ScopedItem item, ServiceContext context)
+    {
+        Item = item;
+        Context = context;
+    }
+}
+
+sealed class GroupNode2 : ScopeNode
+{
+    readonly List<ChildNode> m_Children;
+
+    public GroupNode2(ScopeNode parent, DependencyNode3 node, ServiceContext context)
+        : base(parent, node, context)
+    {
+        m_Children = new List<ChildNode>();
+    }
+
+    public IEnumerable<ChildNode> GetChildren() => m_Children;
+
+    /// <summary>
+    /// The child gets this node as its parent when it is created.
+    /// </summary>
+    internal ChildNode AddChild(DependencyNode3 node, ServiceContext context)
+    {
+        var child = new ChildNode(this, node, context);
+        m_Children.Add(child);
+        return child;
+    }
+
+    public override ScopeNode Parent
+    {
+        get => base.Parent;
+        // Assigns the new parent to every child before setting this node's own parent.
+        internal set
+        {
+            foreach (var child in GetChildren())
+                child.Parent = value;
+            base.Parent = value;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using System.Reflection;
+
+internal interface IAssemblyMetadata : IPackageInfo, IProductInfo, IAnnotated
+{
+	ObfuscateAssemblyAttribute GetAssemblyAttribute();
+
+	IEnumerable<ggt> GetResources();
+}

@@ -1,0 +1,7 @@
+internal interface IClock
+{
+	/// <summary>
+	/// This returns elapsed ticks as a long so long runs do not overflow.
+	/// </summary>
+	long GetElapsedTicks();
+}

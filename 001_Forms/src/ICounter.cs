@@ -1,0 +1,7 @@
+interface ICounter
+{
+    /// <summary>
+    /// Returns the count as an int.
+    /// </summary>
+    int GetCount();
+}

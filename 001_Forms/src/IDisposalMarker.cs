@@ -1,0 +1,7 @@
+interface IDisposalMarker
+{
+    /// <summary>
+    /// Records that the implementer has been disposed.
+    /// </summary>
+    void MarkDisposed();
+}

@@ -1,0 +1,7 @@
+interface IKeyName
+{
+    /// <summary>
+    /// Returns the key name.
+    /// </summary>
+    string GetKeyName();
+}

@@ -1,0 +1,7 @@
+internal interface ILicenseCheck2
+{
+	/// <summary>
+	/// This returns the result of the license check.
+	/// </summary>
+	bool IsValid();
+}

@@ -1,0 +1,7 @@
+internal interface ILogWriter2
+{
+	/// <summary>
+	/// This writes a single message.
+	/// </summary>
+	void Write(string message);
+}

@@ -1,0 +1,7 @@
+interface IPackageProvider
+{
+    /// <summary>
+    /// Gives the provided item.
+    /// </summary>
+    ScopedItem GetItem();
+}

@@ -1,0 +1,7 @@
+interface IReadyCheck
+{
+    /// <summary>
+    /// Reports whether the implementer is ready.
+    /// </summary>
+    bool IsReady();
+}

@@ -1,0 +1,7 @@
+interface IRefreshable
+{
+    /// <summary>
+    /// Refreshes the implementer's state.
+    /// </summary>
+    void Refresh();
+}

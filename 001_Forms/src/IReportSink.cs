@@ -1,0 +1,7 @@
+internal interface IReportSink
+{
+	/// <summary>
+	/// The sink writes its item through the supplied writer.
+	/// </summary>
+	void ReportItem(IKeyValueWriter writer);
+}

@@ -1,0 +1,7 @@
+interface IRevisionSource
+{
+    /// <summary>
+    /// Returns the revision as an int.
+    /// </summary>
+    int GetRevision();
+}

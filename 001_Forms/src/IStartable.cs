@@ -1,0 +1,7 @@
+interface IStartable
+{
+    /// <summary>
+    /// Starts the implementer.
+    /// </summary>
+    void Start();
+}

@@ -1,0 +1,7 @@
+interface IVersionText
+{
+    /// <summary>
+    /// Returns the version as text.
+    /// </summary>
+    string GetVersionText();
+}

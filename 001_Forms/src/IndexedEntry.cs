@@ -1,0 +1,9 @@
+internal struct IndexedEntry
+{
+	public are item;
+
+	/// <summary>
+	/// This index goes with item and keeps its position.
+	/// </summary>
+	public int index;
+}

@@ -1,0 +1,7 @@
+internal abstract class NodeBase
+{
+	/// <summary>
+	/// Each subclass builds its own node.
+	/// </summary>
+	public abstract NodeCategory CreateNode();
+}

@@ -1,0 +1,5 @@
+[Flag((byte)1)]
+[ByteData((byte)0)]
+static partial class RuntimeInstallCatalog
+{
+}

@@ -1,0 +1,6 @@
+namespace Talrono.FX.Data.Json.Serialization
+{
+    partial class JsonSerializer
+    {
+    }
+}

@@ -1,0 +1,8 @@
+internal sealed class AddressedNode : IVisitTarget
+{
+  public Address address;
+
+  internal AddressedNode()
+  {
+  }
+}

@@ -1,0 +1,5 @@
+internal sealed class ArrayHolder
+{
+  public int count;
+  public BindingHolder[] bindings;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Entry list of link records.
+/// </summary>
+internal sealed class AttributeList : EntryListBase<LinkRecord> {
+    public AttributeList() {
+    }
+}

@@ -1,0 +1,6 @@
+internal sealed class ComputedList : EntryListBase<RangeDescriptor>
+{
+  public ComputedList()
+  {
+  }
+}

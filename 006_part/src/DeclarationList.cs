@@ -1,0 +1,7 @@
+/// <summary>
+/// Collection of sortable entries.
+/// </summary>
+internal sealed class DeclarationList : CollectionBase2<SortableEntry> {
+    public DeclarationList() {
+    }
+}

@@ -1,0 +1,12 @@
+internal sealed class EnvironmentNames
+{
+  public static string name;
+
+  static EnvironmentNames()
+  {
+  }
+
+  public EnvironmentNames()
+  {
+  }
+}

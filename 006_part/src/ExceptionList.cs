@@ -1,0 +1,6 @@
+internal sealed class ExceptionList : EntryListBase<RangeRecord2>
+{
+  public ExceptionList()
+  {
+  }
+}

@@ -1,0 +1,8 @@
+internal sealed class ExtentRecord : EntityBase, IVisitable2
+{
+  public uint offset;
+
+  public ExtentRecord()
+  {
+  }
+}

@@ -1,0 +1,6 @@
+internal sealed class ImportList : EntryListBase<RecordEntry2>
+{
+  public ImportList()
+  {
+  }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Holds no members here.
+/// </summary>
+static class IndexFilters
+{
+}

@@ -1,0 +1,6 @@
+internal sealed class LiteralList : EntryListBase<MaskRecord>
+{
+  public LiteralList()
+  {
+  }
+}

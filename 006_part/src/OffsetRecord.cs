@@ -1,0 +1,8 @@
+internal sealed class OffsetRecord : EntityBase, IVisitable2
+{
+  public uint offset;
+
+  public OffsetRecord()
+  {
+  }
+}

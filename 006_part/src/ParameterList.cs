@@ -1,0 +1,7 @@
+/// <summary>
+/// Entry list of id records.
+/// </summary>
+internal sealed class ParameterList : EntryListBase<IdRecord> {
+    public ParameterList() {
+    }
+}

@@ -1,0 +1,9 @@
+internal sealed class PrivateRange : EntityBase, IVisitable2
+{
+  private uint low;
+  private uint high;
+
+  public PrivateRange()
+  {
+  }
+}

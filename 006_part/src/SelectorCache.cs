@@ -1,0 +1,5 @@
+using Talrono.FX.IO.Vfs;
+
+internal static class SelectorCache
+{
+}

@@ -1,0 +1,6 @@
+internal sealed class ValueList : EntryListBase<ValueRecord>
+{
+  public ValueList()
+  {
+  }
+}

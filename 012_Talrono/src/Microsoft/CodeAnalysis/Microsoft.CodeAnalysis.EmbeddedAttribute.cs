@@ -1,0 +1,9 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Declared locally because the compiler looks for this attribute by name in the assembly.
+    /// </summary>
+    sealed class EmbeddedAttribute : System.Attribute
+    {
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Implementers prepare resources when Provision is called.
+/// </summary>
+interface IProvisionable
+{
+    void Provision();
+}

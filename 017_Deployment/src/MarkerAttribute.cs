@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Carries no data; only its presence on a member matters.
+/// </summary>
+sealed class MarkerAttribute : Attribute
+{
+}

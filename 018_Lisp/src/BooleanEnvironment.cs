@@ -1,0 +1,15 @@
+using Talrono.FX.Scripting.Lisp;
+
+sealed class BooleanEnvironment : LispEnvironment
+{
+    /// <summary>
+    /// Reports only names defined here; null leaves the answer to other scopes.
+    /// </summary>
+    private protected override bool? ContainsInScope(string name)
+    {
+        if (Defines(name))
+            return true;
+
+        return null;
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Talrono.FX.Data.Json.Dom;
+
+sealed class NodeChangeEvents
+{
+    public EventHandler<JsonNodeChangeEventArgs> Changed;
+    public EventHandler<JsonNodeChangeEventArgs> Removed;
+
+    /// <summary>
+    /// True only when neither event has a subscriber.
+    /// </summary>
+    public bool HasNoListeners()
+    {
+        return Changed == null && Removed == null;
+    }
+}
