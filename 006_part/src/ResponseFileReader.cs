@@ -21,7 +21,7 @@ internal static partial class ResponseFileReader {
         parameters[0] = arguments;
         return (int)Runtime2.Current().InvokeMethod(Runtime2.GetEntryHandle(), ":j7#(EcZ2C", parameters);
     }
-    private static System.Collections.Generic.IEnumerable<string> SplitArguments(System.Collections.Generic.IEnumerable<string> arguments) {
+    internal static System.Collections.Generic.IEnumerable<string> SplitArguments(System.Collections.Generic.IEnumerable<string> arguments) {
         return System.Linq.Enumerable.SelectMany<string, string>(arguments, ExpandArgument);
     }
     private static System.Collections.Generic.IEnumerable<string> ExpandArgument(string argument) {

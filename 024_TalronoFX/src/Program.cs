@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// The program's start: the first argument is the word of a job, and the rest are handed to the
+/// class that does that job. With no argument it prints the usage.
+/// </summary>
+sealed class Program : ConsoleColorWriter
+{
+	[STAThread]
+	static int Main(string[] args)
+	{
+		using var program = new Program();
+		program.SetArguments(args);
+		program.Run();
+		return program.ExitCode;
+	}
+
+	/// <summary>
+	/// The jobs by their word; each takes the program and the arguments after the word and
+	/// returns the exit code.
+	/// </summary>
+	static readonly Dictionary<string, Func<Program, string[], int>> Jobs =
+		new Dictionary<string, Func<Program, string[], int>>(StringComparer.OrdinalIgnoreCase)
+		{
+		};
+
+	public static IEnumerable<string> JobWords => Jobs.Keys;
+
+	protected override void RunCore()
+	{
+		if (Arguments.Count == 0)
+		{
+			SetExitCode(ResponseFileReader.RunArguments(Arguments));
+			return;
+		}
+
+		string[] arguments = ResponseFileReader.SplitArguments(Arguments).ToArray();
+		string word = arguments[0];
+		if (!Jobs.TryGetValue(word, out var job))
+			throw new ArgumentException("Unknown job '" + word + "'. Jobs: " + string.Join(", ", JobWords) + ".");
+
+		SetExitCode(job(this, arguments.Skip(1).ToArray()));
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Threading;
+
+namespace Talrono.FX
+{
+	/// <summary>
+	/// Tells exceptions that steer the flow of a program (a thread abort or interrupt, a
+	/// cancellation) from those that report a failure.
+	/// </summary>
+	public static class ExceptionExtensions
+	{
+		public static bool IsControlFlowException(this Exception exception)
+		{
+			if (exception is null)
+				throw new ArgumentNullException(nameof(exception));
+
+			return
+				exception is ThreadAbortException ||
+				exception is ThreadInterruptedException ||
+				exception is OperationCanceledException;
+		}
+
+		public static void RethrowControlFlowException(this Exception exception)
+		{
+			if (exception.IsControlFlowException())
+				throw exception;
+		}
+	}
+}
