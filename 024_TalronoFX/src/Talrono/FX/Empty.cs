@@ -1,0 +1,12 @@
+namespace Talrono.FX
+{
+	/// <summary>
+	/// Turns empty values into <c>null</c>.
+	/// </summary>
+	public static class Empty
+	{
+		public static string? Nullify(this string? value) => string.IsNullOrEmpty(value) ? null : value;
+
+		public static T[]? Nullify<T>(this T[]? value) => value is null || value.Length == 0 ? null : value;
+	}
+}
