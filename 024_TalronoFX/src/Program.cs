@@ -24,6 +24,7 @@ sealed class Program : ConsoleColorWriter
 	static readonly Dictionary<string, Func<Program, string[], int>> Jobs =
 		new Dictionary<string, Func<Program, string[], int>>(StringComparer.OrdinalIgnoreCase)
 		{
+			{ "prerequisites", (program, args) => { Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisites.Satisfy(args.Length == 0 ? Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions.AllPrerequisites : (Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions)Enum.Parse(typeof(Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions), string.Join(",", args), true)); return 0; } },
 		};
 
 	public static IEnumerable<string> JobWords => Jobs.Keys;
