@@ -8,9 +8,9 @@ sealed partial class DirectoryTree : IVersionLocator
     public IEnumerable<DirectoryEntry> EnumerateVersions(string? rootName, EnumerationFlags criteria)
     {
         if (rootName != null)
-            DirectoryEntry.ValidateName(rootName.AsSpan(), ResourceStrings.GetString(-939557296));
+            DirectoryEntry.ValidateNameChars(rootName.AsSpan(), ResourceStrings.GetString(-939557296));
 
-        foreach (var entry in EnumerateEntries(rootName))
+        foreach (var entry in EnumerateNamedEntries(rootName))
         {
             // With Direct set, only the fixed child folder of each entry is checked and its real
             // path parsed; otherwise every subdirectory is tried.
@@ -34,14 +34,14 @@ sealed partial class DirectoryTree : IVersionLocator
         }
     }
 
-    IEnumerable<string> EnumerateEntries(string? name)
+    IEnumerable<string> EnumerateNamedEntries(string? name)
     {
         // && binds tighter than ||, so this reads as (empty name) or IsMatchingEntry(name); either
         // case yields nothing.
         if (name != null && name.Length == 0 || IsMatchingEntry(name))
             yield break;
 
-        var directory = source.GetPath();
+        var directory = source.GetFileSystemProvider();
 
         // A named entry is looked up directly and yields at most one path; without a name, all
         // folders except matching entries are listed.

@@ -6,7 +6,7 @@ using System.IO;
 /// <summary>
 /// Finds numbered revision directories under "versions.15" folders of an install root.
 /// </summary>
-sealed class DirectoryTree :
+sealed partial class DirectoryTree :
     IVersionLocator
 {
     readonly IInstallRoot source;
@@ -30,7 +30,7 @@ sealed class DirectoryTree :
         // directory.
         if (rootPath == null)
         {
-            string? root = source.__n1c251afefad1bba907f3b7b1();
+            string? root = source.GetFileSystemProvider();
             while (root != null)
             {
                 string rootDirectory = Path.Combine(root, "versions.15");
@@ -122,8 +122,8 @@ sealed class DirectoryTree :
         DirectoryEntry version)
     {
         string root = source.GetRelativePath(null);
-        string versionText = version.dz();
-        int revision = version.tu();
+        string versionText = version.Name;
+        int revision = version.Index;
         // The path has the form root\versionText\revision, with the revision written in invariant
         // culture.
         string path = Path.Combine(

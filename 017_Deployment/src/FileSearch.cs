@@ -55,9 +55,9 @@ static partial class FileSearch
             // A missing or empty extension variable gives an empty extension list, not a null
             // selector.
             var extensions = !String.IsNullOrEmpty(pathExtensions) ? pathExtensions.Split(new[] { Path.PathSeparator }, StringSplitOptions.RemoveEmptyEntries) : Array.Empty<String>();
-            return SearchInDirectories(name, directories, _ => extensions);
+            return FindFiles(directories, name, new SuffixSet(extensions).SuffixedNames);
         }
 
-        return SearchInDirectories(name, directories, null);
+        return FindFiles(directories, name, null);
     }
 }

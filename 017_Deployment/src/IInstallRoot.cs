@@ -3,7 +3,9 @@
 /// </summary>
 interface IInstallRoot
 {
-    string? __n1c251afefad1bba907f3b7b1();
+    string? GetFileSystemProvider();
+
+    string GetLocator();
 
     /// <summary>
     /// A null argument is used to obtain the root itself.

@@ -1,4 +1,6 @@
+using System.Runtime.InteropServices;
 using Talrono.FX.IO.Vfs;
+using Talrono.FX.Versioning;
 
 /// <summary>
 /// Extends the read-only view provision intent with path mapping.
@@ -14,4 +16,10 @@ interface IViewProvisionIntent :
     /// A null relative path is accepted.
     /// </summary>
     string? MapPath(string? relativePath);
+
+    SearchSources GetSources();
+
+    SemanticVersion GetVersion();
+
+    Architecture GetArchitecture();
 }

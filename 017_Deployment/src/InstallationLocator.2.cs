@@ -22,14 +22,14 @@ static partial class InstallationLocator
             foreach (var (path, architecture) in EnumerateEnvironmentRoots())
             {
                 var installation = new SdkInstallation(Path.GetFullPath(path), architecture);
-                installation.SetSource(SearchSources.Environment);
+                installation.SetSources(SearchSources.Environment);
                 yield return installation;
             }
         }
 
-        if ((flags & ProviderKind.ExcludeProcess) == 0 && ProcessHost.CanUseCurrentProcess())
+        if ((flags & ProviderKind.ExcludeProcess) == 0 && ProcessHost.IsSupportedRuntime())
         {
-            var thisExePath = ProcessHost.GetCurrentProcessPath();
+            var thisExePath = ProcessHost.GetProcessFileName();
             if (thisExePath != null)
             {
                 var thisExeFileName = Path.GetFileName(thisExePath);
@@ -51,8 +51,8 @@ static partial class InstallationLocator
                         var installation = new SdkInstallation(
                             thisExeDir,
                             RuntimeInformation.ProcessArchitecture);
-                        installation.SetSource(SearchSources.Process);
-                        installation.ExecutableName = executableFileName;
+                        installation.SetSources(SearchSources.Process);
+                        installation.Description = executableFileName;
                         yield return installation;
                     }
                 }
@@ -80,7 +80,7 @@ static partial class InstallationLocator
             foreach (var dir in EnumerateHostDirectories())
             {
                 var installation = new SdkInstallation(Path.GetFullPath(dir), null);
-                installation.SetSource(SearchSources.Host);
+                installation.SetSources(SearchSources.Host);
                 yield return installation;
             }
         }
@@ -88,13 +88,13 @@ static partial class InstallationLocator
         if ((flags & (ProviderKind.ExcludeEnvironment | ProviderKind.ExcludePath)) == 0)
         {
             var executableFileName = HostPaths.GetExecutableFileName();
-            foreach (var dir in EnumerateSearchPath(executableFileName))
+            foreach (var dir in SearchDirectories(executableFileName))
             {
                 // Search-path folders are used as found, without GetFullPath, unlike the
                 // environment and host results.
                 var installation = new SdkInstallation(dir, null);
-                installation.SetSource(SearchSources.Path);
-                installation.ExecutableName = executableFileName;
+                installation.SetSources(SearchSources.Path);
+                installation.Description = executableFileName;
                 yield return installation;
             }
         }
@@ -154,12 +154,12 @@ static partial class InstallationLocator
             {
                 // Each discovered root is read through its manifest, and only entries that resolve
                 // to a valid directory are returned, with no architecture.
-                foreach (var root in ToolDiscovery.EnumerateRoots(DiscoveryOptions.None))
+                foreach (var root in ToolDiscovery.GetPlatforms(default))
                 {
-                    var reader = ManifestReader.Open(root);
-                    foreach (var entry in reader.EnumerateEntries(ResourceStrings.Get(-939558835), EnumerationFlags.None))
+                    var reader = ManifestReader.CreateProvider(root);
+                    foreach (var entry in reader.Enumerate(ResourceStrings.Get(-939558835), EnumerationFlags.None))
                     {
-                        var dir = reader.GetFullPath(entry);
+                        var dir = reader.TryGetPath(entry);
                         if (IsValidDirectory(dir))
                             yield return new SdkInstallation(dir, null);
                     }
@@ -180,7 +180,7 @@ static partial class InstallationLocator
                 if (DirectoryValidator.IsValidDirectory(dir))
                     yield return new SdkInstallation(dir, null);
 
-                foreach (var i in EnumerateVersionDirectories(ProductInfo.GetVersion()))
+                foreach (var i in EnumerateVersionDirectories(Talrono.Evsatia.NET.Deployment.ProductInformationService.Default.Version))
                     yield return i;
 
                 IEnumerable<SdkInstallation> EnumerateVersionDirectories(Version version)
@@ -215,7 +215,7 @@ static partial class InstallationLocator
         {
             public static IEnumerable<SdkInstallation> Locate()
             {
-                var osArchitecture = ProcessHost.GetOSArchitecture();
+                var osArchitecture = RuntimeInformation.OSArchitecture;
 
                 // On a 32-bit OS there is one Program Files folder and one registry view, so
                 // everything found there is X86.
@@ -275,9 +275,7 @@ static partial class InstallationLocator
 
             public static IEnumerable<SdkInstallation> EnumerateRegisteredInstallations()
             {
-                // Uses RuntimeInformation.OSArchitecture directly, whereas Locate asks ProcessHost
-                // for it.
-                if (RuntimeInformation.OSArchitecture == Architecture.X86)
+                                if (RuntimeInformation.OSArchitecture == Architecture.X86)
                 {
                     foreach (var i in EnumerateRegistryInstallations(RegistryView.Default))
                         yield return i;

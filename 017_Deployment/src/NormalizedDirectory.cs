@@ -10,7 +10,7 @@ readonly struct NormalizedDirectory
     /// </summary>
     public NormalizedDirectory(string rootPath)
     {
-        m_RootPath = PathEx.TrimEndingDirectorySeparator(rootPath);
+        m_RootPath = PathPolyfills.TrimEndingDirectorySeparator(rootPath);
     }
 
     readonly string m_RootPath;
@@ -25,6 +25,6 @@ readonly struct NormalizedDirectory
     /// </summary>
     public string Combine(string? relativePath)
     {
-        return DirectoryPathCombiner.ib(GetDirectory(), relativePath);
+        return DirectoryPathCombiner.CombineDirectoryPath(GetDirectory(), relativePath);
     }
 }

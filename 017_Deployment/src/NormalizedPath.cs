@@ -20,6 +20,6 @@ readonly struct NormalizedPath
     /// </summary>
     public string Combine(string? relativePath)
     {
-        return PathCombiner.ia(GetPath(), relativePath);
+        return PathCombiner.CombinePath(GetPath(), relativePath);
     }
 }

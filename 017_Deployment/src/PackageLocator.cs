@@ -72,7 +72,7 @@ static partial class PackageLocator
         // conflicting values leave it null.
         var architecture =
             requirements
-            .Select(req => req.Architecture)
+            .Select(req => req.GetArchitecture())
             .Where(x => x != null)
             .Distinct()
             .ScalarOrDefault();
@@ -80,7 +80,7 @@ static partial class PackageLocator
         // The first non-null language wins; later ones are ignored.
         var translations =
             requirements
-            .Select(req => req.LanguageId)
+            .Select(req => req.Description)
             .FirstOrDefault(language => language != null);
 
         return new ReadOnlySdkCandidate(fileSystemView, baseDirectory, distribution, translations, architecture, productVersion);
@@ -90,7 +90,7 @@ static partial class PackageLocator
     {
         return
             requirements
-            .Select(req => req.Distribution)
+            .Select(req => req.GetSources())
             .Aggregate(SearchSources.None, (x, y) => x | y);
     }
 }

@@ -36,7 +36,7 @@ struct SdkInstallation : IEquatable<SdkInstallation>
     public String Description
     {
         get => m_Description;
-        init => m_Description = value;
+        set => m_Description = value;
     }
 
     public override String ToString()

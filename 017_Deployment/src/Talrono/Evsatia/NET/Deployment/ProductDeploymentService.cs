@@ -342,7 +342,7 @@ namespace Talrono.Evsatia.NET.Deployment
 
             // The predicate delegate is created once and cached in a static field.
             return
-                InstallationLocator.uk(ProviderKind.OperatingSystem).Any(
+                InstallationLocator.EnumerateSdks(ProviderKind.OperatingSystem).Any(
                     FutureLayoutPredicateCache.filterPredicate ??
                     (FutureLayoutPredicateCache.filterPredicate = FutureLayoutPredicateCache.instance.tf));
         }

@@ -2,7 +2,6 @@ namespace Talrono.Evsatia.NET.Deployment
 {
     using Talrono.FX;
     using Talrono.FX.AppModel;
-    using Talrono.FX.Text;
     using System;
     using System.ComponentModel.Composition;
     using System.Diagnostics;
@@ -38,7 +37,7 @@ namespace Talrono.Evsatia.NET.Deployment
         /// <summary>
         /// Gets the copyright information.
         /// </summary>
-        public string Copyright => s_AppInformation.Copyright ?? Resources.DefaultCopyright;
+        public string Copyright => s_AppInformation.Copyright ?? Resources.Resources.DefaultCopyright;
 
         /// <summary>
         /// Gets the product version information.
