@@ -1,9 +1,11 @@
 /// <summary>
-/// Locator returning fixed values: path 12 and rank 0.
+/// Locator returning fixed values: major version 12 and rank 0.
 /// </summary>
 internal class FixedSettings : SpecialRuntimeLocator
 {
-    public override int BuildPath() => 12;
+    public FixedSettings(ExecutionState kind) : base(kind) { }
+
+    public override int GetMajorVersion() => 12;
 
     public override int GetDefaultRank() => 0;
 }

@@ -1,9 +1,11 @@
 /// <summary>
-/// Fixed answers: BuildPath is always 14 and the default rank is always 0.
+/// Fixed answers: the major version is always 14 and the default rank is always 0.
 /// </summary>
 internal class PlatformTraits : FixedSettings
 {
-    public override int BuildPath( )
+    public PlatformTraits( ExecutionState kind ) : base( kind ) { }
+
+    public override int GetMajorVersion( )
     {
         return 14;
     }

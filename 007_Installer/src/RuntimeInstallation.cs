@@ -47,7 +47,7 @@ sealed class RuntimeInstallation
 
     readonly ComponentState m_Platform;
     ExecutionState m_Kind;
-    readonly IPathResolver m_Runtime;
+    readonly RuntimeLocator m_Runtime;
     string m_InstallPath;
     RegistryKeyManager? m_Probe;
     RegistryInstaller? m_Finder;
@@ -64,7 +64,7 @@ sealed class RuntimeInstallation
     /// </summary>
     public bool IsSupportedKind() => GetKind() >= ExecutionState.Secondary;
 
-    internal IPathResolver GetRuntime() => m_Runtime;
+    internal RuntimeLocator GetRuntime() => m_Runtime;
 
     public string GetInstallPath() => m_InstallPath;
 

@@ -1,0 +1,7 @@
+/// <summary>
+/// The code stored with a component's registry entry (RegistryKeyManager.CreateKeyWithValues).
+/// </summary>
+enum RegistryCode
+{
+	None = 0
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The registry hive that a RegistryLocator opens: <see cref="Default"/> is the machine's.
+/// </summary>
+enum RegistryTarget
+{
+	Default,
+	CurrentUser
+}
