@@ -37,10 +37,10 @@ internal sealed class ArchitectureResolver :
         TargetVersion = targetVersion;
         Configuration = new NamedVersion(appConfigFileRelativePath, appConfigFileVersion);
 
-        FallbackLocator = parentConfigurationLookup;
+        Parent = parentConfigurationLookup;
     }
 
-    public string ProductId => PlatformIdentifiers.ResolveProductIdByVersion(Configuration.RelativePath, Configuration.Version);
+    public string ProductId => PlatformIdentifiers.ResolveProductIdByVersion(Configuration.Name, Configuration.Version);
 
     /// <summary>
     /// Returns the X86 directory, which the constructor guarantees is present.
@@ -86,7 +86,7 @@ internal sealed class ArchitectureResolver :
         if (!File.Exists(directory))
         {
             // Try the parent lookup.
-            var parentLookup = FallbackLocator;
+            var parentLookup = Parent;
             // The parent path is adopted only if it exists; otherwise the X86 candidate is kept.
             if (parentLookup != null)
             {
@@ -99,9 +99,9 @@ internal sealed class ArchitectureResolver :
         return directory;
     }
 
-    public IRuntimeEntry? FallbackLocator { get; }
+    public IRuntimeEntry? Parent { get; }
     
-    public ToolDescriptor Configuration { get; }
+    public NamedVersion Configuration { get; }
 
     public Version TargetVersion { get; }
 

@@ -19,5 +19,5 @@ readonly struct DirectoryPath
     /// Combines against the trimmed directory, so the result has a single separator between the
     /// parts.
     /// </summary>
-    public string CombineWith(string path) => PathUtil.CombinePath(GetPath(), path);
+    public string CombineWith(string path) => PathCombiner.CombinePath(GetPath(), path);
 }

@@ -4,7 +4,7 @@ using Talrono.FX.Math.Intervals;
 
 static partial class FrameworkDetection
 {
-    static IEnumerable<IRuntimeEntry> EnumerateFrameworks(ValueInterval<Version> versions, QueryOptions options)
+    public static IEnumerable<IRuntimeEntry> Enumerate(ValueInterval<Version> versions, QueryOptions options)
     {
         IRuntimeEntry? entry;
 
@@ -12,12 +12,12 @@ static partial class FrameworkDetection
         // range.
         if (ValueInterval.InclusiveExclusive(FrameworkVersions.GetVersion45(), new Version(5, 0)).Overlaps(versions) &&
             mi(in versions, mi, out entry) &&
-            versions.Contains(entry.__n3b029dcf85b4b22195f418cc().__n2647d64bf5efc587672a9038()))
+            versions.Contains(entry.Configuration.Version))
         {
             yield return entry;
         }
         else if (versions.Contains(FrameworkVersions.GetVersion40()) &&
-            mi(new SingleElementList<Version>(FrameworkVersions.GetVersion40()), out entry))
+            mi(new SingleItemList<Version>(FrameworkVersions.GetVersion40()), out entry))
         {
             yield return entry;
         }
@@ -30,7 +30,7 @@ static partial class FrameworkDetection
         {
             do
             {
-                if (versions.Contains(entry.__n3b029dcf85b4b22195f418cc().__n2647d64bf5efc587672a9038()))
+                if (versions.Contains(entry.Configuration.Version))
                     yield return entry;
 
                 // Without IncludeParents only the newest matching entry in this family is
@@ -46,7 +46,7 @@ static partial class FrameworkDetection
         }
 
         if (versions.Contains(FrameworkVersions.GetVersion11()) &&
-            mi(new SingleElementList<Version>(FrameworkVersions.GetVersion11()), out entry))
+            mi(new SingleItemList<Version>(FrameworkVersions.GetVersion11()), out entry))
         {
             yield return entry;
         }

@@ -6,7 +6,7 @@ using System;
 /// Lazily created, shared Version instances for each known .NET Framework release; the getters
 /// cache on first use, so repeated calls return the same object.
 /// </summary>
-internal static class FrameworkVersions
+internal static partial class FrameworkVersions
 {
     static Version? version10;
     static Version? version11;

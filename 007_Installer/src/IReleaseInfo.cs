@@ -5,7 +5,7 @@ interface IReleaseInfo
     string GetReleaseNumber();
 
     /// <summary>
-    /// Looks up an extra release attribute by name, beyond name and number.
+    /// The full path of a file of the release, from its path relative to the release.
     /// </summary>
-    string GetProperty(string name);
+    string FilePath(string path);
 }

@@ -15,4 +15,9 @@ interface IRuntimeEntry
     /// Null at the top of the chain; FrameworkDetection walks it until null.
     /// </summary>
     IRuntimeEntry? Parent { get; }
+
+    /// <summary>
+    /// The configuration file of the runtime and the framework version it belongs to.
+    /// </summary>
+    NamedVersion Configuration { get; }
 }

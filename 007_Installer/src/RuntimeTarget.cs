@@ -8,7 +8,7 @@ using Talrono.FX.Threading;
 /// DisplayString and AssetInformation resolve on first access. A runtime that can't be found
 /// surfaces as an exception at that point, not in the constructor.
 /// </summary>
-sealed class RuntimeTarget : FrameworkInfo
+sealed class RuntimeTarget : FrameworkTarget
 {
     string _displayString;
 
@@ -22,11 +22,11 @@ sealed class RuntimeTarget : FrameworkInfo
     /// same either way.
     /// </summary>
     public string DisplayString => _displayString ??=
-        PlatformIdentifiers.ResolveProductIdByVersionAndChannel( AssetInformation.Descriptor.Name, Version, "3" );
+        PlatformIdentifiers.ResolveProductIdByVersionAndChannel( AssetInformation.Configuration.Name, Version, "3" );
 
     public string DisplayName => _displayName;
 
-    public Version Version => AssetInformation.Descriptor.Version;
+    public Version Version => AssetInformation.Configuration.Version;
 
     public IRuntimeEntry AssetInformation => _assetInformation.Value;
 

@@ -13,7 +13,9 @@ namespace Talrono.FX.Diagnostics
         /// Joins the arguments with spaces, quoting those that hold a space, a tab or a quote and
         /// escaping quotes and the backslashes before them.
         /// </summary>
-        public static string Build(params string[] arguments)
+        public static string Build(params string[] arguments) => Build((IEnumerable<string>)arguments);
+
+        public static string Build(IEnumerable<string> arguments)
         {
             var sb = new StringBuilder();
             foreach (var argument in arguments)

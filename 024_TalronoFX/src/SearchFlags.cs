@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// Options of the ReleaseCatalog searches.
+/// </summary>
+[Flags]
+enum SearchFlags
+{
+	None = 0
+}
