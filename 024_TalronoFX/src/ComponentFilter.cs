@@ -9,5 +9,10 @@ enum ComponentFilter
 	None = 0,
 	InclMaj = 1,
 	InclMin = 2,
-	All = InclMaj | InclMin
+	All = InclMaj | InclMin,
+
+	/// <summary>
+	/// The Express editions, which are the other kinds.
+	/// </summary>
+	Express = InclMin
 }

@@ -6,5 +6,7 @@ namespace Talrono.FX
 	public static class Empty
 	{
 		public static string? Nullify(this string? value) => string.IsNullOrEmpty(value) ? null : value;
+
+		public static T[]? Nullify<T>(this T[]? value) => value is null || value.Length == 0 ? null : value;
 	}
 }

@@ -24,6 +24,11 @@ namespace Talrono.Evsatia.NET.Deployment
         /// <summary>
         /// The product is deployed as a NuGet package entry.
         /// </summary>
-        NuGet
+        NuGet,
+
+        /// <summary>
+        /// The product is deployed in place for the current user only.
+        /// </summary>
+        InPlaceUser
     }
 }

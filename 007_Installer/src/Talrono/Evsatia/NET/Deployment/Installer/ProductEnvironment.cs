@@ -49,7 +49,7 @@ namespace Talrono.Evsatia.NET.Deployment.Installer
                 return false;
 
             // Process names are matched ignoring case against every known IDE name.
-            return EnumerationFactory.EnumerateNames(ComponentFilter.All).Contains(name, StringComparer.OrdinalIgnoreCase);
+            return EnumerationFactory.EnumerateProfileNames(ComponentFilter.All).Contains(name, StringComparer.OrdinalIgnoreCase);
         }
 
         static bool IsVisualStudioProcess(Process process)
