@@ -19,13 +19,13 @@ internal sealed partial class PeMetadataReader : IDisposable
     int strongNameOffset;
     int manifestOffset;
     WindowInfo[] sectionHeaders;
-    SourceRange stringHeap;
-    SourceRange userStringHeap;
-    SourceRange blobHeap;
-    SourceRange guidHeap;
-    SourceRange tablesHeap;
-    internal FileHeader tablesHeader;
-    ResourceEntry2[] resources;
+    MetadataStreamHeader stringHeap;
+    MetadataStreamHeader userStringHeap;
+    MetadataStreamHeader blobHeap;
+    MetadataStreamHeader guidHeap;
+    MetadataStreamHeader tablesHeap;
+    internal TablesStreamHeader tablesHeader;
+    DebugDirectoryEntry[] resources;
     internal string moduleName;
     internal ushort majorVersion;
     internal int minorVersion;
@@ -65,13 +65,13 @@ internal sealed partial class PeMetadataReader : IDisposable
     Texture[] fields;
     OffsetPair[] fieldLayouts;
     Interval2[] fieldMarshals;
-    Marker[] fieldPtrs;
+    FieldPtrEntry[] fieldPtrs;
     Span2[] fieldRvas;
     Chunk[] files;
     FileEntry2[] genericParams;
     Limits[] genericParamConstraints;
     Bounds4[] implMaps;
-    Pair2[] interfaceImpls;
+    InterfaceImplEntry[] interfaceImpls;
     Slot[] manifestResources;
     Batch2[] memberRefs;
     Node[] methods;
@@ -131,12 +131,12 @@ internal sealed partial class PeMetadataReader : IDisposable
         ParseMetadata();
     }
 
-    internal ResourceEntry2[] GetResources()
+    internal DebugDirectoryEntry[] GetResources()
     {
         return resources;
     }
 
-    void SetResources(ResourceEntry2[] value)
+    void SetResources(DebugDirectoryEntry[] value)
     {
         resources = value;
     }
@@ -278,7 +278,7 @@ internal sealed partial class PeMetadataReader : IDisposable
         return fieldMarshals;
     }
 
-    internal Marker[] GetFieldPtrs()
+    internal FieldPtrEntry[] GetFieldPtrs()
     {
         if (fieldPtrs == null)
             LoadFieldPtrs();
@@ -320,7 +320,7 @@ internal sealed partial class PeMetadataReader : IDisposable
         return implMaps;
     }
 
-    internal Pair2[] GetInterfaceImpls()
+    internal InterfaceImplEntry[] GetInterfaceImpls()
     {
         if (interfaceImpls == null)
             LoadInterfaceImpls();
@@ -735,7 +735,7 @@ internal sealed partial class PeMetadataReader : IDisposable
         }
         else
         {
-            SetResources(Array.Empty<ResourceEntry2>());
+            SetResources(Array.Empty<DebugDirectoryEntry>());
         }
 
         view.Seek(RvaToOffset(peHeader.ClrRuntimeHeader.X));
@@ -806,7 +806,7 @@ internal sealed partial class PeMetadataReader : IDisposable
         view.Seek(metadataStart);
         MetadataRoot2 root = ReadMetadataRoot(view);
         moduleName = root.Version;
-        foreach (SourceRange stream in root.Streams)
+        foreach (MetadataStreamHeader stream in root.Streams)
         {
             string name = stream.rangeLabel;
             // Each recognised stream name selects one heap. If a name appears twice, the later
@@ -827,7 +827,7 @@ internal sealed partial class PeMetadataReader : IDisposable
             throw new MetadataFormatException(ErrorMessages.MissingTablesStream());
 
         view.Seek(metadataStart + tablesHeap.rangeStart);
-        FileHeader header = tablesHeader = ReadTablesHeader(view);
+        TablesStreamHeader header = tablesHeader = ReadTablesHeader(view);
         tableMajorVersion = header.Kind;
         tableMinorVersion = header.Level;
 
@@ -1105,9 +1105,9 @@ internal sealed partial class PeMetadataReader : IDisposable
     /// whose child value is non-negative points directly at a data entry, while a negative value
     /// points at a subdirectory.
     /// </summary>
-    internal List<FileEntry> ReadManifestEntries()
+    internal List<Win32ResourceEntry> ReadManifestEntries()
     {
-        var entries = new List<FileEntry>();
+        var entries = new List<Win32ResourceEntry>();
         int baseOffset = manifestOffset;
         if (baseOffset < 0)
             return entries;
@@ -1196,9 +1196,9 @@ internal sealed partial class PeMetadataReader : IDisposable
     /// RVA, a size and a code page; the RVA is mapped to a file offset before reading, and it
     /// throws if the RVA lies outside every section.
     /// </summary>
-    FileEntry ReadManifestEntry(ByteStreamView view, int entryOffset, string typeName, int typeId, string name, int nameId, int language)
+    Win32ResourceEntry ReadManifestEntry(ByteStreamView view, int entryOffset, string typeName, int typeId, string name, int nameId, int language)
     {
-        FileEntry entry = default(FileEntry);
+        Win32ResourceEntry entry = default(Win32ResourceEntry);
         entry.SetTypeName(typeName);
         entry.SetTypeId(typeId);
         entry.SetName(name);
@@ -1470,14 +1470,14 @@ internal sealed partial class PeMetadataReader : IDisposable
     void LoadFieldPtrs()
     {
         int count = tableRowCounts[3];
-        Marker[] rows = fieldPtrs = new Marker[count];
+        FieldPtrEntry[] rows = fieldPtrs = new FieldPtrEntry[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
         view.Seek(tableOffsets[3]);
         for (int i = 0; i < count; i++)
         {
-            Marker row;
+            FieldPtrEntry row;
             row.Value = view.ReadIndex(tableIndexSizes[4]);
             rows[i] = row;
         }
@@ -1586,14 +1586,14 @@ internal sealed partial class PeMetadataReader : IDisposable
     void LoadInterfaceImpls()
     {
         int count = tableRowCounts[9];
-        Pair2[] rows = interfaceImpls = new Pair2[count];
+        InterfaceImplEntry[] rows = interfaceImpls = new InterfaceImplEntry[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
         view.Seek(tableOffsets[9]);
         for (int i = 0; i < count; i++)
         {
-            Pair2 row;
+            InterfaceImplEntry row;
             row.First = view.ReadIndex(tableIndexSizes[2]);
             row.Second = view.ReadIndex(typeDefOrRefIndexSize);
             rows[i] = row;
@@ -2016,14 +2016,14 @@ internal sealed partial class PeMetadataReader : IDisposable
     /// The sequence is produced lazily by an enumerator, so entries are read only when it is
     /// enumerated. ParseMetadata forces this at once with ToArray.
     /// </summary>
-    static IEnumerable<ResourceEntry2> ReadResources(ByteStreamView view, int size)
+    static IEnumerable<DebugDirectoryEntry> ReadResources(ByteStreamView view, int size)
     {
         return new RecordItemEnumerator(-2) { View = view, Size = size };
     }
 
-    static ResourceEntry2 ReadResourceEntry(ByteStreamView view)
+    static DebugDirectoryEntry ReadResourceEntry(ByteStreamView view)
     {
-        var entry = new ResourceEntry2();
+        var entry = new DebugDirectoryEntry();
         // The first dword of each entry must be zero, or the image is rejected.
         if (view.ReadInt32() != 0)
             throw new BadImageFormatException(StringTable2.Get(1680992814));
@@ -2125,7 +2125,7 @@ internal sealed partial class PeMetadataReader : IDisposable
             view.ReadByte();
         root.Flags = view.ReadUInt16();
         int streamCount = view.ReadUInt16();
-        SourceRange[] streams = root.Streams = new SourceRange[streamCount];
+        MetadataStreamHeader[] streams = root.Streams = new MetadataStreamHeader[streamCount];
         for (int i = 0; i < streamCount; i++)
             streams[i] = ReadStreamHeader(view);
         return root;
@@ -2237,9 +2237,9 @@ internal sealed partial class PeMetadataReader : IDisposable
         return section;
     }
 
-    static SourceRange ReadStreamHeader(ByteStreamView view)
+    static MetadataStreamHeader ReadStreamHeader(ByteStreamView view)
     {
-        var stream = new SourceRange { rangeStart = view.ReadInt32(), rangeEnd = view.ReadInt32(), rangeLabel = view.ReadNullTerminatedAscii() };
+        var stream = new MetadataStreamHeader { rangeStart = view.ReadInt32(), rangeEnd = view.ReadInt32(), rangeLabel = view.ReadNullTerminatedAscii() };
         int nameLength = stream.rangeLabel.Length + 1;
         // Stream names are padded to 4 bytes, counting the terminator. "#~" takes 3 bytes plus 1
         // pad byte; a 7-character name takes exactly 8 bytes with no padding.
@@ -2247,9 +2247,9 @@ internal sealed partial class PeMetadataReader : IDisposable
         return stream;
     }
 
-    static FileHeader ReadTablesHeader(ByteStreamView view)
+    static TablesStreamHeader ReadTablesHeader(ByteStreamView view)
     {
-        var header = new FileHeader();
+        var header = new TablesStreamHeader();
         header.Id = view.ReadInt32();
         header.Kind = view.ReadByte();
         header.Level = view.ReadByte();

@@ -24,6 +24,7 @@ sealed class Program : ConsoleColorWriter
 	static readonly Dictionary<string, Func<Program, string[], int>> Jobs =
 		new Dictionary<string, Func<Program, string[], int>>(StringComparer.OrdinalIgnoreCase)
 		{
+			["metadata"] = (program, arguments) => MetadataJob.Run(program.Output, arguments),
 		};
 
 	public static IEnumerable<string> JobWords => Jobs.Keys;

@@ -1,0 +1,60 @@
+/// <summary>
+/// The PE signature, the COFF header and the optional header with its data directories.
+/// </summary>
+sealed class PeHeader2
+{
+    internal int Signature;
+    internal ushort Machine;
+    internal ushort NumberOfSections;
+    internal int TimeDateStamp;
+    internal int PointerToSymbolTable;
+    internal int NumberOfSymbols;
+    internal ushort SizeOfOptionalHeader;
+    internal ushort Characteristics;
+    internal ushort Magic;
+    internal byte MajorLinkerVersion;
+    internal byte MinorLinkerVersion;
+    internal int SizeOfCode;
+    internal int SizeOfInitializedData;
+    internal int SizeOfUninitializedData;
+    internal int AddressOfEntryPoint;
+    internal int BaseOfCode;
+    internal int BaseOfData;
+    internal long ImageBase;
+    internal int SectionAlignment;
+    internal int FileAlignment;
+    internal ushort MajorOperatingSystemVersion;
+    internal ushort MinorOperatingSystemVersion;
+    internal ushort MajorImageVersion;
+    internal ushort MinorImageVersion;
+    internal ushort MajorSubsystemVersion;
+    internal ushort MinorSubsystemVersion;
+    internal int Win32VersionValue;
+    internal int SizeOfImage;
+    internal int SizeOfHeaders;
+    internal int CheckSum;
+    internal ushort Subsystem;
+    internal ushort DllCharacteristics;
+    internal long SizeOfStackReserve;
+    internal long SizeOfStackCommit;
+    internal long SizeOfHeapReserve;
+    internal long SizeOfHeapCommit;
+    internal int LoaderFlags;
+    internal int NumberOfRvaAndSizes;
+    internal Coordinate ExportTable;
+    internal Coordinate ImportTable;
+    internal Coordinate ResourceTable;
+    internal Coordinate ExceptionTable;
+    internal Coordinate CertificateTable;
+    internal Coordinate BaseRelocationTable;
+    internal Coordinate DebugDirectory;
+    internal Coordinate Architecture;
+    internal Coordinate GlobalPtr;
+    internal Coordinate TlsTable;
+    internal Coordinate LoadConfigTable;
+    internal Coordinate BoundImport;
+    internal Coordinate ImportAddressTable;
+    internal Coordinate DelayImportDescriptor;
+    internal Coordinate ClrRuntimeHeader;
+    internal Coordinate Reserved;
+}
