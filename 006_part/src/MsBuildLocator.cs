@@ -59,7 +59,7 @@ static partial class MsBuildLocator
     /// </summary>
     static IEnumerable<DiscoveredTool> SelectDistinctInstances(Interval<Version> runtimeVersionRange, LocateOptions capabilityFlags)
     {
-        return EnumerateCandidates(runtimeVersionRange, capabilityFlags)
+        return EnumerateCandidates(capabilityFlags, runtimeVersionRange)
             .GroupBy(x => x.PathIdentity, Talrono.FX.IO.FileSystem.PathEquivalenceComparer)
             .Select(x => x.First());
     }
@@ -168,7 +168,7 @@ static partial class MsBuildLocator
                 {
                     r = r.Concat(KnownVersions.EnumerateKnownVersions()
                         .Intersect(sdkRange)
-                        .SelectMany(x => EnumerateSdkPaths(x)));
+                        .SelectMany(x => EnumerateRegistryInstances(x)));
                 }
 
                 return r;
@@ -286,7 +286,7 @@ static partial class MsBuildLocator
                 if (string.IsNullOrEmpty(parentPath))
                     return null;
 
-                var tool = new VersionedName(parentPath, productKind, v);
+                var tool = new VersionedName(productKind, parentPath, v);
                 tool.SetAvailability(new RegistryKeyReference(tool, RegistryView.Registry32, keyName));
                 return tool;
             }

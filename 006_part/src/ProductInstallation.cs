@@ -1,4 +1,4 @@
-internal abstract class ProductInstallation : InstallationBase {
+internal abstract partial class ProductInstallation : InstallationBase {
     private readonly string productId;
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
     private ProductInfo productInfo;

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using Talrono.FX.Threading;
 
-internal sealed class PackageEntry : ProductInstallation
+internal sealed partial class PackageEntry : ProductInstallation
 {
 	private PackageEntry(string name, string path, Version version)
 		: base(name, path, version)

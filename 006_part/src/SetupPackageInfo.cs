@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using Talrono.FX;
 using Microsoft.VisualStudio.Setup.Configuration;
 
-internal sealed class SetupPackageInfo : ProductInfo
+internal sealed partial class SetupPackageInfo : ProductInfo
 {
 	private ISetupPackageReference packageReference;
 

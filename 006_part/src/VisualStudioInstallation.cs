@@ -1,4 +1,4 @@
-internal sealed class VisualStudioInstallation : InstallationBase {
+internal sealed partial class VisualStudioInstallation : InstallationBase {
     [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
     private System.Nullable<bool> isComplete;
     private readonly Microsoft.VisualStudio.Setup.Configuration.ISetupInstance2 instance;

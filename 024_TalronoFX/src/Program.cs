@@ -25,6 +25,7 @@ sealed class Program : ConsoleColorWriter
 		new Dictionary<string, Func<Program, string[], int>>(StringComparer.OrdinalIgnoreCase)
 		{
 			["metadata"] = (program, arguments) => MetadataJob.Run(program.Output, arguments),
+			["locate"] = (program, arguments) => LocateJob.Run(program.Output, arguments),
 		};
 
 	public static IEnumerable<string> JobWords => Jobs.Keys;

@@ -26,6 +26,8 @@ namespace Talrono.FX.Math.Intervals
 
 		public bool Overlaps(ValueInterval<T> other) => m_Interval.Overlaps(other);
 
+		public ValueInterval<T> Intersect(ValueInterval<T> other) => m_Interval.Intersect(other);
+
 		public override string ToString() => m_Interval.ToString();
 	}
 

@@ -28,6 +28,31 @@ namespace Talrono.FX.Math.Intervals
 			!IsEmpty && !other.IsEmpty && Reaches(From, other.To) && Reaches(other.From, To);
 
 		/// <summary>
+		/// The values that lie in both intervals: the higher of the lower ends and the lower of the
+		/// upper ends.
+		/// </summary>
+		public ValueInterval<T> Intersect(ValueInterval<T> other) =>
+			new(Tighter(From, other.From, 1), Tighter(To, other.To, -1));
+
+		/// <summary>
+		/// Of two ends on the same side, the one that holds fewer values: the greater value for lower
+		/// ends (sign 1), the smaller for upper ends (sign -1), the exclusive one when the values are
+		/// equal.
+		/// </summary>
+		static IntervalBoundary<T> Tighter(IntervalBoundary<T> a, IntervalBoundary<T> b, int sign)
+		{
+			if (a.Kind == IntervalBoundaryKind.Infinite)
+				return b;
+			if (b.Kind == IntervalBoundaryKind.Infinite)
+				return a;
+
+			int c = a.Value.CompareTo(b.Value) * sign;
+			if (c != 0)
+				return c > 0 ? a : b;
+			return a.Kind == IntervalBoundaryKind.Exclusive ? a : b;
+		}
+
+		/// <summary>
 		/// True when a lower end lies at or below an upper end, so that some value sits between them.
 		/// </summary>
 		static bool Reaches(IntervalBoundary<T> lower, IntervalBoundary<T> upper)
