@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Talrono.FX.Security.Cryptography;
+using Xunit;
+
+public class CryptographyTests
+{
+	[Fact]
+	public void MersenneTwisterGivesTheReferenceSequenceAcrossCalls()
+	{
+		using var rng = new MersenneTwisterManaged(5489);
+		// The first outputs of MT19937 seeded with 5489.
+		Assert.Equal(3499211612u, rng.NextUInt32());
+		Assert.Equal(581869302u, rng.NextUInt32());
+
+		// Bytes asked for in pieces continue one stream.
+		using var whole = new MersenneTwisterManaged(7);
+		using var pieces = new MersenneTwisterManaged(7);
+		var expected = new byte[9];
+		whole.GetBytes(expected);
+		var first = new byte[2];
+		var second = new byte[7];
+		pieces.GetBytes(first);
+		pieces.GetBytes(second);
+		Assert.Equal(expected, first.Concat(second).ToArray());
+	}
+
+	[Fact]
+	public void AnUninitializedMersenneTwisterRefusesToGenerate()
+	{
+		using var rng = new MersenneTwisterManaged();
+		Assert.Throws<InvalidOperationException>(() => rng.NextInt32());
+	}
+
+	[Fact]
+	public void WrappedGeneratorsGiveNonZeroBytesAndShuffleChangesTheOrder()
+	{
+		using var rng = SynchronizedRng.Wrap(new NonZeroRng(new HashedRng(new MersenneTwisterManaged(1), SHA256.Create())));
+		Assert.Same(rng, SynchronizedRng.Wrap(rng));
+		Assert.DoesNotContain((byte)0, rng.NextBytes(4096));
+
+		using var shuffle = new NonZeroShuffleAlgorithm(ShuffleAlgorithm.Create());
+		var items = Enumerable.Range(0, 3).ToArray();
+		var shuffled = shuffle.Shuffle(items, rng).ToArray();
+		Assert.NotEqual(items, shuffled);
+		Assert.Equal(items, shuffled.OrderBy((i) => i));
+	}
+
+	[Fact]
+	public void PositionalAlgorithmDecryptsFromAnyPosition()
+	{
+		using PositionalSymmetricAlgorithm algorithm = new CounterModeAes();
+		byte[] data = Encoding.ASCII.GetBytes("positional data that spans more than two blocks");
+		byte[] encrypted = algorithm.CreateEncryptor().TransformFinalBlock(data, 0, data.Length);
+		Assert.NotEqual(data, encrypted);
+		Assert.Equal(data, algorithm.CreateDecryptor().TransformFinalBlock(encrypted, 0, encrypted.Length));
+
+		var decryptor = algorithm.CreateDecryptor();
+		decryptor.Position = 21;
+		Assert.Equal(data.Skip(21), decryptor.TransformFinalBlock(encrypted, 21, encrypted.Length - 21));
+	}
+}
