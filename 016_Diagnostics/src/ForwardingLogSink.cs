@@ -7,7 +7,7 @@ using Talrono.FX.Diagnostics;
 /// <summary>
 /// A log sink that forwards calls to the default <see cref="LogSink.Default"/> instance.
 /// </summary>
-sealed class ForwardingLogSink : LogSink
+sealed partial class ForwardingLogSink : LogSink
 {
     /// <summary>
     /// Private so the single static instance is the only one.
