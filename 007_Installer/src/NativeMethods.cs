@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using System.Text;
 
-internal static class NativeMethods
+internal static partial class NativeMethods
 {
     #region Win32 API
 
