@@ -1,6 +1,6 @@
 using System.IO;
 
-internal static class PathUtilities
+internal static partial class PathUtilities
 {
     /// <summary>
     /// A null path resolves to the base itself, with a directory separator appended so it reads as
