@@ -8,9 +8,10 @@ namespace Talrono.FX.Math
 	public static class MathEx
 	{
 		/// <summary>
-		/// The greater of two values; <c>null</c> counts as less than any value.
+		/// The greater of two values, the first when they are equal; <c>null</c> counts as less
+		/// than any value.
 		/// </summary>
-		public static T? Max<T>(T? a, T? b) where T : class =>
-			Comparer<T>.Default.Compare(a!, b!) >= 0 ? a : b;
+		public static T Max<T>(T a, T b) =>
+			Comparer<T>.Default.Compare(a, b) >= 0 ? a : b;
 	}
 }
