@@ -1,6 +1,6 @@
 using Talrono.FX.Scripting.Lisp;
 
-sealed class BooleanEnvironment : LispEnvironment
+sealed partial class BooleanEnvironment : LispEnvironment
 {
     /// <summary>
     /// Reports only names defined here; null leaves the answer to other scopes.

@@ -391,7 +391,7 @@ static partial class LispEvaluator
     static Expression EvalDefinitionsExpression(IEnumerable<object> list, LispEnvironment e)
     {
         // Takes exactly one name, given as a string or a symbol.
-        LispFunctions.CheckArgumentCount(list.Count(), LispFunctions.ArityMode.Exact, 1);
+        LispFunctions.CheckArgumentCount(list.Count(), LispFunctions.ArityMode.Exactly, 1);
 
         string name;
         var target = list.First();
@@ -522,7 +522,7 @@ static partial class LispEvaluator
                     }
 
                     // Without enough defaults, the count must match exactly.
-                    LispFunctions.CheckArgumentCount(argumentCount, LispFunctions.ArityMode.Exact, parameterCount);
+                    LispFunctions.CheckArgumentCount(argumentCount, LispFunctions.ArityMode.Exactly, parameterCount);
                 }
 
                 return d.DynamicInvoke(arguments);

@@ -43,7 +43,7 @@ sealed class LispWriter
         WriteQuote();
 
         ++depth;
-        GetOutput().Write("(\'");
+        GetOutput().Write("(");
     }
 
     void EndList()

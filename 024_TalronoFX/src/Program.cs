@@ -24,6 +24,7 @@ sealed class Program : ConsoleColorWriter
 	static readonly Dictionary<string, Func<Program, string[], int>> Jobs =
 		new Dictionary<string, Func<Program, string[], int>>(StringComparer.OrdinalIgnoreCase)
 		{
+			{ "lisp", (program, args) => { new Talrono.FX.Scripting.Lisp.LispRepl(new Talrono.FX.Scripting.Lisp.LispMachine(null) { Environment = new Talrono.FX.Scripting.Lisp.LispEnvironment() }) { InputReader = program.Input, OutputWriter = program.Output, ErrorWriter = program.Error }.Run(); return 0; } },
 		};
 
 	public static IEnumerable<string> JobWords => Jobs.Keys;

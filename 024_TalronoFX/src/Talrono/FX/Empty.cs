@@ -1,12 +1,14 @@
-using System.Threading.Tasks;
-
 namespace Talrono.FX
 {
 	/// <summary>
-	/// Shared empty values.
+	/// Turns empty values into <c>null</c>.
 	/// </summary>
 	public static class Empty
 	{
+		public static string? Nullify(this string? value) => string.IsNullOrEmpty(value) ? null : value;
+
+		public static T[]? Nullify<T>(this T[]? value) => value is null || value.Length == 0 ? null : value;
+
 		/// <summary>
 		/// A task that has already completed.
 		/// </summary>

@@ -6,6 +6,8 @@ using System.Text;
 
 namespace Talrono.FX.Scripting.Lisp
 {
+    using Console = System.Console;
+
     /// <summary>
     /// Provides an environment to evaluate Lisp code.
     /// </summary>
@@ -262,6 +264,10 @@ namespace Talrono.FX.Scripting.Lisp
                         InputReader.ReadLine();
                         continue;
                     }
+
+                    // The exit function answers the output writer: (exit) or exit ends the loop.
+                    if (ReferenceEquals(result, OutputWriter) || Equals(result, (Func<object?>)GetOutputWriter))
+                        break;
 
                     // Null results print nothing, so forms that yield null leave only the next
                     // prompt.
