@@ -33,5 +33,26 @@ namespace Talrono.FX.Linq
 				return default;
 			return result;
 		}
+
+		/// <summary>
+		/// Whether the source has at least the given number of elements; reads no further.
+		/// </summary>
+		public static bool CountIsAtLeast<T>(this IEnumerable<T> source, int count)
+		{
+			if (source == null)
+				throw new ArgumentNullException(nameof(source));
+			if (count <= 0)
+				return true;
+			if (source is ICollection<T> collection)
+				return collection.Count >= count;
+
+			using var e = source.GetEnumerator();
+			while (e.MoveNext())
+			{
+				if (--count == 0)
+					return true;
+			}
+			return false;
+		}
 	}
 }
