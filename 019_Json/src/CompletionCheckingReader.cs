@@ -8,17 +8,22 @@ sealed class CompletionCheckingReader : JsonDepthReader
 {
     private bool m_Completed;
 
+    public CompletionCheckingReader(JsonReader reader, JsonReaderSettings settings) :
+        base(reader, settings)
+    {
+    }
+
     private void CheckToken()
     {
         JsonTokenType tokenType;
         if (m_Completed)
         {
             tokenType = TokenType;
-            if (tokenType != JsonTokenType.Comment &&
+            if (tokenType != JsonTokenType.InlineComment &&
                 tokenType != JsonTokenType.Whitespace &&
-                tokenType != JsonTokenType.SignificantWhitespace)
+                tokenType != JsonTokenType.LineComment)
             {
-                throw JsonException.Create(this, StringDecoder.LookupString(-1017169286));
+                throw JsonException.CreateFromSource(this, StringDecoder.LookupString(-1017169286));
             }
         }
         else

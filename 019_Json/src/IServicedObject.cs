@@ -19,14 +19,6 @@ interface ITypedValueReaderSource<T> : IValueReaderSource
 }
 
 /// <summary>
-/// Represents an object that can be reset to its initial state.
-/// </summary>
-interface IResettable
-{
-	void Reset ();
-}
-
-/// <summary>
 /// Represents a forward-only reader of values.
 /// </summary>
 interface IValueReader

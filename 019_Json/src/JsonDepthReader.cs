@@ -27,7 +27,7 @@ internal abstract class JsonDepthReader : JsonReaderWrapper
             if (tokenType == JsonTokenType.BeginObject || tokenType == JsonTokenType.BeginArray)
             {
                 if (Depth > m_MaxDepth)
-                    throw JsonException.gr(this, StringDecoder.LookupString(-1017169008));
+                    throw JsonException.CreateFromSource(this, StringDecoder.LookupString(-1017169008));
             }
         }
 

@@ -58,7 +58,7 @@ namespace Talrono.FX.Data.Json
 		/// <value>
 		/// The character encoding to use.
 		/// </value>
-		public Encoding Encoding
+		public System.Text.Encoding Encoding
 		{
 			// Left null by default; the value is passed to the output unchanged when the writer is
 			// built.

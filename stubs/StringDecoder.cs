@@ -1,0 +1,11 @@
+// Stand-in for the obfuscator's string decoder `StringDecoder` that 019_Json and 020_Dom call
+// (`Decode`, `LookupString`). Its decoder (020_Dom/src/StringDecoder.cs) reads an encrypted
+// resource that is not in the tree; like the other string tables, each key gives the text
+// "S<number>" and nothing is decoded.
+
+static class StringDecoder
+{
+	internal static string Decode(int id) => StringTableStandIn.Text(id);
+
+	internal static string LookupString(int id) => StringTableStandIn.Text(id);
+}
