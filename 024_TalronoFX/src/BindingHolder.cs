@@ -1,0 +1,6 @@
+/// <summary>
+/// One binding held in an array holder.
+/// </summary>
+internal class BindingHolder
+{
+}

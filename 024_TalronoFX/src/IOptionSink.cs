@@ -1,0 +1,6 @@
+/// <summary>
+/// Takes options; the option handlers derive from it.
+/// </summary>
+internal interface IOptionSink
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A visitor of the metadata model; its attributes derive from it.
+/// </summary>
+internal interface IVisitor
+{
+}
