@@ -28,5 +28,10 @@ namespace Talrono.FX.IO
 		/// True for an existing file or directory.
 		/// </summary>
 		public static bool Exists(string? path) => FileSystem.EntryExists(path);
+
+		/// <summary>
+		/// The path of <paramref name="path"/> as seen from the folder <paramref name="relativeTo"/>.
+		/// </summary>
+		public static string GetRelativePath(string relativeTo, string path) => Path.GetRelativePath(relativeTo, path);
 	}
 }

@@ -1,15 +1,16 @@
-using System;
+using System.Collections.Generic;
 
 namespace Talrono.FX.Math
 {
 	/// <summary>
-	/// Math helpers over comparable values.
+	/// Math helpers for any comparable values.
 	/// </summary>
 	public static class MathEx
 	{
 		/// <summary>
-		/// The greater of two values; the first when they are equal.
+		/// The greater of two values; <c>null</c> counts as less than any value.
 		/// </summary>
-		public static T Max<T>(T a, T b) where T : IComparable<T> => a.CompareTo(b) >= 0 ? a : b;
+		public static T? Max<T>(T? a, T? b) where T : class =>
+			Comparer<T>.Default.Compare(a!, b!) >= 0 ? a : b;
 	}
 }
