@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-internal static class ChainWalker2
+internal static partial class ChainWalker2
 {
     /// <summary>
     /// Yields the nodes after the given one, never the node itself. Being an iterator, it raises

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-static class KnownNames
+static partial class KnownNames
 {
     /// <summary>
     /// Yields names in fixed order: formatted error payloads, then the diw items, then the named
