@@ -1,4 +1,4 @@
-internal sealed class ExceptionList : EntryListBase<RangeRecord2>
+internal sealed class ExceptionList : EntryListBase<RangeRecord>
 {
   public ExceptionList()
   {

@@ -1,0 +1,6 @@
+/// <summary>
+/// The font of a text style.
+/// </summary>
+internal sealed class FontFace
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A row of the writer's literal table.
+/// </summary>
+internal sealed class MaskRecord : EntityBase, IVisitable2
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A row of the writer's import table.
+/// </summary>
+internal sealed class RecordEntry2 : EntityBase, IVisitable2
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// One field of a record, held in an element buffer.
+/// </summary>
+internal sealed class RecordFieldHolder
+{
+}
