@@ -10,6 +10,6 @@ readonly partial struct ByteSegment : IEquatable<ByteSegment>
     IEnumerable<byte> Enum(int start)
     {
         for (int i = start; i < Length; ++i)
-            yield return Buffer.__n0812e86913dca76f8a1add30(Offset + i);
+            yield return Buffer.ReadByte(Offset + i);
     }
 }
