@@ -12,6 +12,8 @@ public class LocatingTests
 	static readonly string Root = StringTable2.GetString(1680958473);
 	static readonly string VersionKey = Path.Combine(Root, StringTable2.pzc(1680960358), "14.0");
 
+	public LocatingTests() => ScratchRegistry.Use();
+
 	[Fact]
 	public void TheLocateJobFindsARegisteredToolchainOnAScratchTree()
 	{
@@ -28,17 +30,15 @@ public class LocatingTests
 					install.SetValue(StringTable2.GetString(1680957832), scratch);
 			}
 
-			var output = new StringWriter();
-			Assert.Equal(0, LocateJob.Run(output, new string[0]));
-			Assert.Equal("14.0 " + product + " " + Feature.CanRunImmediately, output.ToString().Trim());
+			var result = StartTests.Start("locate");
+			Assert.Equal(0, result.ExitCode);
+			Assert.Equal("14.0 " + product + " " + Feature.CanRunImmediately, result.Output.Trim());
 
 			var tool = MsBuildLocator.SelectInstances(Talrono.FX.Math.Intervals.ValueInterval.Inclusive(new Version(14, 0), null), LocateOptions.None).Single();
 			Assert.Equal(1, tool.GetDesignToolPriority());
 
 			// A range without version 14 finds nothing, and a removed directory can no longer run.
-			output = new StringWriter();
-			LocateJob.Run(output, new[] { "15.0" });
-			Assert.Equal("", output.ToString());
+			Assert.Equal("", StartTests.Start("locate", "15.0").Output);
 			Directory.Delete(product, true);
 			Assert.Equal(Feature.None, tool.Capability);
 		}

@@ -76,9 +76,9 @@ public class ReadingTests
 		string path = CopyWithStandInStreamNames(typeof(Program).Assembly.Location);
 		try
 		{
-			var output = new StringWriter();
-			Assert.Equal(0, MetadataJob.Run(output, new[] { path }));
-			string text = output.ToString();
+			var result = StartTests.Start("metadata", path);
+			Assert.Equal(0, result.ExitCode);
+			string text = result.Output;
 			Assert.Contains("assembly Security " + typeof(Program).Assembly.GetName().Version, text);
 			Assert.Contains("reference mscorlib 4.0.0.0", text);
 			Assert.Contains("type PeMetadataReader" + Environment.NewLine, text);

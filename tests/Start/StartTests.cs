@@ -5,7 +5,7 @@ using Xunit;
 
 public class StartTests
 {
-	static (int ExitCode, string Output, string Error) Start(params string[] args)
+	internal static (int ExitCode, string Output, string Error) Start(params string[] args)
 	{
 		var output = new StringWriter();
 		var error = new StringWriter();
