@@ -14,7 +14,12 @@ public class ReadingTests
 		("#~", 1680892288), ("#Strings", 1680947773), ("#Blob", 1680947800)
 	};
 
-	internal static string CopyWithStandInStreamNames(string assemblyPath)
+	internal static string CopyWithStandInStreamNames(string assemblyPath) => CopyWithStandInStreamNames(assemblyPath, out _);
+
+	/// <summary>
+	/// The copy, and where in it the tables stream starts.
+	/// </summary>
+	internal static string CopyWithStandInStreamNames(string assemblyPath, out int tables)
 	{
 		byte[] image = File.ReadAllBytes(assemblyPath);
 		// The metadata root: its signature followed by a runtime version text such as "v4.0.30319".
@@ -51,6 +56,7 @@ public class ReadingTests
 		Assert.True(bytes.Length <= position - root - 12);
 		Array.Clear(image, root + 12, position - root - 12);
 		bytes.CopyTo(image, root + 12);
+		tables = root + streams["#~"].Offset;
 
 		string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dll");
 		File.WriteAllBytes(path, image);
@@ -84,6 +90,27 @@ public class ReadingTests
 			Assert.Contains("type PeMetadataReader" + Environment.NewLine, text);
 			Assert.Contains("  field sourceStream" + Environment.NewLine + "  field byteSource", text);
 			Assert.Contains("  method RunCore", text);
+		}
+		finally
+		{
+			File.Delete(path);
+		}
+	}
+
+	[Fact]
+	public void ATableLargerThanItsStreamIsRejected()
+	{
+		string path = CopyWithStandInStreamNames(typeof(Program).Assembly.Location, out int tables);
+		try
+		{
+			// The row counts follow the 24-byte tables header; Module, TypeRef and TypeDef come
+			// first, so the third count is the TypeDef table's.
+			byte[] image = File.ReadAllBytes(path);
+			BitConverter.GetBytes(0x00FFFFFF).CopyTo(image, tables + 24 + 2 * 4);
+			File.WriteAllBytes(path, image);
+
+			var error = Assert.Throws<BadImageFormatException>(() => new PeMetadataReader(path));
+			Assert.Contains("row count", error.Message);
 		}
 		finally
 		{
