@@ -9,7 +9,8 @@ internal class ThreadInputAttacher : DelayedWorker, IDelayedTarget
     public ThreadInputAttacher(TimeSpan interval, bool enabled)
     {
         // Records the constructing thread, which must be the UI thread whose input is joined.
-        _ownerThreadId = NativeMethods.GetCurrentThreadId();
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+            _ownerThreadId = NativeMethods.GetCurrentThreadId();
         Start(this, interval, enabled);
     }
 
@@ -21,6 +22,8 @@ internal class ThreadInputAttacher : DelayedWorker, IDelayedTarget
     {
         // Joins the worker's input state to the owner's, so cursor changes apply to the owner's
         // windows.
+        if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+            return;
         _attachedThreadId = NativeMethods.GetCurrentThreadId();
         NativeMethods.AttachThreadInput(_attachedThreadId, _ownerThreadId, true);
     }
@@ -28,7 +31,8 @@ internal class ThreadInputAttacher : DelayedWorker, IDelayedTarget
     public virtual void OnRelease()
     {
         // Detaches the same pair of threads that were attached.
-        NativeMethods.AttachThreadInput(_attachedThreadId, _ownerThreadId, false);
+        if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+            NativeMethods.AttachThreadInput(_attachedThreadId, _ownerThreadId, false);
     }
 
     static class NativeMethods

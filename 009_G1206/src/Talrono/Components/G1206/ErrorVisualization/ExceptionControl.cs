@@ -304,7 +304,7 @@ namespace Talrono.Components.G1206.ErrorVisualization
             set
             {
                 base.Site = value;
-                ComponentSiteHelper.InitializeSite(value);
+                ComponentSiteHelper.ApplySite(value);
             }
         }
 

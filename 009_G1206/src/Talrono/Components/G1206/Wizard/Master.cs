@@ -713,9 +713,9 @@ namespace Talrono.Components.G1206.Wizard
                     SuspendPageResizeOperation();
                 try
                 {
-                    using (new NavigationGuard())
+                    using (new WaitCursorScope())
                     {
-                        if (currentPage.WillCommitPage())
+                        if (currentPage.CanLeavePage())
                         {
                             Page nextPage = currentPage.EffectiveNextPage;
                             if (nextPage == null)
@@ -968,7 +968,7 @@ namespace Talrono.Components.G1206.Wizard
         public static void Reset(Page[] pages)
         {
             foreach (Page item in pages)
-                item.Reset();
+                item.NotifyPageReset();
         }
 
         void UpdateBackLayout()
@@ -1148,12 +1148,12 @@ namespace Talrono.Components.G1206.Wizard
             // Each page is composed once. Without an imported container, MEF imports are not
             // satisfied, but the page is still marked composed and ComposePageComponents still
             // runs.
-            if (page != null && !page.HasComposedComponents())
+            if (page != null && !page.GetIsShown())
             {
                 if (compositionContainer != null)
                     compositionContainer.SatisfyImportsOnce(page);
 
-                page.MarkComponentsComposedAndInitialized(true);
+                page.SetIsShown(true);
                 page.ComposePageComponents();
             }
         }
@@ -1218,7 +1218,7 @@ namespace Talrono.Components.G1206.Wizard
 
                 prevShownPage = currentPage;
 
-                currentPage.NotifyPageHidden();
+                currentPage.DetachMaster();
             }
             else
                 prevShownPage = null;
@@ -1231,7 +1231,7 @@ namespace Talrono.Components.G1206.Wizard
 
             if (currentPage != null)
             {
-                currentPage.SetContainerForm(this);
+                currentPage.AttachMaster(this);
 
                 currentPage.PageTitleChanged += this.Page_ChangeTitle;
                 currentPage.PageTitleImageChanged += this.Page_ChangeTitleImage;
@@ -1265,13 +1265,13 @@ namespace Talrono.Components.G1206.Wizard
                     PagePanel.Controls.Add(currentPage);
                     currentPage.SendToBack();
 
-                    // NotifyPageShowing may navigate again from inside this call. If currentPage
+                    // RaiseShowPage may navigate again from inside this call. If currentPage
                     // has changed afterwards, the nested ShowPageInternal has already set up
                     // titles, layout, focus and the shown notification, so all of that is skipped
                     // here.
                     var prevCurrentPage = currentPage;
-                    using (new NavigationGuard())
-                        currentPage.NotifyPageShowing(new Page.ShowEventArgs(direction));
+                    using (new WaitCursorScope())
+                        currentPage.RaiseShowPage(new Page.ShowEventArgs(direction));
 
                     if (currentPage != prevCurrentPage)
                         page_activated = true;
@@ -1361,13 +1361,13 @@ namespace Talrono.Components.G1206.Wizard
                     WizardNextButton.Select();
                 }
 
-                // NotifyPageShown runs after pending messages have been pumped, with button clicks
+                // RaisePageShown runs after pending messages have been pumped, with button clicks
                 // ignored during the pump.
-                using (new NavigationGuard())
+                using (new WaitCursorScope())
                 {
                     if (!page_activated)
                         SuspendPageResizeOperation();
-                    currentPage.NotifyPageShown(new Page.ShowEventArgs(direction));
+                    currentPage.RaisePageShown(new Page.ShowEventArgs(direction));
                 }
             }
         }
@@ -1519,7 +1519,7 @@ namespace Talrono.Components.G1206.Wizard
                     // off.
                     if (finished == false || ManageButtonsStateOnFinish == false)
                     {
-                        if (allowClose == AllowClose.AskUser)
+                        if (allowClose == AllowClose.Ask)
                             e.Cancel = !AskToClose();
                     }
                 }
@@ -1566,7 +1566,7 @@ namespace Talrono.Components.G1206.Wizard
             // Pages that close before they are finished get a cancel notification.
             if (CurrentPage != null)
                 if (!Finished)
-                    CurrentPage.NotifyCancel();
+                    CurrentPage.NotifyPageCancelled();
 
             base.OnClosed(e);
         }
@@ -2158,7 +2158,7 @@ namespace Talrono.Components.G1206.Wizard
             set
             {
                 base.Site = value;
-                ComponentSiteHelper.HandleSiteChanged(value);
+                ComponentSiteHelper.ApplySite(value);
             }
         }
 

@@ -1077,7 +1077,7 @@ namespace Talrono.Components.G1206.Wizard
         {
             // The guard and the busy scope both wrap validation. The early false return still
             // disposes both.
-            using (new NavigationGuard())
+            using (new WaitCursorScope())
             {
                 CancelEventArgs e = new CancelEventArgs();
                 using (Master.BusyScope UpdateBlocker = new Master.BusyScope(this.Master))
