@@ -1,10 +1,15 @@
 namespace Talrono.FX
 {
 	/// <summary>
-	/// Turns empty values into <c>null</c>.
+	/// Shared empty values, and turning empty values into <c>null</c>.
 	/// </summary>
 	public static class Empty
 	{
+		/// <summary>
+		/// A task that has already completed.
+		/// </summary>
+		public static readonly System.Threading.Tasks.Task Task = System.Threading.Tasks.Task.FromResult(0);
+
 		public static string? Nullify(this string? value) => string.IsNullOrEmpty(value) ? null : value;
 
 		public static T[]? Nullify<T>(this T[]? value) => value is null || value.Length == 0 ? null : value;
