@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Win32;
 
-static class EnumerationHelper
+static partial class EnumerationHelper
 {
     public static IEnumerable<string> EnumerateNames(ItemSource source)
     {

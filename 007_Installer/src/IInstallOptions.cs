@@ -8,6 +8,8 @@ interface IInstallOptions
 {
     void SetArchitecture(Architecture architecture);
 
+    void SetSettingsFilePath(string path);
+
     void SetEnabled(bool enabled);
     void SetForced(bool forced);
     bool IsQuiet();

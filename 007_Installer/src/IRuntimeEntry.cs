@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 interface IRuntimeEntry
@@ -20,4 +21,6 @@ interface IRuntimeEntry
     /// The configuration file of the runtime and the framework version it belongs to.
     /// </summary>
     NamedVersion Configuration { get; }
+
+    IEnumerable<Architecture> SupportedArchitectures { get; }
 }

@@ -12,7 +12,7 @@ using System.Threading;
 /// Builds a command line for an external setup tool from the selected options and runs it, turning
 /// failures into InstallException.
 /// </summary>
-sealed class RuntimeInstaller : IInstallOptions
+sealed partial class RuntimeInstaller : IInstallOptions
 {
     public RuntimeInstaller(IRuntimeEntry entry)
     {

@@ -65,7 +65,7 @@ public sealed partial class ProductInstaller
 
     IEnumerable<IInstallOptions> EnumerateInstallOptions(bool nativeOnly)
     {
-        FrameworkInfo? platform = PlatformDetector.GetPlatform();
+        RuntimeTarget? platform = PlatformDetector.GetPlatform();
         // With no detected runtime platform the sequence is empty rather than an error.
         if (platform == null)
             yield break;
@@ -75,7 +75,7 @@ public sealed partial class ProductInstaller
         IEnumerable<Architecture> architectures;
         if (nativeOnly)
         {
-            architectures = new ReadOnlySingleList<Architecture>(nativeArchitecture);
+            architectures = new SingleItemList<Architecture>(nativeArchitecture);
         }
         else
         {
@@ -91,12 +91,12 @@ public sealed partial class ProductInstaller
             architectures = architectures.Distinct();
         }
 
-        var runtime = platform.GetRuntime();
+        var runtime = platform.AssetInformation;
         string settingsFilePath = GetSettingsFilePath();
 
         // Only architectures the detected runtime supports get options, so a candidate the runtime
         // lacks is skipped without error.
-        foreach (Architecture architecture in architectures.Intersect(runtime.GetSupportedArchitectures()))
+        foreach (Architecture architecture in architectures.Intersect(runtime.SupportedArchitectures))
         {
             // A new options object is created for each architecture, so the architecture set here
             // never carries over to another.

@@ -158,7 +158,7 @@ public sealed partial class ProductInstaller
         {
             if (ShouldApplyComponent(component))
             {
-                component.GetProbe().ApplyComponent(Literals.ComponentReferences, GetInstallerPath(), null, GetInstallationPath(), RegistryCode.None);
+                component.GetProbe().CreateKeyWithValues(Literals.ComponentReferences, GetInstallerPath(), null, GetInstallationPath(), RegistryCode.None);
             }
 
             requiresReboot = requiresReboot | component.IsProcessRunning(false);
@@ -176,7 +176,7 @@ public sealed partial class ProductInstaller
         {
             if (ShouldApplyComponent(component))
             {
-                component.GetProbe().ReleaseComponent(Literals.ComponentReferences);
+                component.GetProbe().DeleteKey(Literals.ComponentReferences);
             }
         }
         catch (Exception exception)
@@ -242,8 +242,8 @@ public sealed partial class ProductInstaller
         var overrideValue = Environment.GetEnvironmentVariable(Literals.OverrideArchitectureEnvVar, EnvironmentVariableTarget.Machine);
         if (overrideValue == Literals.OverrideArchitectureValue)
         {
-            FrameworkInfo platform = PlatformDetector.GetPlatform();
-            if (platform?.GetInstallerMode().GetSupportedArchitectures().Contains(Architecture.Arm64) == true)
+            RuntimeTarget platform = Checks.Runtime.PlatformDetector.GetPlatform();
+            if (platform?.AssetInformation.SupportedArchitectures.Contains(Architecture.Arm64) == true)
                 return Architecture.Arm64;
         }
 
@@ -254,7 +254,7 @@ public sealed partial class ProductInstaller
     {
         try
         {
-            foreach (IInstallOptions options in EnumerateComponents(true))
+            foreach (IInstallOptions options in EnumerateInstallOptions(true))
             {
                 foreach (string filePath in EnumerateFiles())
                 {
@@ -292,7 +292,7 @@ public sealed partial class ProductInstaller
     {
         try
         {
-            foreach (IInstallOptions options in EnumerateComponents(false))
+            foreach (IInstallOptions options in EnumerateInstallOptions(false))
             {
                 foreach (string filePath in EnumerateFiles().Reverse())
                 {
@@ -373,7 +373,7 @@ public sealed partial class ProductInstaller
     {
         try
         {
-            ExternalCommand.ExecuteCommand(GetInstallerPath(), CommandLine.Build(Literals.CommandPrefix + command));
+            ExternalCommand.ExecuteCommand(GetInstallerPath(), Talrono.FX.Diagnostics.CommandLine.Build(Literals.CommandPrefix + command));
         }
         catch (Exception exception)
         {
