@@ -1,6 +1,6 @@
 using Talrono.FX.IO.Vfs;
 
-static class PathUtilities
+static class ViewPathUtilities
 {
     /// <summary>
     /// A null directory yields the base directory itself, marked as a directory by a trailing
