@@ -4,11 +4,11 @@ using System.Threading;
 /// <summary>
 /// A ref struct, so it cannot escape the stack and must be released by the owner that acquired it.
 /// </summary>
-readonly ref struct NamedMutexLock : IDisposable
+readonly ref struct NamedMutexScope : IDisposable
 {
     readonly Mutex m_Mutex;
 
-    public NamedMutexLock(string name)
+    public NamedMutexScope(string name)
     {
         this.m_Mutex = new Mutex(false, ResourceStrings.Get(-939557613) + name);
         try
