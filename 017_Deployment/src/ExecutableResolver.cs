@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
+using Talrono.FX.Collections.Generic;
 using Talrono.FX.Diagnostics;
 using Talrono.FX.IO;
 

@@ -2,6 +2,7 @@ namespace Talrono.Evsatia.NET.Deployment
 {
     using Talrono.FX;
     using Talrono.FX.AppModel;
+    using Talrono.FX.Text;
     using System;
     using System.ComponentModel.Composition;
     using System.Diagnostics;

@@ -1,0 +1,6 @@
+// The files' `using Talrono.FX.Collections.Generic` lines name this namespace. The collection
+// helpers they call from it (IReadOnlyDictionary.GetValueOrDefault and the like) come from the
+// Polyfill package on net48, so the namespace holds no type of its own yet.
+namespace Talrono.FX.Collections.Generic
+{
+}
