@@ -1,6 +1,6 @@
 using Talrono.FX.IO.Vfs;
 
-static class ViewPathUtilities
+static class PathUtilities
 {
     /// <summary>
     /// A null directory yields the base directory itself, marked as a directory by a trailing

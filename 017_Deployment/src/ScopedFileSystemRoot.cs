@@ -15,7 +15,7 @@ readonly struct ScopedFileSystemRoot : IReadOnlyFileSystemViewProvider, IReadOnl
 
     public string GetRootPath() => _baseDirectory;
 
-    public string GetPathWithin(string? directory) => ViewPathUtilities.ResolveDirectoryPath(_fileSystemView, GetRootPath(), directory);
+    public string GetPathWithin(string? directory) => PathUtilities.ResolveDirectoryPath(_fileSystemView, GetRootPath(), directory);
 
     public IReadOnlyFileSystemView FileSystemView => _fileSystemView;
 }
