@@ -80,4 +80,33 @@ public class LocatorTests : IDisposable
 		Assert.Equal(Path.Combine(m_Root, "tools", "versions.15", "3"), tree.GetPath(entries[0]));
 		Assert.Throws<DirectoryNotFoundException>(() => tree.GetPath(new DirectoryEntry("versions.15", 9)));
 	}
+
+	[Fact]
+	public void SdksAreOrderedByVersionThenByTheProcessArchitecture()
+	{
+		string Sdk(string name, string version)
+		{
+			var root = Make(name);
+			File.WriteAllText(Path.Combine(root, ResourceStrings.Get(-939558743)), "");
+			Make(name, "shared", "Evsatia.NET.App", version);
+			return root;
+		}
+		var variables = new[] { ResourceStrings.Get(-939558583), ResourceStrings.Get(-939558553) };
+		try
+		{
+			Environment.SetEnvironmentVariable(variables[0], Sdk("native", "2.0.0"));
+			Environment.SetEnvironmentVariable(variables[1], Sdk("x86", "3.0.0"));
+			var sdks = InstallationLocator.EnumerateSdks(ProviderKind.None).ToArray();
+			Assert.Equal(new[] { Architecture.X86, RuntimeInformation.OSArchitecture }, sdks.Select(x => x.GetArchitecture()).ToArray());
+
+			Environment.SetEnvironmentVariable(variables[1], Sdk("x86-old", "2.0.0"));
+			sdks = InstallationLocator.EnumerateSdks(ProviderKind.None).ToArray();
+			Assert.Equal(new[] { RuntimeInformation.OSArchitecture, Architecture.X86 }, sdks.Select(x => x.GetArchitecture()).ToArray());
+		}
+		finally
+		{
+			foreach (var variable in variables)
+				Environment.SetEnvironmentVariable(variable, null);
+		}
+	}
 }
