@@ -17,7 +17,7 @@ internal sealed class ObjectScope : IDisposable
 	/// <summary>
 	/// The first scope on a thread creates the set and discards it on dispose, whatever its mode.
 	/// For nested scopes, default removes only the items it added, Snapshot restores a copy, and
-	/// Isolated swaps in an empty set until disposed.
+	/// Isolate swaps in an empty set until disposed.
 	/// </summary>
 	public ObjectScope(CacheMode mode)
 	{
@@ -37,7 +37,7 @@ internal sealed class ObjectScope : IDisposable
 			savedCopy = new HashSet<object>(current);
 			return;
 		}
-		if (mode == CacheMode.Isolated)
+		if (mode == CacheMode.Isolate)
 		{
 			suspendedSet = current;
 			current = new HashSet<object>();

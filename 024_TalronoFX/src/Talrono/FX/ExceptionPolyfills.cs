@@ -4,49 +4,41 @@ using System.Runtime.CompilerServices;
 namespace Talrono.FX
 {
 	/// <summary>
-	/// Argument guards in the form of the newer framework's <c>ArgumentNullException.ThrowIfNull</c>
-	/// and <c>ArgumentOutOfRangeException.ThrowIfNegative</c>, for frameworks that lack them.
+	/// Argument checks in the form of the newer framework's <c>ThrowIf…</c> helpers.
 	/// </summary>
 	public static class ExceptionPolyfills
 	{
-		public static void ThrowIfNull(object argument, [CallerArgumentExpression("argument")] string paramName = null)
+		public static void ThrowIfNull(object? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
 		{
 			if (argument is null)
 				throw new ArgumentNullException(paramName);
 		}
 
-		public static void ThrowIfNullOrEmpty(string argument, [CallerArgumentExpression("argument")] string paramName = null)
+		public static void ThrowIfNullOrEmpty(string? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
 		{
-			if (argument is null)
-				throw new ArgumentNullException(paramName);
-			if (argument.Length == 0)
+			ThrowIfNull(argument, paramName);
+			if (argument!.Length == 0)
 				throw new ArgumentException("The value cannot be an empty string.", paramName);
 		}
 
-		public static void ThrowIfNegative(int value, [CallerArgumentExpression("value")] string paramName = null)
+		public static void ThrowIfNegative(int value, [CallerArgumentExpression(nameof(value))] string? paramName = null)
 		{
 			if (value < 0)
-				throw new ArgumentOutOfRangeException(paramName, value, "The value must not be negative.");
+				throw new ArgumentOutOfRangeException(paramName, value, "The value must be non-negative.");
 		}
 
-		public static void ThrowIfNegative(long value, [CallerArgumentExpression("value")] string paramName = null)
-		{
-			if (value < 0)
-				throw new ArgumentOutOfRangeException(paramName, value, "The value must not be negative.");
-		}
-
-		public static void ThrowIfLessThan<T>(T value, T other, [CallerArgumentExpression("value")] string paramName = null)
+		public static void ThrowIfLessThan<T>(T value, T other, [CallerArgumentExpression(nameof(value))] string? paramName = null)
 			where T : IComparable<T>
 		{
 			if (value.CompareTo(other) < 0)
-				throw new ArgumentOutOfRangeException(paramName, value, $"The value must be at least {other}.");
+				throw new ArgumentOutOfRangeException(paramName, value, "The value must be greater than or equal to " + other + ".");
 		}
 
-		public static void ThrowIfGreaterThan<T>(T value, T other, [CallerArgumentExpression("value")] string paramName = null)
+		public static void ThrowIfGreaterThan<T>(T value, T other, [CallerArgumentExpression(nameof(value))] string? paramName = null)
 			where T : IComparable<T>
 		{
 			if (value.CompareTo(other) > 0)
-				throw new ArgumentOutOfRangeException(paramName, value, $"The value must be at most {other}.");
+				throw new ArgumentOutOfRangeException(paramName, value, "The value must be less than or equal to " + other + ".");
 		}
 	}
 }

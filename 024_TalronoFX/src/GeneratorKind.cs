@@ -1,0 +1,7 @@
+/// <summary>
+/// The kind of random number source a generator draws from.
+/// </summary>
+enum GeneratorKind
+{
+	Cryptographic,
+}

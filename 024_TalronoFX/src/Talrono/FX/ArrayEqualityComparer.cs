@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace Talrono.FX
+{
+	/// <summary>
+	/// Compares arrays element by element.
+	/// </summary>
+	public static class ArrayEqualityComparer
+	{
+		public static bool Equals<T>(T[]? x, T[]? y)
+		{
+			if (ReferenceEquals(x, y))
+				return true;
+			if (x is null || y is null || x.Length != y.Length)
+				return false;
+
+			var comparer = EqualityComparer<T>.Default;
+			for (int i = 0; i < x.Length; i++)
+			{
+				if (!comparer.Equals(x[i], y[i]))
+					return false;
+			}
+			return true;
+		}
+	}
+}

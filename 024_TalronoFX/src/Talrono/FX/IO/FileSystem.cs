@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace Talrono.FX.IO
+{
+	/// <summary>
+	/// File system rules of the running platform: how paths compare and where links lead.
+	/// </summary>
+	public static class FileSystem
+	{
+		/// <summary>
+		/// Paths compare without case on Windows and macOS, with case elsewhere.
+		/// </summary>
+		public static StringComparison PathComparison { get; } =
+			RuntimeInformation.IsOSPlatform(OSPlatform.Windows) || RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ?
+				StringComparison.OrdinalIgnoreCase :
+				StringComparison.Ordinal;
+
+		public static StringComparer PathComparer { get; } =
+			PathComparison == StringComparison.OrdinalIgnoreCase ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal;
+
+		/// <summary>
+		/// Compares full paths, so "a/b/../c" and "a/c" are equal.
+		/// </summary>
+		public static IEqualityComparer<string> PathEquivalenceComparer { get; } = new EquivalenceComparer();
+
+		public static bool PathsAreEquivalent(string? pathA, string? pathB) =>
+			PathEquivalenceComparer.Equals(pathA, pathB);
+
+		public static bool EntryExists(string? path) => File.Exists(path) || Directory.Exists(path);
+
+		/// <summary>
+		/// Follows symbolic links in every part of the path; a path that does not exist comes back
+		/// as its full form.
+		/// </summary>
+		public static string GetRealPath(string path)
+		{
+			var fullPath = Path.GetFullPath(path);
+			if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+				return fullPath;
+
+			var result = realpath(fullPath, IntPtr.Zero);
+			if (result == IntPtr.Zero)
+				return fullPath;
+			try
+			{
+				return Marshal.PtrToStringAnsi(result) ?? fullPath;
+			}
+			finally
+			{
+				free(result);
+			}
+		}
+
+		[DllImport("libc", SetLastError = true)]
+		static extern IntPtr realpath(string path, IntPtr resolvedPath);
+
+		[DllImport("libc")]
+		static extern void free(IntPtr pointer);
+
+		static string? Normalize(string? path) =>
+			path == null ? null : PathPolyfills.TrimEndingDirectorySeparator(Path.GetFullPath(path));
+
+		sealed class EquivalenceComparer : IEqualityComparer<string>
+		{
+			public bool Equals(string? x, string? y) => string.Equals(Normalize(x), Normalize(y), PathComparison);
+
+			public int GetHashCode(string obj) => PathComparer.GetHashCode(Normalize(obj) ?? string.Empty);
+		}
+	}
+}

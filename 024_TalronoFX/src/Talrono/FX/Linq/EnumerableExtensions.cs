@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Talrono.FX.Linq
+{
+	public static class EnumerableExtensions
+	{
+		/// <summary>
+		/// Enumerates the source once; later passes read the same elements again.
+		/// </summary>
+		public static IEnumerable<T> Memoize<T>(this IEnumerable<T> source)
+		{
+			if (source == null)
+				throw new ArgumentNullException(nameof(source));
+
+			return source as IReadOnlyCollection<T> ?? (IEnumerable<T>)source.ToList();
+		}
+
+		/// <summary>
+		/// The only element, or the default value when there is none or more than one.
+		/// </summary>
+		public static T? ScalarOrDefault<T>(this IEnumerable<T> source)
+		{
+			if (source == null)
+				throw new ArgumentNullException(nameof(source));
+
+			using var e = source.GetEnumerator();
+			if (!e.MoveNext())
+				return default;
+			var result = e.Current;
+			if (e.MoveNext())
+				return default;
+			return result;
+		}
+	}
+}
