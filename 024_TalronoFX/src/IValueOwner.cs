@@ -1,0 +1,6 @@
+/// <summary>
+/// One part of a key pair (<see cref="KeyPair"/>), as a <see cref="ValueHolder4"/> holds it.
+/// </summary>
+internal interface IValueOwner
+{
+}
