@@ -32,6 +32,30 @@ namespace Talrono.FX.IO
 		public static bool EntryExists(string? path) => File.Exists(path) || Directory.Exists(path);
 
 		/// <summary>
+		/// The parts of a path between its directory separators, empty parts left out.
+		/// </summary>
+		public static string[] SplitPath(string path) =>
+			path.Split(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
+
+		/// <summary>
+		/// True when <paramref name="path"/> is <paramref name="basePath"/> or lies below it, part by
+		/// part, so "a/bc" does not start with "a/b".
+		/// </summary>
+		public static bool PathStartsWith(string path, string basePath)
+		{
+			var parts = SplitPath(path);
+			var baseParts = SplitPath(basePath);
+			if (baseParts.Length > parts.Length)
+				return false;
+			for (int i = 0; i < baseParts.Length; i++)
+			{
+				if (!string.Equals(parts[i], baseParts[i], PathComparison))
+					return false;
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// Follows symbolic links in every part of the path; a path that does not exist comes back
 		/// as its full form.
 		/// </summary>

@@ -54,5 +54,25 @@ namespace Talrono.FX.Linq
 			}
 			return false;
 		}
+
+		/// <summary>
+		/// Whether the source begins with the elements of <paramref name="prefix"/>, in order.
+		/// </summary>
+		public static bool StartsWith<T>(this IEnumerable<T> source, IEnumerable<T> prefix, IEqualityComparer<T>? comparer = null)
+		{
+			if (source == null)
+				throw new ArgumentNullException(nameof(source));
+			if (prefix == null)
+				throw new ArgumentNullException(nameof(prefix));
+			comparer ??= EqualityComparer<T>.Default;
+
+			using var e = source.GetEnumerator();
+			foreach (var item in prefix)
+			{
+				if (!e.MoveNext() || !comparer.Equals(e.Current, item))
+					return false;
+			}
+			return true;
+		}
 	}
 }

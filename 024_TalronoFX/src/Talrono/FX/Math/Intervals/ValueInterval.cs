@@ -13,6 +13,15 @@ namespace Talrono.FX.Math.Intervals
 			To = to;
 		}
 
+		/// <summary>
+		/// From <paramref name="from"/> inclusive to <paramref name="to"/> exclusive, as
+		/// <see cref="ValueInterval.Create"/> makes it.
+		/// </summary>
+		public ValueInterval(T from, T to)
+			: this(IntervalBoundary.Inclusive(from), IntervalBoundary.Exclusive(to))
+		{
+		}
+
 		public IntervalBoundary<T> From { get; set; }
 
 		public IntervalBoundary<T> To { get; set; }
