@@ -19,6 +19,7 @@ packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //'
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 log=$(mktemp)
 status=0
+export MONO_REGISTRY_PATH="$(mktemp -d)" # Mono's machine registry (HKLM): a scratch folder for each run
 MONO_IOMAP=all xvfb-run -a mono "$runner" tests/bin/Release/net48/Security.Tests.dll -noshadow -parallel none "$@" 2>&1 | tee "$log" || status=$?
 
 summary=$(grep -E 'Total: [0-9]+' "$log" | tail -n 1)

@@ -3,9 +3,20 @@ using System.IO;
 using Microsoft.Win32;
 using Xunit;
 
-public class RegistryTests
+public class RegistryTests : IDisposable
 {
 	public RegistryTests() => ScratchRegistry.Use();
+
+	// The keys of the installations and of the product are removed after each test.
+	public void Dispose()
+	{
+		foreach (var component in new[] { ComponentState.V2020, ComponentState.V2021, ComponentState.V9 })
+		{
+			foreach (var kind in new[] { ExecutionState.U0, ExecutionState.U3, ExecutionState.U5 })
+				Registry.LocalMachine.DeleteSubKeyTree(new RuntimeInstallation(component, kind).GetInstallPath().Split('\\')[0], false);
+		}
+		Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Talrono", false);
+	}
 
 	[Fact]
 	public void TheInstallerAddsAndRemovesEntriesUnderAnExistingInstallation()
@@ -65,9 +76,9 @@ public class RegistryTests
 
 		using (var key = Registry.LocalMachine.CreateSubKey(installation.GetInstallPath() + TextTable.GetString(1291583634)))
 		{
-			key.SetValue("InstallationDirectory", Path.Combine(ScratchRegistry.Path, "missing"));
+			key.SetValue("InstallationDirectory", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")));
 			Assert.False(installation.IsInstalledInRegistry());
-			key.SetValue("InstallationDirectory", ScratchRegistry.Path);
+			key.SetValue("InstallationDirectory", Path.GetTempPath());
 		}
 		Assert.True(installation.IsInstalledInRegistry());
 	}

@@ -18,7 +18,12 @@ public class RuntimeTests : IDisposable
 		Directory.CreateDirectory(m_Root);
 	}
 
-	public void Dispose() => Directory.Delete(m_Root, true);
+	public void Dispose()
+	{
+		Directory.Delete(m_Root, true);
+		using var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+		baseKey.DeleteSubKeyTree(TextTable.jt(1291589983), false);
+	}
 
 	string Folder(string name) => Directory.CreateDirectory(Path.Combine(m_Root, name)).FullName;
 

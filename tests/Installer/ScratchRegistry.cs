@@ -2,19 +2,19 @@ using System;
 using System.IO;
 
 /// <summary>
-/// Points Mono's machine registry at a scratch folder for the whole test run (Mono reads
-/// MONO_REGISTRY_PATH once, on the first use of the machine hive).
+/// Points Mono's machine registry at a scratch folder unless the run already did
+/// (tests/run.sh sets MONO_REGISTRY_PATH). Mono reads the variable once, on the first use of the
+/// machine hive.
 /// </summary>
 static class ScratchRegistry
 {
-	public static readonly string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "registry-" + Guid.NewGuid().ToString("N"));
-
 	public static void Use()
 	{
-		if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") != Path)
+		if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
 		{
-			Directory.CreateDirectory(Path);
-			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path);
+			var path = Path.Combine(Path.GetTempPath(), "registry-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(path);
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", path);
 		}
 	}
 }
