@@ -31,7 +31,7 @@ sealed class ArrayFormatter : JsonFormatHelper
         #region Separator
 
         foreach (var node in from n in l
-                             where !(n.Node is JsonLiteralValue)
+                             where !(n.Node is JsonValueSeparator)
                              select n)
         {
             var text = ExtractNestedIndent<JsonValueSeparator>(node);
@@ -47,7 +47,7 @@ sealed class ArrayFormatter : JsonFormatHelper
         #region End Separator
 
         foreach (var node in from n in l
-                             where n.Node is JsonLiteralValue
+                             where n.Node is JsonValueSeparator
                              select n)
         {
             var t = ExtractNestedIndent<JsonValue>(node);

@@ -63,23 +63,22 @@ struct JsonNodeInserter
     {
         // The container's hook runs before any detaching below, so it sees the node still attached
         // to its old parent.
-        m_Container.InsertNodeLast(node, m_Previous);
+        m_Container.ValidateContent(node, m_Container);
 
         if (node.Parent != null)
         {
-            // A node with a parent is detached first. RemoveThis returns the node actually
-            // inserted afterwards.
-            node = node.RemoveThis();
+            // A node with a parent is copied, and the copy is inserted.
+            node = node.DeepClone();
         }
         else
         {
-            // A parentless node that is the tree's own root is also passed through RemoveThis.
+            // A parentless node that is the tree's own root is also copied.
             // Adding the root under one of its descendants would otherwise make a cycle.
             JsonContainer root = m_Container;
             while (root.Parent != null)
                 root = root.Parent;
             if (ReferenceEquals(node, root))
-                node = node.RemoveThis();
+                node = node.DeepClone();
         }
 
         InternalAdd2(node);
@@ -89,19 +88,19 @@ struct JsonNodeInserter
     {
         // The return value decides whether the matching Changed event fires after the list is
         // updated.
-        bool notify = m_Container.FireOnListChanging(node, JsonNodeChangeEventArgs.Add);
+        bool notify = m_Container.NotifyChanging(node, JsonNodeChangeEventArgs.Add);
 
         // A node must be detached before linking. A listener that reattached it during Changing
         // ends up here.
         if (node.Parent != null)
-            throw new InvalidOperationException(ResourceStrings.GetMessage2());
+            throw new InvalidOperationException(DomResourceStrings.GetMessage2());
         node.Parent = m_Container;
 
-        // lastChild.NextSibling is always the first child, so only lastChild needs to be stored.
+        // lastChild.m_NextNode is always the first child, so only lastChild needs to be stored.
         if (m_Container.lastChild == null)
         {
             // 1st child
-            node.NextSibling = node;
+            node.m_NextNode = node;
             m_Container.lastChild = node;
         }
         else if (m_Previous == null)
@@ -110,14 +109,14 @@ struct JsonNodeInserter
             JsonNode last = m_Container.lastChild;
             // The new node becomes the first child: lastChild's successor. lastChild itself stays
             // unchanged.
-            node.NextSibling = last.NextSibling;
-            last.NextSibling = node;
+            node.m_NextNode = last.m_NextNode;
+            last.m_NextNode = node;
         }
         else
         {
             // We're appending after existing child m_Previous
-            node.NextSibling = m_Previous.NextSibling;
-            m_Previous.NextSibling = node;
+            node.m_NextNode = m_Previous.m_NextNode;
+            m_Previous.m_NextNode = node;
             // Appending after the tail moves the tail, so the ring still closes at lastChild.
             if (ReferenceEquals(m_Container.lastChild, m_Previous))
                 m_Container.lastChild = node;
@@ -127,6 +126,6 @@ struct JsonNodeInserter
         m_Previous = node;
 
         if (notify)
-            m_Container.FireOnListChanged(node, JsonNodeChangeEventArgs.Add);
+            m_Container.NotifyChanged(node, JsonNodeChangeEventArgs.Add);
     }
 }

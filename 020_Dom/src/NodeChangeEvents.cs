@@ -4,13 +4,13 @@ using Talrono.FX.Data.Json.Dom;
 sealed class NodeChangeEvents
 {
     public EventHandler<JsonNodeChangeEventArgs> Changed;
-    public EventHandler<JsonNodeChangeEventArgs> Removed;
+    public EventHandler<JsonNodeChangeEventArgs> Changing;
 
     /// <summary>
     /// True only when neither event has a subscriber.
     /// </summary>
     public bool HasNoListeners()
     {
-        return Changed == null && Removed == null;
+        return Changed == null && Changing == null;
     }
 }

@@ -8,7 +8,7 @@ using System.Resources;
 /// </summary>
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
 [DebuggerNonUserCode]
-sealed class ResourceStrings
+sealed class DomResourceStrings
 {
     static ResourceManager _resourceManager;
 
@@ -17,7 +17,7 @@ sealed class ResourceStrings
     internal static ResourceManager GetResourceManager()
     {
         if (_resourceManager == null)
-            _resourceManager = new ResourceManager(StringDecoder.Decode(1979807804), typeof(ResourceStrings).Assembly);
+            _resourceManager = new ResourceManager(StringDecoder.Decode(1979807804), typeof(DomResourceStrings).Assembly);
         return _resourceManager;
     }
 

@@ -198,7 +198,7 @@ namespace Talrono.FX.Data.Json.Dom
             // The whitespace next to the value is removed together with it, so no stray blank text
             // is left behind. The list is built before any removal happens, so the adjacent nodes
             // are found while the value is still linked in.
-            nodes.AddRange(GetAdjecentWhitespace(item, item));
+            nodes.AddRange(NodeRange(item, item));
             foreach (var n in nodes)
                 RemoveNode(n);
         }
@@ -225,7 +225,7 @@ namespace Talrono.FX.Data.Json.Dom
             // element gets the same separator and indentation as its neighbours.
             if ((LoadOptions & JsonLoadOptions.PreserveWhitespace) != 0)
             {
-                var adjecentWhitespace = GetAdjecentWhitespace(before);
+                var adjecentWhitespace = GetNodesBefore(before);
 
                 var formatter = new ArrayFormatter();
                 formatter.SetArray(this);
@@ -253,7 +253,7 @@ namespace Talrono.FX.Data.Json.Dom
                 if (next != null)
                     textNode =
                         next
-                        .GetSurrounding()
+                        .GetNodesBeforeSelfWithSelf()
                             .Select(n => n as JsonText)
                             .TakeWhile(n => n != null)
                             .LastOrDefault();
@@ -268,7 +268,7 @@ namespace Talrono.FX.Data.Json.Dom
                     if (before != null)
                         textNode.AddBeforeSelf(afterNodes);
                     if (beforeNodes.Count > 0)
-                        ((GetElementContainer(textNode.GetSurrounding()) ?? textNode)).AddBeforeSelf(beforeNodes);
+                        ((FindTrailingComment(textNode.GetNodesBeforeSelfWithSelf()) ?? textNode)).AddBeforeSelf(beforeNodes);
                     if (before == null)
                         textNode.AddBeforeSelf(afterNodes);
                 }
@@ -282,7 +282,7 @@ namespace Talrono.FX.Data.Json.Dom
                         var first = adjecentWhitespace.OfType<JsonValue>().FirstOrDefault();
                         if (first != null)
                         {
-                            string indentation = GetTextValue(first.GetPrecedingNodes().TakeWhile(n => n is JsonPrimitive));
+                            string indentation = ReadWhitespace(first.GetPrecedingNodes().TakeWhile(n => n is JsonPrimitive));
                             if (indentation != null)
                                 afterNodes.Add(LineEndingNormalizer.CollapseLineEndings(indentation));
                         }
@@ -292,7 +292,7 @@ namespace Talrono.FX.Data.Json.Dom
                         before.AddBeforeSelf(afterNodes);
                     if (beforeNodes.Count > 0)
                     {
-                        var container = GetElementContainer(adjecentWhitespace);
+                        var container = FindTrailingComment(adjecentWhitespace);
                         if (container != null)
                             container.AddBeforeSelf(beforeNodes);
                         else

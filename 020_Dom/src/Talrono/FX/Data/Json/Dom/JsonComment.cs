@@ -50,7 +50,7 @@ namespace Talrono.FX.Data.Json.Dom
                 bool notify = NotifyChanging(this, JsonNodeChangeEventArgs.Value);
                 f_Value = value;
                 if (notify)
-                    JsonNodeChanged(this, JsonNodeChangeEventArgs.Value);
+                    NotifyChanged(this, JsonNodeChangeEventArgs.Value);
             }
         }
 
@@ -69,7 +69,7 @@ namespace Talrono.FX.Data.Json.Dom
                 bool notify = NotifyChanging(this, JsonNodeChangeEventArgs.Kind);
                 f_Kind = value;
                 if (notify)
-                    JsonNodeChanged(this, JsonNodeChangeEventArgs.Kind);
+                    NotifyChanged(this, JsonNodeChangeEventArgs.Kind);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Talrono.FX.Data.Json.Dom
         /// The hash combines the same two fields that DeepEquals compares, so deeply equal comments
         /// hash alike.
         /// </summary>
-        internal override int DeepHashCode() => f_Value.GetHashCode() ^ f_Kind.GetHashCode();
+        internal override int GetDeepHashCode() => f_Value.GetHashCode() ^ f_Kind.GetHashCode();
 
         internal override bool DeepEquals(JsonNode node)
         {

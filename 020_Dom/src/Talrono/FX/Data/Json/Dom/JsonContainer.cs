@@ -10,7 +10,7 @@ namespace Talrono.FX.Data.Json.Dom
     /// Represents a JSON container.
 	/// <para>Specification: <see href="http://www.ecma-international.org/publications/standards/Ecma-404.htm">Standard ECMA-404: The JSON Data Interchange Format</see>.</para>
     /// </summary>
-    public abstract class JsonContainer :
+    public abstract partial class JsonContainer :
         JsonNode
     {
         /// <summary>
@@ -122,12 +122,12 @@ namespace Talrono.FX.Data.Json.Dom
             // A changing handler may have attached the node somewhere else. In that case it is
             // refused rather than linked into two lists.
             if (notifyChanged && node.Parent != null)
-                throw new InvalidOperationException(ResourceStrings.GetMessage2());
+                throw new InvalidOperationException(DomResourceStrings.GetMessage2());
 
             AppendNode(node);
 
             if (notifyChanged)
-                JsonNodeChanged(node, JsonNodeChangeEventArgs.Add);
+                NotifyChanged(node, JsonNodeChangeEventArgs.Add);
         }
 
         internal void AppendNode(JsonNode node)
@@ -175,8 +175,8 @@ namespace Talrono.FX.Data.Json.Dom
         /// </summary>
         internal void ReadChildren(JsonReader reader, JsonLoadOptions options)
         {
-            if (reader.ReadState != JsonReadState.Data)
-                throw new InvalidOperationException(ResourceStrings.GetMessage4());
+            if (reader.ReadState != JsonReadState.Interactive)
+                throw new InvalidOperationException(DomResourceStrings.GetMessage4());
 
             JsonContainer c = this;
             JsonNode n = null;
@@ -218,15 +218,15 @@ namespace Talrono.FX.Data.Json.Dom
                         }
                         break;
 
-                    case JsonTokenType.Comment:
+                    case JsonTokenType.InlineComment:
                         n = new JsonComment(reader.Value, JsonCommentKind.Inline);
                         break;
 
-                    case JsonTokenType.CommentLine:
+                    case JsonTokenType.LineComment:
                         n = new JsonComment(reader.Value, JsonCommentKind.Line);
                         break;
 
-                    case JsonTokenType.Text:
+                    case JsonTokenType.Whitespace:
                         n = new JsonText(reader.Value);
                         break;
 
@@ -239,7 +239,7 @@ namespace Talrono.FX.Data.Json.Dom
                         break;
 
                     case JsonTokenType.Name:
-                        n = JsonName.Create(reader.Value);
+                        n = JsonName.FromRawValue(reader.Value);
                         break;
 
                     case JsonTokenType.NameSeparator:
@@ -278,7 +278,7 @@ namespace Talrono.FX.Data.Json.Dom
             bool notify = NotifyChanging(node, JsonNodeChangeEventArgs.Remove);
 
             if (node.Parent != this)
-                throw new InvalidOperationException(ResourceStrings.GetMessage2());
+                throw new InvalidOperationException(DomResourceStrings.GetMessage2());
 
             JsonNode last = lastChild;
 
@@ -305,7 +305,7 @@ namespace Talrono.FX.Data.Json.Dom
             node.Parent = null;
             node.m_NextNode = null;
             if (notify)
-                JsonNodeChanged(node, JsonNodeChangeEventArgs.Remove);
+                NotifyChanged(node, JsonNodeChangeEventArgs.Remove);
         }
     }
 }

@@ -274,12 +274,12 @@ namespace Talrono.FX.Data.Json.Dom
             // Any content left after the top-level nodes fails the load, so a text holding two
             // separate values is rejected.
             if (!reader.Eof)
-                throw new InvalidOperationException(ResourceStrings.GetMessage3());
+                throw new InvalidOperationException(DomResourceStrings.GetMessage3());
 
             // A text that has only whitespace or comments and no JSON value is rejected, so
             // RootValue is never null on a loaded document.
             if (d.RootValue == null)
-                throw new InvalidOperationException(ResourceStrings.GetMessage6());
+                throw new InvalidOperationException(DomResourceStrings.GetMessage6());
 
             return d;
         }

@@ -77,11 +77,11 @@ namespace Talrono.FX.Data.Json.Dom {
 
         #endregion
 
-        internal override JsonNode CloneNode() {
+        internal override JsonNode DeepClone() {
             return new JsonName(this);
         }
 
-        internal override bool DeepEqualsInternal(JsonNode node) {
+        internal override bool DeepEquals(JsonNode node) {
             var n = node as JsonName;
             // Compares stored forms ordinally, matching ComputeHash.
             if (n != null)
@@ -90,7 +90,7 @@ namespace Talrono.FX.Data.Json.Dom {
             return false;
         }
 
-        internal override int ComputeHash() {
+        internal override int GetDeepHashCode() {
             return _value.GetHashCode();
         }
 

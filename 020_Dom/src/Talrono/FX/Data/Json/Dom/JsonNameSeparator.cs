@@ -16,18 +16,18 @@ namespace Talrono.FX.Data.Json.Dom {
 
         #endregion
 
-        internal override JsonNode CloneNode() {
+        internal override JsonNode DeepClone() {
             // The separator has no state, so a fresh instance is a full copy.
             return new JsonNameSeparator();
         }
 
-        internal override bool DeepEqualsInternal(JsonNode node) {
+        internal override bool DeepEquals(JsonNode node) {
             // Every name separator equals every other.
             return node is JsonNameSeparator;
         }
 
-        internal override int ComputeHash() {
-            // A constant hash matches DeepEqualsInternal, where all separators are equal.
+        internal override int GetDeepHashCode() {
+            // A constant hash matches DeepEquals, where all separators are equal.
             return 0;
         }
 

@@ -32,10 +32,10 @@ namespace Talrono.FX.Data.Json.Dom
             // Null is allowed and compared as a null node; only a non-null object that is not a
             // JsonNode is rejected.
             if (nodeX == null && x != null)
-                throw new ArgumentException(string.Format(ResourceStrings.GetMessage1(), typeof(JsonNode)), StringDecoder.Decode(1979809045));
+                throw new ArgumentException(string.Format(DomResourceStrings.GetMessage1(), typeof(JsonNode)), StringDecoder.Decode(1979809045));
             JsonNode nodeY = y as JsonNode;
             if (nodeY == null && y != null)
-                throw new ArgumentException(string.Format(ResourceStrings.GetMessage1(), typeof(JsonNode)), StringDecoder.Decode(1979809048));
+                throw new ArgumentException(string.Format(DomResourceStrings.GetMessage1(), typeof(JsonNode)), StringDecoder.Decode(1979809048));
             return Equals(nodeX, nodeY);
         }
 
@@ -44,7 +44,7 @@ namespace Talrono.FX.Data.Json.Dom
             JsonNode node = obj as JsonNode;
             // Same rule as Equals: null hashes to zero, any other non-node object throws.
             if (node == null && obj != null)
-                throw new ArgumentException(string.Format(ResourceStrings.GetMessage1(), typeof(JsonNode)), StringDecoder.Decode(1979809039));
+                throw new ArgumentException(string.Format(DomResourceStrings.GetMessage1(), typeof(JsonNode)), StringDecoder.Decode(1979809039));
             return GetHashCode(node);
         }
     }

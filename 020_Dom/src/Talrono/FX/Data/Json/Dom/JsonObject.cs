@@ -126,7 +126,7 @@ namespace Talrono.FX.Data.Json.Dom
 
             // With whitespace preservation, the new property copies the indentation of existing
             // ones instead of being appended bare.
-            if ((ku() & JsonLoadOptions.PreserveWhitespace) != 0)
+            if ((LoadOptions & JsonLoadOptions.PreserveWhitespace) != 0)
             {
                 var formatter = new WhitespaceFormatter();
                 formatter.cf(this);
@@ -134,7 +134,7 @@ namespace Talrono.FX.Data.Json.Dom
 
                 var separatorNodes = new List<object>();
                 // A value separator is needed only when the object already holds a property.
-                if (this.je())
+                if (HasValues)
                     separatorNodes.AddRange(formatter.cg(), new JsonValueSeparator());
 
                 var propertyNodes = new List<object>();
@@ -146,12 +146,12 @@ namespace Talrono.FX.Data.Json.Dom
                     // closing brace, must stay last, so the new nodes go before it.
                     var lastNode = LastNode;
                     if (lastNode != null)
-                        jsonText = lastNode.kx().Select(n1 => n1 as JsonText).TakeWhile(n1 => n1 != null).LastOrDefault();
+                        jsonText = lastNode.GetNodesBeforeSelfWithSelf().Select(n1 => n1 as JsonText).TakeWhile(n1 => n1 != null).LastOrDefault();
                 }
                 if (jsonText != null)
                 {
                     if (separatorNodes.Count != 0)
-                        (JsonElement.je(jsonText.kx()) ?? jsonText).AddBeforeSelf(separatorNodes);
+                        (JsonElement.FindTrailingComment(jsonText.GetNodesBeforeSelfWithSelf()) ?? jsonText).AddBeforeSelf(separatorNodes);
                     jsonText.AddBeforeSelf(propertyNodes);
                 }
                 else
@@ -163,11 +163,11 @@ namespace Talrono.FX.Data.Json.Dom
                     {
                         if (formatter.ch() != null)
                         {
-                            var firstName = kw().OfType<JsonName>().FirstOrDefault();
+                            var firstName = GetPrecedingNodes().OfType<JsonName>().FirstOrDefault();
                             if (firstName != null)
                             {
-                                var whitespaceNodes = firstName.kw().TakeWhile(n1 => n1 is JsonText);
-                                var indent = JsonElement.jf(whitespaceNodes);
+                                var whitespaceNodes = firstName.GetPrecedingNodes().TakeWhile(n1 => n1 is JsonText);
+                                var indent = JsonElement.ReadWhitespace(whitespaceNodes);
                                 if (indent != null)
                                     propertyNodes.Add(LineEndingNormalizer.CollapseLineEndings(indent));
                             }
@@ -176,7 +176,7 @@ namespace Talrono.FX.Data.Json.Dom
 
                     if (separatorNodes.Count != 0)
                     {
-                        var anchorNode = JsonElement.je(Nodes().Reverse());
+                        var anchorNode = JsonElement.FindTrailingComment(Nodes().Reverse());
                         if (anchorNode != null)
                             anchorNode.AddBeforeSelf(separatorNodes);
                         else
@@ -188,7 +188,7 @@ namespace Talrono.FX.Data.Json.Dom
             }
 
             // Without whitespace preservation, nodes are appended with no formatting.
-            if (this.je())
+            if (HasValues)
                 Add(new JsonValueSeparator());
             Add(new object[] { new JsonName(name), new JsonNameSeparator(), value });
         }
@@ -219,7 +219,7 @@ namespace Talrono.FX.Data.Json.Dom
 
         /// <summary>
         /// Returns false if no property has this name. Otherwise removes the name, everything
-        /// between it and the value, the value, and the nodes found by je, so the remaining
+        /// between it and the value, the value, and the nodes found by NodeRange, so the remaining
         /// properties stay well-formed.
         /// </summary>
         public bool Remove(string name)
@@ -246,7 +246,7 @@ namespace Talrono.FX.Data.Json.Dom
             // Collects the separator and any whitespace between the name and its value.
             nn.AddRange(jsonName.NodesAfterSelf().TakeWhile(n => n != v));
             nn.Add(v);
-            nn.AddRange(JsonElement.je(jsonName, v));
+            nn.AddRange(JsonElement.NodeRange(jsonName, v));
             foreach (JsonNode n in nn)
                 RemoveNode(n);
             return true;

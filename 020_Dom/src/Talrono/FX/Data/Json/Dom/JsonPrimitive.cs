@@ -87,14 +87,14 @@ namespace Talrono.FX.Data.Json.Dom
 
                 // The first call may veto or prepare the change; the second notification fires
                 // only after the new content is in place.
-                bool notify = this.ks(this, JsonNodeChangeEventArgs.Value);
+                bool notify = this.NotifyChanging(this, JsonNodeChangeEventArgs.Value);
                 content = value;
                 if (notify)
-                    kt(this, JsonNodeChangeEventArgs.Value);
+                    NotifyChanged(this, JsonNodeChangeEventArgs.Value);
             }
         }
 
-        internal override JsonNode CreateCopy()
+        internal override JsonNode DeepClone()
         {
             return new JsonPrimitive(this);
         }
@@ -103,7 +103,7 @@ namespace Talrono.FX.Data.Json.Dom
         /// Primitives compare equal only when their raw content matches ordinally, so the number
         /// literals 1 and 1.0 are not equal.
         /// </summary>
-        internal override bool __nbc4f5f4cc2ac326ebadf44ef(JsonNode other)
+        internal override bool DeepEquals(JsonNode other)
         {
             if (other == this)
                 return true;

@@ -51,10 +51,10 @@ namespace Talrono.FX.Data.Json.Dom
                 if (string.Equals(text, value, StringComparison.Ordinal))
                     return;
 
-                bool notify = this.ks(this, JsonNodeChangeEventArgs.Value);
+                bool notify = this.NotifyChanging(this, JsonNodeChangeEventArgs.Value);
                 text = value;
                 if (notify)
-                    kt(this, JsonNodeChangeEventArgs.Value);
+                    NotifyChanged(this, JsonNodeChangeEventArgs.Value);
             }
         }
 
@@ -74,7 +74,7 @@ namespace Talrono.FX.Data.Json.Dom
             get { return text.Contains(StringDecoder.Decode(1979809694)); }
         }
 
-        internal override JsonNode CreateCopy()
+        internal override JsonNode DeepClone()
         {
             return new JsonText(this);
         }
@@ -83,7 +83,7 @@ namespace Talrono.FX.Data.Json.Dom
         /// Whitespace takes part in deep equality, so two objects that differ only in formatting
         /// are not equal.
         /// </summary>
-        internal override bool __nbc4f5f4cc2ac326ebadf44ef(JsonNode other)
+        internal override bool DeepEquals(JsonNode other)
         {
             JsonText x = other as JsonText;
             if (x != null)

@@ -33,7 +33,7 @@ namespace Talrono.FX.Data.Json.Dom
         /// <summary>
         /// The clone carries nothing over, since a separator has no state besides its type.
         /// </summary>
-        internal override JsonNode CloneNode()
+        internal override JsonNode DeepClone()
         {
             return new JsonValueSeparator();
         }

@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Talrono.FX.Data.Json.Dom;
+using Xunit;
+
+public class JsonDocumentTests
+{
+	[Fact]
+	public void ADocumentIsLoadedChangedAndSavedBack()
+	{
+		var doc = JsonDocument.Parse("{\"a\": [1, 2] /* c */, \"b\": \"x\\ty\"}");
+		var changes = new List<string>();
+		doc.Changing += (sender, e) => changes.Add("changing " + e.ElementChange);
+		doc.Changed += (sender, e) => changes.Add(e.ElementChange + " " + ((JsonNode)sender).NodeType);
+
+		Assert.Equal("{\"a\":[1,2]/* c */,\"b\":\"x\\ty\"}", doc.ToString());
+		Assert.Equal("x\ty", (string)doc.Root["b"]);
+		Assert.Single(doc.Root.Nodes().OfType<JsonComment>());
+
+		var array = (JsonArray)doc.Root["a"];
+		array.Add(3);
+		array.RemoveAt(0);
+		doc.Root.SetValue("c", new JsonPrimitive((object)true));
+		Assert.True(doc.Root.Remove("b"));
+		((JsonPrimitive)array[0]).Content = "5";
+
+		var saved = new StringWriter();
+		doc.Save(saved);
+		Assert.Equal("{\"a\":[5,3]/* c */,\"c\":true}", saved.ToString());
+		Assert.Equal(new[] { 5, 3 }, array.Select(v => (int)v));
+		Assert.Equal("changing Add", changes[0]);
+		Assert.Contains("Remove Primitive", changes);
+		Assert.Equal("Value Primitive", changes.Last());
+	}
+
+	[Fact]
+	public void LoadOptionsKeepWhitespaceAndLineInformation()
+	{
+		const string text = "{\n  \"a\": [1, 2]\n}";
+		var doc = JsonDocument.Parse(text, JsonLoadOptions.PreserveWhitespace | JsonLoadOptions.SetLineInfo);
+		Assert.Equal(text, doc.ToString());
+
+		var array = (JsonArray)doc.Root["a"];
+		Assert.True(array.HasLineInfo);
+		Assert.Equal(2, array.LineNumber);
+		Assert.Equal(8, array.LinePosition);
+
+		// An added value takes the separator and spacing of the values beside it.
+		array.Add(3);
+		Assert.Equal("{\n  \"a\": [1, 2, 3]\n}", doc.ToString());
+		// So does a new property, beside the others.
+		doc.Root["b"] = 4;
+		Assert.Equal("{\n  \"a\": [1, 2, 3],\n  \"b\": 4\n}", doc.ToString());
+		Assert.True(JsonNode.DeepEquals(JsonDocument.Parse("{\"a\":[1,2,3]}").Root["a"], array));
+	}
+
+	[Fact]
+	public void TextWithoutOneRootValueIsRefused()
+	{
+		Assert.ThrowsAny<System.Exception>(() => JsonDocument.Parse("/* only a comment */"));
+		Assert.ThrowsAny<System.Exception>(() => JsonDocument.Parse("[1] [2]"));
+	}
+}
