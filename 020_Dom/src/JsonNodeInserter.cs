@@ -61,8 +61,8 @@ struct JsonNodeInserter
 
     void InternalAdd(JsonNode node)
     {
-        // The container's hook runs before any detaching below, so it sees the node still attached
-        // to its old parent.
+        // The container's check runs before any copying below, so it sees the node the caller
+        // passed.
         m_Container.ValidateContent(node, m_Container);
 
         if (node.Parent != null)
