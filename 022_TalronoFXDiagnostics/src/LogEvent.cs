@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Globalization;
 
 namespace Talrono.FX.Diagnostics
 {
@@ -39,18 +38,5 @@ namespace Talrono.FX.Diagnostics
         /// Gets the exception of the event.
         /// </summary>
         public Exception Exception { get; }
-
-        /// <summary>
-        /// Returns the message with its details filled in, followed by the exception message.
-        /// </summary>
-        public override string ToString()
-        {
-            string text = Message;
-            if (text != null && Details != null && Details.Length != 0)
-                text = string.Format(CultureInfo.InvariantCulture, text, Details);
-            if (Exception != null)
-                text = text == null ? Exception.Message : text + " " + Exception.Message;
-            return text ?? string.Empty;
-        }
     }
 }

@@ -11,7 +11,8 @@ public class LogTests
 		public readonly List<string> Lines = new List<string>();
 
 		public override void EmitEvent(ILog source, LogEvent logEvent) =>
-			Lines.Add(source.Name + " " + logEvent.EventType + ": " + logEvent);
+			Lines.Add(source.Name + " " + logEvent.EventType + ": " + string.Format(logEvent.Message, logEvent.Details ?? new object[0]) +
+				(logEvent.Exception == null ? "" : " " + logEvent.Exception.Message));
 	}
 
 	sealed class FailingSink : LogSink

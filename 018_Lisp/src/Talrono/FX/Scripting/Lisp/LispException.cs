@@ -9,13 +9,6 @@ namespace Talrono.FX.Scripting.Lisp
     public class LispException : Exception
     {
         /// <summary>
-        /// Initializes a new instance of the <see cref="LispException"/> class.
-        /// </summary>
-        public LispException()
-        {
-        }
-
-        /// <summary>
         /// Initializes a new instance of the <see cref="LispException"/> class with a message.
         /// </summary>
         public LispException(string message) : base(message)
