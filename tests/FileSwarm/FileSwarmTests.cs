@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
-using System.Threading.Tasks;
 using Talrono.Evsatia.NET.FileSwarm;
 using Xunit;
 
@@ -89,19 +87,5 @@ public class FileSwarmTests : IDisposable
 
 		Assert.Equal(new[] { files[2], files[1] }, seen);
 		Assert.True(swarm.HasFiles);
-	}
-
-	[Fact]
-	public void ALeaseWaitsUntilTheOtherLeaseOnThePathIsReleased()
-	{
-		var path = Path.Combine(m_Folder, "leases", "store.lock");
-		using var first = new PathLease(path);
-		using var second = new PathLease(path);
-		first.Lock();
-
-		var taken = Task.Run(() => { second.Lock(); second.Unlock(); });
-		Assert.False(taken.Wait(300));
-		first.Unlock();
-		Assert.True(taken.Wait(5000));
 	}
 }

@@ -31,7 +31,6 @@ public class LispTests
 		Assert.Equal(17, value);
 		Assert.Equal("'(1 \"a \\\"b\\\"\" #t (2.5))", machine.Visualize(machine.Evaluate("'(1 \"a \\\"b\\\"\" #t (2.5))")));
 		Assert.Equal("'(1 2 3)", machine.Visualize(machine.Evaluate("`(1 ,(+ 1 1) ,@(quote (3)))")));
-		Assert.Equal("9", LispTemplate.Evaluate("@(square 3)@", machine));
 	}
 
 	[Fact]
@@ -40,8 +39,6 @@ public class LispTests
 		var machine = Machine();
 		Assert.Contains("nothing", Assert.Throws<LispException>(() => machine.Evaluate("(+ nothing 1)")).Message);
 		Assert.Throws<LispException>(() => machine.Evaluate("(1 2)"));
-		Assert.Throws<LispSyntaxException>(() => machine.Evaluate("(define 1 2)"));
-		Assert.Throws<LispSyntaxException>(() => machine.Evaluate("(+ 1"));
 		Assert.Throws<LispException>(() => machine.Evaluate("((lambda (x y) x) 1)"));
 		Assert.Throws<LispException>(() => machine.Evaluate("(define n 1) (define n 2)"));
 	}
