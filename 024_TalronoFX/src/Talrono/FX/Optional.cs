@@ -16,5 +16,9 @@ namespace Talrono.FX
 		public bool HasValue { get; }
 
 		public T GetValueOrDefault() => m_Value;
+
+		public T Value => HasValue ? m_Value : throw new System.InvalidOperationException("The optional value is absent.");
+
+		public static implicit operator Optional<T>(T value) => new Optional<T>(value);
 	}
 }
