@@ -318,8 +318,9 @@ namespace SELVARIA.Deployment.Updating
         /// </summary>
         public void CheckForUpdates()
         {
-            // do nothing in non-interactive environments
-            if (!Environment.UserInteractive)
+            // do nothing in non-interactive environments (Mono reports every process as
+            // non-interactive; there a process with an X display counts as interactive)
+            if (!Environment.UserInteractive && Environment.GetEnvironmentVariable("DISPLAY") == null)
                 return;
 
             // This test and the set below are not atomic, so two threads calling together could
@@ -658,8 +659,9 @@ namespace SELVARIA.Deployment.Updating
         /// <param name="scope">The scope to start the update engine with.</param>
         public virtual void AtStart(UpdateEngineStartScope scope)
         {
-            // do nothing in non-interactive environments
-            if (!Environment.UserInteractive)
+            // do nothing in non-interactive environments (Mono reports every process as
+            // non-interactive; there a process with an X display counts as interactive)
+            if (!Environment.UserInteractive && Environment.GetEnvironmentVariable("DISPLAY") == null)
                 return;
 
         // Bit test rather than equality, so All (-1, every bit set) runs both roles. Hosting runs

@@ -25,6 +25,8 @@ sealed class Program : ConsoleColorWriter
 		new Dictionary<string, Func<Program, string[], int>>(StringComparer.OrdinalIgnoreCase)
 		{
 			["prerequisites"] = (program, args) => { Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisites.Satisfy(args.Length == 0 ? Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions.AllPrerequisites : (Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions)Enum.Parse(typeof(Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions), string.Join(",", args), true)); return 0; },
+			["update"] = (program, args) => { Talrono.Evsatia.NET.Updating.UpdateEngine.Instance.ForcedUpdateCheck = true; Talrono.Evsatia.NET.Updating.UpdateEngine.Instance.AtStart(SELVARIA.Deployment.Updating.UpdateEngineStartScope.CheckForUpdates); return 0; },
+			["/checkforupdates-silent"] = (program, args) => { Talrono.Evsatia.NET.Updating.UpdateEngine.Instance.HostingEntry(); return 0; },
 			["metadata"] = (program, arguments) => MetadataJob.Run(program.Output, arguments),
 			["locate"] = (program, arguments) => LocateJob.Run(program.Output, arguments),
 			["lisp"] = (program, args) => { new Talrono.FX.Scripting.Lisp.LispRepl(new Talrono.FX.Scripting.Lisp.LispMachine(null) { Environment = new Talrono.FX.Scripting.Lisp.LispEnvironment() }) { InputReader = program.Input, OutputWriter = program.Output, ErrorWriter = program.Error }.Run(); return 0; },

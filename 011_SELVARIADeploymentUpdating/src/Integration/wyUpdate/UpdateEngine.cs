@@ -10,7 +10,7 @@ namespace SELVARIA.Deployment.Updating.Integration.wyUpdate
     /// Drives the updater executable for both the silent update check and the visible update run;
     /// subclasses supply its path.
     /// </summary>
-    public abstract class UpdateEngine : UpdateEngineBase
+    public abstract partial class UpdateEngine : UpdateEngineBase
     {
         protected abstract string GetUpdaterPath();
 

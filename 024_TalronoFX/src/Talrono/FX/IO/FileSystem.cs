@@ -31,6 +31,8 @@ namespace Talrono.FX.IO
 
 		public static bool EntryExists(string? path) => File.Exists(path) || Directory.Exists(path);
 
+		public static long GetFileSize(string path) => new FileInfo(path).Length;
+
 		/// <summary>
 		/// Follows symbolic links in every part of the path; a path that does not exist comes back
 		/// as its full form.
