@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using static System.Environment;
 
-static class LoadFailureAnalysis
+static partial class LoadFailureAnalysis
 {
     public static IEnumerable<ProductDescriptor> WrapException(Exception exception)
     {

@@ -1,7 +1,7 @@
 /// <summary>
 /// Immutable pair of a product name and its license options.
 /// </summary>
-sealed class ProductDescriptor
+sealed partial class ProductDescriptor
 {
     readonly string m_Name;
     readonly ReferenceOptions m_License;

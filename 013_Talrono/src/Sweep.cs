@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-interface IInitializable
+interface IInitializable2
 {
     void Initialize();
 }
@@ -14,7 +14,7 @@ interface IStateSetter
     void SetState(bool first, bool second);
 }
 
-static class LoadFailureAnalysis
+static partial class LoadFailureAnalysis
 {
     internal static IEnumerable<ProductDescriptor> EnumerateFailedFiles(Exception? exception)
     {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 
 namespace Talrono.FX
@@ -24,6 +25,15 @@ namespace Talrono.FX
 		{
 			if (exception.IsControlFlowException())
 				throw exception;
+		}
+
+		/// <summary>
+		/// The exception itself, then its inner exceptions, innermost last.
+		/// </summary>
+		public static IEnumerable<Exception> SelfAndInnerExceptions(this Exception exception)
+		{
+			for (var i = exception; i != null; i = i.InnerException)
+				yield return i;
 		}
 	}
 }

@@ -134,7 +134,7 @@ namespace Talrono.Evsatia.NET.Ceip
                     // without deciding, they are asked again only after another 5 runs.
                     GetSettings().OptInSuggestRunCounter = 0;
                     GetSettings().Save();
-                    PlatformServiceLocator.Instance.ShowCeipUI();
+                    PlatformServiceLocator.Instance.SetState(true, false);
                 }
             }
             catch
@@ -162,7 +162,7 @@ namespace Talrono.Evsatia.NET.Ceip
             RaiseUIStarted();
             try
             {
-                PlatformServiceLocator.Instance.ShowCeipUI(isNewSession, force);
+                PlatformServiceLocator.Instance.SetState(isNewSession, force);
             }
             finally
             {
