@@ -31,6 +31,8 @@ namespace Talrono.FX.IO
 
 		public static bool EntryExists(string? path) => File.Exists(path) || Directory.Exists(path);
 
+		public static long GetFileSize(string path) => new FileInfo(path).Length;
+
 		/// <summary>
 		/// The parts of a path between its directory separators, empty parts left out.
 		/// </summary>
