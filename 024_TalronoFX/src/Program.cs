@@ -28,6 +28,8 @@ sealed class Program : ConsoleColorWriter
 			["metadata"] = (program, arguments) => MetadataJob.Run(program.Output, arguments),
 			["locate"] = (program, arguments) => LocateJob.Run(program.Output, arguments),
 			["lisp"] = (program, args) => { new Talrono.FX.Scripting.Lisp.LispRepl(new Talrono.FX.Scripting.Lisp.LispMachine(null) { Environment = new Talrono.FX.Scripting.Lisp.LispEnvironment() }) { InputReader = program.Input, OutputWriter = program.Output, ErrorWriter = program.Error }.Run(); return 0; },
+			["licence"] = (program, arguments) => LicenceJob.Run(program.Output, arguments),
+			["licenceserver"] = (program, arguments) => LicenceJob.Serve(program.Input, program.Output),
 		};
 
 	public static IEnumerable<string> JobWords => Jobs.Keys;
