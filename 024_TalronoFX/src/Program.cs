@@ -30,6 +30,7 @@ sealed class Program : ConsoleColorWriter
 			["lisp"] = (program, args) => { new Talrono.FX.Scripting.Lisp.LispRepl(new Talrono.FX.Scripting.Lisp.LispMachine(null) { Environment = new Talrono.FX.Scripting.Lisp.LispEnvironment() }) { InputReader = program.Input, OutputWriter = program.Output, ErrorWriter = program.Error }.Run(); return 0; },
 			["licence"] = (program, arguments) => LicenceJob.Run(program.Output, arguments),
 			["licenceserver"] = (program, arguments) => LicenceJob.Serve(program.Input, program.Output),
+			["itemname"] = (program, arguments) => ItemNameJob.Run(program.Output, arguments),
 		};
 
 	public static IEnumerable<string> JobWords => Jobs.Keys;
