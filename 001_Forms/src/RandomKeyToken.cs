@@ -6,7 +6,7 @@ sealed class RandomKeyToken : ISecretKey, IDisposable
     public byte[] Bytes => m_Bytes;
     byte[] m_Bytes;
 
-    internal byte[] GetKeyBytes() => m_Bytes;
+    public byte[] GetBytes() => m_Bytes;
 
     internal static RandomKeyToken Generate(RandomNumberGenerator rng)
     {
