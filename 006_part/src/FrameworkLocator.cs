@@ -91,7 +91,7 @@ static partial class FrameworkLocator
 
         // Only versions from 1.1 upward get a formatted suffix on the value name; for older
         // versions the bare value name is read.
-        var versionSuffix = v >= KnownFrameworkVersions.GetVersion11() ? string.Format(StringTable2.GetString(1680964325), v) : null;
+        var versionSuffix = v >= FrameworkVersions3.GetVersion11() ? string.Format(StringTable2.GetString(1680964325), v) : null;
 
         var s = key.GetValue(StringTable2.GetString(1680951966) + versionSuffix) as string;
         // The registry value may be absent or not a string; Directory.Exists returns false for
@@ -198,22 +198,22 @@ static partial class FrameworkLocator
         return products.SelectMany(product => ScanProduct(product, scanInterval, seenProducts));
     }
 
-    internal static FrameworkInstall? CreateRuntimePackInstall(IArchitectureResolver product, IArchitectureResolver key)
+    internal static FrameworkInstall? CreateRuntimePackInstall(IArchitectureResolver product, RegistryKey key)
     {
         var dic = GetArchPaths(key, StringTable2.GetString(1680952038), ScanOptions.IgnoreRegistry32);
         if (dic == null)
             return null;
 
-        return new VersionedObject(KnownFrameworkVersions.GetVersion35(), new SupportedArchitectures(dic), product);
+        return new VersionedObject(FrameworkVersions3.GetVersion35(), new SupportedArchitectures(dic), product);
     }
 
-    internal static FrameworkInstall? CreateStandardInstall(IArchitectureResolver product, IArchitectureResolver key) =>
-        CreateProductInstall(KnownFrameworkVersions.GetVersion35(), product, key, StringTable2.GetString(1680954652));
+    internal static FrameworkInstall? CreateStandardInstall(IArchitectureResolver product, RegistryKey key) =>
+        CreateProductInstall(FrameworkVersions3.GetVersion35(), product, key, StringTable2.GetString(1680954652));
 
-    internal static FrameworkInstall? CreateSdkInstall(IArchitectureResolver product, IArchitectureResolver key) =>
-        CreateProductInstall(KnownFrameworkVersions.GetVersion40(), product, key, StringTable2.GetString(1680951837));
+    internal static FrameworkInstall? CreateSdkInstall(IArchitectureResolver product, RegistryKey key) =>
+        CreateProductInstall(FrameworkVersions3.GetVersion40(), product, key, StringTable2.GetString(1680951837));
 
-    internal static FrameworkInstall? CreateProductInstall(Version version, IArchitectureResolver product, IArchitectureResolver key, string mask)
+    internal static FrameworkInstall? CreateProductInstall(Version version, IArchitectureResolver product, RegistryKey key, string mask)
     {
         var dic = GetArchPaths(key, mask, ScanOptions.None);
         if (dic == null)
@@ -222,20 +222,20 @@ static partial class FrameworkLocator
         return new VersionedObject(version, new SupportedArchitectures(dic), product);
     }
 
-    internal static FrameworkInstall? CreateDesktopInstall(IArchitectureResolver product, IArchitectureResolver key)
+    internal static FrameworkInstall? CreateDesktopInstall(IArchitectureResolver product, RegistryKey key)
     {
         var dic = GetArchPaths(key, StringTable2.GetString(1680952038), ScanOptions.IgnoreRegistry32);
         if (dic == null)
             return null;
 
-        return new VersionedObject(KnownFrameworkVersions.GetVersion35(), new SupportedArchitectures(dic), product);
+        return new VersionedObject(FrameworkVersions3.GetVersion35(), new SupportedArchitectures(dic), product);
     }
 
-    internal static FrameworkInstall? CreateCoreInstall(IArchitectureResolver product, IArchitectureResolver key) =>
-        CreateProductInstall(KnownFrameworkVersions.GetVersion45(), product, key, StringTable2.GetString(1680951837));
+    internal static FrameworkInstall? CreateCoreInstall(IArchitectureResolver product, RegistryKey key) =>
+        CreateProductInstall(FrameworkVersions3.GetVersion45(), product, key, StringTable2.GetString(1680951837));
 
-    internal static FrameworkInstall? CreateTargetingInstall(IArchitectureResolver product, IArchitectureResolver key) =>
-        CreateProductInstall(KnownFrameworkVersions.GetVersion451(), product, key, StringTable2.GetString(1680951837));
+    internal static FrameworkInstall? CreateTargetingInstall(IArchitectureResolver product, RegistryKey key) =>
+        CreateProductInstall(FrameworkVersions3.GetVersion451(), product, key, StringTable2.GetString(1680951837));
 
     internal static FrameworkInstall? CreateVersionInstall(Version v)
     {
@@ -247,11 +247,11 @@ static partial class FrameworkLocator
         if (!Version.TryParse(key.GetValue(StringTable2.GetString(1680954812)) as string, out var productVersion))
             return null;
 
-        var normalizedVersion = KnownFrameworkVersions.NormalizeVersion(productVersion);
+        var normalizedVersion = FrameworkVersions3.NormalizeVersion(productVersion);
 
         var options = ScanOptions.None;
         // The Arm64 path value is queried only for product versions from 4.8.1 on.
-        if (normalizedVersion >= KnownFrameworkVersions.GetVersion481())
+        if (normalizedVersion >= FrameworkVersions3.GetVersion481())
             options |= ScanOptions.QueryRegistry64;
 
         var dic = GetArchPaths(key, StringTable2.GetString(1680951837), options);

@@ -27,6 +27,7 @@ sealed class Program : ConsoleColorWriter
 			["prerequisites"] = (program, args) => { Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisites.Satisfy(args.Length == 0 ? Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions.AllPrerequisites : (Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions)Enum.Parse(typeof(Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions), string.Join(",", args), true)); return 0; },
 			["metadata"] = (program, arguments) => MetadataJob.Run(program.Output, arguments),
 			["locate"] = (program, arguments) => LocateJob.Run(program.Output, arguments),
+			["frameworks"] = (program, arguments) => FrameworksJob.Run(program.Output, arguments),
 			["lisp"] = (program, args) => { new Talrono.FX.Scripting.Lisp.LispRepl(new Talrono.FX.Scripting.Lisp.LispMachine(null) { Environment = new Talrono.FX.Scripting.Lisp.LispEnvironment() }) { InputReader = program.Input, OutputWriter = program.Output, ErrorWriter = program.Error }.Run(); return 0; },
 		};
 

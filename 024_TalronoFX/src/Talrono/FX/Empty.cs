@@ -13,5 +13,7 @@ namespace Talrono.FX
 		public static string? Nullify(this string? value) => string.IsNullOrEmpty(value) ? null : value;
 
 		public static T[]? Nullify<T>(this T[]? value) => value is null || value.Length == 0 ? null : value;
+
+		public static System.Collections.Generic.IReadOnlyDictionary<TKey, TValue>? Nullify<TKey, TValue>(this System.Collections.Generic.IReadOnlyDictionary<TKey, TValue>? value) => value is null || value.Count == 0 ? null : value;
 	}
 }
