@@ -56,9 +56,29 @@ public class JsonDocumentTests
 	}
 
 	[Fact]
+	public void RemovingTakesTheSeparatorAndSpacingAlong()
+	{
+		var doc = JsonDocument.Parse("{\n  \"a\": [1, 2, 3],\n  \"b\": {\"x\": 1},\n  \"c\": 3\n}", JsonLoadOptions.PreserveWhitespace);
+		var copy = new JsonDocument(doc);
+
+		((JsonArray)doc.Root["a"]).RemoveAt(0);
+		doc.Root.Remove("b");
+		doc.Root.Remove("c");
+		Assert.Equal("{\n  \"a\": [2, 3]\n}", doc.ToString());
+
+		// The copy is whole, and equal nodes hash alike.
+		Assert.Equal(3, ((JsonArray)copy.Root["a"]).Count);
+		var comparer = new JsonNodeEqualityComparer();
+		Assert.False(comparer.Equals(copy, doc));
+		((JsonArray)copy.Root["a"]).RemoveAt(0);
+		Assert.True(comparer.Equals(copy.Root["a"], doc.Root["a"]));
+		Assert.Equal(comparer.GetHashCode(copy.Root["a"]), comparer.GetHashCode(doc.Root["a"]));
+	}
+
+	[Fact]
 	public void TextWithoutOneRootValueIsRefused()
 	{
-		Assert.ThrowsAny<System.Exception>(() => JsonDocument.Parse("/* only a comment */"));
-		Assert.ThrowsAny<System.Exception>(() => JsonDocument.Parse("[1] [2]"));
+		Assert.Throws<Talrono.FX.Data.Json.JsonException>(() => JsonDocument.Parse("/* only a comment */"));
+		Assert.Throws<Talrono.FX.Data.Json.JsonException>(() => JsonDocument.Parse("[1] [2]"));
 	}
 }
