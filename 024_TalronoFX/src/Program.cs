@@ -30,6 +30,7 @@ sealed class Program : ConsoleColorWriter
 			["metadata"] = (program, arguments) => MetadataJob.Run(program.Output, arguments),
 			["locate"] = (program, arguments) => LocateJob.Run(program.Output, arguments),
 			["frameworks"] = (program, arguments) => FrameworksJob.Run(program.Output, arguments),
+			["installer"] = (program, args) => { var installer = new Talrono.Evsatia.NET.Deployment.Installer.ProductInstaller(); foreach (var arg in args) { int i = arg.IndexOf('='); if (i <= 0) throw new ArgumentException("An installer parameter is NAME=VALUE: '" + arg + "'."); installer.Parameters[arg.Substring(0, i)] = arg.Substring(i + 1); } installer.Run(); return 0; },
 			["lisp"] = (program, args) => { new Talrono.FX.Scripting.Lisp.LispRepl(new Talrono.FX.Scripting.Lisp.LispMachine(null) { Environment = new Talrono.FX.Scripting.Lisp.LispEnvironment() }) { InputReader = program.Input, OutputWriter = program.Output, ErrorWriter = program.Error }.Run(); return 0; },
 			["licence"] = (program, arguments) => LicenceJob.Run(program.Output, arguments),
 			["licenceserver"] = (program, arguments) => LicenceJob.Serve(program.Input, program.Output),
