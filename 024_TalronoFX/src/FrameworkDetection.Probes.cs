@@ -14,12 +14,13 @@ using RA = System.Runtime.InteropServices.Architecture;
 // release number ("Release"). A framework counts when its x86 folder exists.
 static partial class FrameworkDetection
 {
-	static readonly RegistryTarget[] Entries = { Win32Entry, X64Entry, Arm64Entry };
+	// Built on use: static fields of the other parts may not be set yet when this part's are.
+	static RegistryTarget[] Entries => new[] { Win32Entry, X64Entry, Arm64Entry };
 
 	/// <summary>
 	/// Release numbers of the in-place updates of 4.0, each the lowest number of its version.
 	/// </summary>
-	static readonly (Version Version, int Release)[] Releases =
+	static (Version Version, int Release)[] Releases => new[]
 	{
 		(FrameworkVersions.GetVersion45(), 378389),
 		(FrameworkVersions.GetVersion451(), 378675),
