@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 
-internal sealed class EncryptedFileStore : ExpiringResource
+internal sealed partial class EncryptedFileStore : ExpiringResource
 {
     private System.IO.IsolatedStorage.IsolatedStorageFile file;
     TripleDESCryptoServiceProvider cryptProvider = new TripleDESCryptoServiceProvider();
