@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// The event of an IChangeNotifier.
+/// </summary>
+internal sealed class ChangeEventArgs : EventArgs
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A product, package or collection that carries annotations (IProductInfo, IPackageInfo,
+/// IChildCollection).
+/// </summary>
+internal interface IAnnotated
+{
+}
