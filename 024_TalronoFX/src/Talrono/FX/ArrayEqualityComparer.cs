@@ -22,5 +22,17 @@ namespace Talrono.FX
 			}
 			return true;
 		}
+
+		public static int GetHashCode<T>(T[]? array)
+		{
+			if (array is null)
+				return 0;
+
+			var comparer = EqualityComparer<T>.Default;
+			int hash = 17;
+			foreach (T item in array)
+				hash = unchecked(hash * 31 + (item is null ? 0 : comparer.GetHashCode(item)));
+			return hash;
+		}
 	}
 }
