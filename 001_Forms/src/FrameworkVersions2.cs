@@ -144,7 +144,7 @@ static class FrameworkVersions2
         if (key >= 15003)
             return new Version(1, 1, 14);
         if (key >= 15000)
-            return FrameworkVersions.GetRelease1_1();
+            return FrameworkVersions.GetVersion11();
         return null;
     }
 
