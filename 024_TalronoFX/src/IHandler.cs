@@ -1,0 +1,6 @@
+/// <summary>
+/// The key store that an ISigner opens.
+/// </summary>
+internal interface IHandler
+{
+}

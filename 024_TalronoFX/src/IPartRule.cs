@@ -1,0 +1,6 @@
+/// <summary>
+/// A rule that an IArtifactSource gives for its parts.
+/// </summary>
+internal interface IPartRule
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A registration that an ITypeRegistry takes.
+/// </summary>
+internal sealed class TypeRegistration
+{
+}
