@@ -35,5 +35,15 @@ namespace Talrono.FX
 			for (var i = exception; i != null; i = i.InnerException)
 				yield return i;
 		}
+
+		/// <summary>
+		/// The inner exceptions of the exception, from the outermost to the innermost; the exception
+		/// itself is not among them.
+		/// </summary>
+		public static IEnumerable<Exception> InnerExceptions(this Exception exception)
+		{
+			for (var i = exception.InnerException; i != null; i = i.InnerException)
+				yield return i;
+		}
 	}
 }

@@ -29,6 +29,23 @@ namespace Talrono.FX.IO
 		public static bool PathsAreEquivalent(string? pathA, string? pathB) =>
 			PathEquivalenceComparer.Equals(pathA, pathB);
 
+		/// <summary>
+		/// Whether the I/O failure is a denied access to a file: access denied, or a sharing or
+		/// lock violation (the file is held by another process).
+		/// </summary>
+		public static bool IsAccessViolationException(IOException exception)
+		{
+			switch (exception.HResult & 0xFFFF)
+			{
+				case 5:  // ERROR_ACCESS_DENIED
+				case 32: // ERROR_SHARING_VIOLATION
+				case 33: // ERROR_LOCK_VIOLATION
+					return (exception.HResult & 0xFFFF0000) == 0x80070000;
+				default:
+					return false;
+			}
+		}
+
 		public static bool EntryExists(string? path) => File.Exists(path) || Directory.Exists(path);
 
 		public static long GetFileSize(string path) => new FileInfo(path).Length;
