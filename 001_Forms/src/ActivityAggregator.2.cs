@@ -7,8 +7,6 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.Text;
 
-[Export(typeof(IStartable))]
-[Export(typeof(ActivityHandler))]
 internal sealed partial class ActivityAggregator : ActivityHandler, IStartable, IDisposalMarker, IDisposable
 {
     /// <summary>

@@ -94,7 +94,7 @@ sealed partial class ActivityAggregator : ActivityHandler, IStartable, IDisposal
         }
     }
 
-    public void __n8c71464ff9b0edeaf7b6f90e()
+    public void MarkDisposed()
     {
     }
 
@@ -128,7 +128,7 @@ sealed partial class ActivityAggregator : ActivityHandler, IStartable, IDisposal
             builder.Append(StringTable4.airm(-662114864));
     }
 
-    sealed class AggregateEntry
+    sealed partial class AggregateEntry
     {
         public Activity slowest = null!;
 
