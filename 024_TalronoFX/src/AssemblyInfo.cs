@@ -5,9 +5,10 @@ using System.Reflection;
 /// <summary>
 /// An assembly's identity as the locators, comparers and validators read it: its simple name,
 /// version, culture, public key or token, processor architecture and flags. Any part but the name
-/// may be unset, which makes the identity partial.
+/// may be unset, which makes the identity partial. Kinds of identity (AssemblyIdentity5,
+/// AssemblyNameProvider) derive from it.
 /// </summary>
-internal sealed class AssemblyInfo
+internal class AssemblyInfo
 {
     public string Name { get; set; } = string.Empty;
 
