@@ -35,9 +35,12 @@ sealed class Program : ConsoleColorWriter
 			["licence"] = (program, arguments) => LicenceJob.Run(program.Output, arguments),
 			["licenceserver"] = (program, arguments) => LicenceJob.Serve(program.Input, program.Output),
 			["itemname"] = (program, arguments) => ItemNameJob.Run(program.Output, arguments),
+			["report"] = (program, arguments) => { var reporter = new DiagnosticReporter(); reporter.SetOutput(program.Output); reporter.WriteReport(); return 0; },
 		};
 
 	public static IEnumerable<string> JobWords => Jobs.Keys;
+
+	public static System.Globalization.CultureInfo GetCulture() => System.Globalization.CultureInfo.CurrentCulture; // the culture DiagnosticReporter reports
 
 	protected override void RunCore()
 	{
