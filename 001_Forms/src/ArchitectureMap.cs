@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 
-readonly partial struct ArchitectureMap : IPathResolver
+readonly partial struct ArchitectureMap : IPathResolver2
 {
     readonly IReadOnlyDictionary<Architecture, IEnumerable<string>> _Locations;
     readonly Architecture _DefaultArchitecture;
@@ -25,7 +25,7 @@ readonly partial struct ArchitectureMap : IPathResolver
 
     public string DefaultPath => _Locations[_DefaultArchitecture].First();
 
-    public string ResolvePath(string? resourceName, Architecture? architecture)
+    public string GetPath(string? resourceName, Architecture? architecture)
     {
         string? result;
 
