@@ -48,10 +48,14 @@ sealed class Program : ConsoleColorWriter
 		}
 
 		string[] arguments = ResponseFileReader.SplitArguments(Arguments).ToArray();
-		string word = arguments[0];
-		if (!Jobs.TryGetValue(word, out var job))
-			throw new ArgumentException("Unknown job '" + word + "'. Jobs: " + string.Join(", ", JobWords) + ".");
+		// Each job word is a verb that takes every argument after it as its values.
+		var verbs = new TreeNode7();
+		foreach (string jobWord in JobWords)
+			verbs.Add(new NameFilter2(new OptionTraits(0, int.MaxValue, verb: true, terminal: true), null, jobWord));
+		MatchOptions word = new CommandLineParser { Resolver = verbs }.Parse(arguments).Items.FirstOrDefault();
+		if (word?.Pattern == null || !Jobs.TryGetValue(word.Pattern, out var job))
+			throw new ArgumentException("Unknown job '" + arguments[0] + "'. Jobs: " + string.Join(", ", JobWords) + ".");
 
-		SetExitCode(job(this, arguments.Skip(1).ToArray()));
+		SetExitCode(job(this, word.GetIncludes().ToArray()));
 	}
 }

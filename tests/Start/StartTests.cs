@@ -43,6 +43,24 @@ public class StartTests
 	}
 
 	[Fact]
+	public void TheWordAndItsArgumentsAreParsedByCommandLineParser()
+	{
+		// "prereq" stands for the word prerequisites; its argument asks for the runtime check,
+		// which refuses Mono.
+		var result = Start("prereq", "Runtime");
+		Assert.Equal(1, result.ExitCode);
+		Assert.Contains("Mono", result.Error);
+	}
+
+	[Fact]
+	public void ABadOptionIsAFailureWrittenToTheErrorStream()
+	{
+		var result = Start("--no-such-option");
+		Assert.Equal(1, result.ExitCode);
+		Assert.Contains("--no-such-option: unknown option.", result.Error);
+	}
+
+	[Fact]
 	public void AResponseFileStandsForTheArgumentsWrittenInIt()
 	{
 		string path = Path.GetTempFileName();

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The elements that a command line or a settings file was parsed into, with the options they
+/// were resolved against and the index of the last token consumed (-1 where that has no meaning).
+/// </summary>
+internal sealed class ParseResult
+{
+    public ParseResult(TreeNode7 source, MatchOptions[] items, int lastConsumed)
+    {
+        Source = source;
+        Items = items;
+        LastConsumed = lastConsumed;
+    }
+
+    public TreeNode7 Source { get; }
+
+    public IReadOnlyList<MatchOptions> Items { get; }
+
+    public int LastConsumed { get; }
+}
