@@ -44,13 +44,14 @@ public class CommandLineParserTests
 		Assert.Equal("number=5 verbose=", Parse("--number=5", "--verbose"));
 		Assert.Equal("number=5 =x", Parse("--number", "5", "x"));
 		Assert.Equal("number=a=b", Parse("--number=a=b"));
-		Assert.Throws<CommandLineException>(() => Parse("--number="));
+		Assert.Throws<CommandLineException>(() => Parse("--number=", "5"));
 		Assert.Throws<CommandLineException>(() => Parse("--number"));
 		Assert.Throws<CommandLineException>(() => Parse("--verbose=1"));
 		// A single-dash long option is read as one only when its name is known.
-		var singleDash = MatchOptions2.LongOption | MatchOptions2.LongOptionValueEquals | MatchOptions2.ShortOption | MatchOptions2.ShortOptionDash | MatchOptions2.ShortOptionValueAttached | MatchOptions2.ShortOptionBundling | MatchOptions2.SingleDashLongOption;
+		var singleDash = MatchOptions2.LongOption | MatchOptions2.LongOptionValueEquals | MatchOptions2.ShortOption | MatchOptions2.ShortOptionDash | MatchOptions2.ShortOptionValueAttached | MatchOptions2.ShortOptionBundling | MatchOptions2.OptionAbbreviation | MatchOptions2.SingleDashLongOption;
 		Assert.Equal("number=5", Parse(singleDash, false, "-number=5"));
 		Assert.Equal("verbose= a=", Parse(singleDash, false, "-va"));
+		Assert.Equal("number==5", Parse(singleDash, false, "-n=5"));
 	}
 
 	[Fact]
