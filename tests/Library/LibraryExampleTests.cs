@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using Talrono.FX.Data.Json.Dom;
+using Talrono.FX.Data.Json.Serialization;
 using Talrono.FX.Diagnostics;
 using Talrono.FX.Scripting.Lisp;
 using Talrono.FX.Security.Cryptography;
@@ -46,12 +48,20 @@ public class LibraryExampleTests
 			// A log hands its enabled events to its sink.
 			var log = new Log { Name = "example", Sink = new ConsoleSink() };
 			log.Event(TraceEventType.Information, "{0} of {1} done", new object[] { 3, 4 }, null);  // example: 3 of 4 done
+			// JSON: a document is loaded, changed and saved back; an object goes to JSON and back.
+			var doc = JsonDocument.Parse("{\"a\": [1, 2] /* note */}");
+			((JsonArray)doc.Root["a"]).Add(3);
+			doc.Root["b"] = 4;
+			Console.WriteLine(doc);  // {"a":[1,2,3]/* note */,"b":4}
+			var serializer = new JsonSerializer();
+			string json = serializer.Serialize(new[] { 1, 2 });
+			Console.WriteLine(json + " " + serializer.Deserialize<int[]>(json).Length);  // [1,2] 2
 		}
 		finally
 		{
 			Console.SetOut(console);
 		}
 
-		Assert.Equal("42\n5\nworld\nexample: 3 of 4 done\n", output.ToString().Replace("\r\n", "\n"));
+		Assert.Equal("42\n5\nworld\nexample: 3 of 4 done\n{\"a\":[1,2,3]/* note */,\"b\":4}\n[1,2] 2\n", output.ToString().Replace("\r\n", "\n"));
 	}
 }
