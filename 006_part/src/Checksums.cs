@@ -13,6 +13,6 @@ internal static class Checksums
   /// </summary>
   private static class Crc32Cache
   {
-    public static readonly Crc32 Instance = new CustomCrc32(79764919U, 0U, true, true, 0U);
+    public static readonly Talrono.FX.Data.Integrity.Checksum.Crc32 Instance = new CustomCrc32(79764919U, 0U, true, true, 0U);
   }
 }
