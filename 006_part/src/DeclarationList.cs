@@ -1,7 +1,7 @@
 /// <summary>
 /// Collection of sortable entries.
 /// </summary>
-internal sealed class DeclarationList : CollectionBase2<SortableEntry> {
+internal sealed class DeclarationList : CollectionBase2<SortableEntry2> {
     public DeclarationList() {
     }
 }

@@ -1,0 +1,6 @@
+/// <summary>
+/// The base of the lists of rows that the metadata writer lays out.
+/// </summary>
+internal abstract class CollectionBase2<T>
+{
+}
