@@ -31,6 +31,13 @@ public class FrameworkLocatingTests
 				key.SetValue(StringTable2.GetString(1680954812), "4.8.09032");
 			}
 
+			// The job reads the registry on Windows only; elsewhere it lists nothing.
+			if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+			{
+				var result = StartTests.Start("frameworks");
+				Assert.Equal((0, ""), (result.ExitCode, result.Output));
+			}
+
 			var install = FrameworkLocator.CreateVersionInstall(new Version(4, 0));
 			Assert.Equal(new Version(4, 0), install.Version);
 			Assert.Equal(new Version(4, 8, 1), install.Component.Version);
