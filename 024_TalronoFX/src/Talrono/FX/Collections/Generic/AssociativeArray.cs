@@ -9,14 +9,15 @@ namespace Talrono.FX.Collections.Generic
 	/// </summary>
 	public sealed class AssociativeArray<TKey, TValue> : IReadOnlyDictionary<TKey, TValue>
 	{
-		public AssociativeArray(int capacity)
+		public AssociativeArray(int capacity, IEqualityComparer<TKey>? keyComparer = null)
 		{
 			m_Items = new List<KeyValuePair<TKey, TValue>>(capacity);
+			KeyComparer = keyComparer ?? EqualityComparer<TKey>.Default;
 		}
 
 		readonly List<KeyValuePair<TKey, TValue>> m_Items;
 
-		static readonly EqualityComparer<TKey> KeyComparer = EqualityComparer<TKey>.Default;
+		readonly IEqualityComparer<TKey> KeyComparer;
 
 		int IndexOf(TKey key) => m_Items.FindIndex(x => KeyComparer.Equals(x.Key, key));
 
