@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Talrono.FX.AppModel;
 
 /// <summary>
 /// Encodes only a coarse date: a fixed marker, the year, and the quarter index.

@@ -5,5 +5,11 @@ namespace Talrono.FX.AppModel
 	/// </summary>
 	public abstract class AppEventBase
 	{
+		readonly System.DateTime m_Timestamp = System.DateTime.UtcNow;
+
+		/// <summary>
+		/// When the event was raised (UTC).
+		/// </summary>
+		public System.DateTime GetTimestamp() => m_Timestamp;
 	}
 }
