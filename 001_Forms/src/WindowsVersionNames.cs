@@ -113,14 +113,14 @@ static class WindowsVersionNames
             // Any 10.x version at or above build 22000 is named for Windows 11 before the build
             // table is consulted, so builds above 22000 never reach it.
             if (v >= new Version(10, 0, 22000))
-                return $"Windows SDK for Windows 11 ({VersionHelpers.Format(s, v)})";
+                return $"Windows SDK for Windows 11 ({VersionHelpers.FormatVersion(s, v)})";
 
             int build = v.Build;
             var vbName = GetVersionedWindowsBuildName(build);
             if (vbName != null)
-                return StringTable4.GetString(-661661371) + vbName + StringTable4.GetString(-662468289) + VersionHelpers.Format(s, v) + ")";
+                return StringTable4.GetString(-661661371) + vbName + StringTable4.GetString(-662468289) + VersionHelpers.FormatVersion(s, v) + ")";
 
-            string r = $"Windows Software Development Kit ({VersionHelpers.Format(s, v)})";
+            string r = $"Windows Software Development Kit ({VersionHelpers.FormatVersion(s, v)})";
             // The Windows 7 note is added only for one specific platform name. All other names
             // keep the bare kit name.
             if (s == StringTable4.GetString(-661657876))
@@ -142,7 +142,7 @@ static class WindowsVersionNames
                     (8, 0) when version.Major == 8 && version.Minor == 0 && version.Build == 50727 => StringTable4.GetString(-661661280),
                     (8, 0) => "Windows Driver Kit 7.1.0",
                     (8, 1) => "Windows Driver Kit 7.1.1",
-                    _ => StringTable4.GetString(-661660689) + VersionHelpers.Format(s, v),
+                    _ => StringTable4.GetString(-661660689) + VersionHelpers.FormatVersion(s, v),
                 };
             }
             else if (major == 8)
@@ -153,7 +153,7 @@ static class WindowsVersionNames
                 {
                     1 => "Windows Software Development Kit 8.1",
                     0 => "Windows Software Development Kit 8.0",
-                    _ => StringTable4.GetString(-661660689) + VersionHelpers.Format(s, v),
+                    _ => StringTable4.GetString(-661660689) + VersionHelpers.FormatVersion(s, v),
                 };
             }
             else if (s == StringTable4.GetString(-661658063))
@@ -166,32 +166,32 @@ static class WindowsVersionNames
                     (7, 0) => "Windows Driver Kit 7.0.0",
                     (6, 1) => "Windows 7 SDK",
                     (6, 0) => "Windows Vista SDK",
-                    _ => StringTable4.GetString(-661660689) + VersionHelpers.Format(s, v),
+                    _ => StringTable4.GetString(-661660689) + VersionHelpers.FormatVersion(s, v),
                 };
             }
             else
             {
-                return StringTable4.GetString(-661660689) + VersionHelpers.Format(s, v);
+                return StringTable4.GetString(-661660689) + VersionHelpers.FormatVersion(s, v);
             }
         }
         else if (major == 5)
         {
             // Four exact legacy versions each get their own name. Any other 5.x version gets a
             // generic prefix.
-            if (v == VersionHelpers.LegacyVersion4())
+            if (v == VersionHelpers.V5_2_3790_2075)
                 return StringTable4.GetString(-661660790);
-            if (v == VersionHelpers.LegacyVersion3())
+            if (v == VersionHelpers.V5_2_3790_1830)
                 return StringTable4.GetString(-661660740);
-            if (v == VersionHelpers.LegacyVersion2())
+            if (v == VersionHelpers.V5_2_3790_0)
                 return StringTable4.GetString(-661660571);
-            if (v == VersionHelpers.LegacyVersion1())
+            if (v == VersionHelpers.V5_1_2600_2180)
                 return StringTable4.GetString(-661660630);
-            return StringTable4.GetString(-661660476) + VersionHelpers.Format(s, v);
+            return StringTable4.GetString(-661660476) + VersionHelpers.FormatVersion(s, v);
         }
         else
         {
             // Versions below 5 share one generic prefix followed by the formatted version.
-            return StringTable4.GetString(-661660442) + VersionHelpers.Format(s, v);
+            return StringTable4.GetString(-661660442) + VersionHelpers.FormatVersion(s, v);
         }
     }
 
