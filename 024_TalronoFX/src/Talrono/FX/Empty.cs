@@ -14,6 +14,8 @@ namespace Talrono.FX
 
 		public static T[]? Nullify<T>(this T[]? value) => value is null || value.Length == 0 ? null : value;
 
+		public static T? Nullify<T>(this T value, T emptyValue) where T : struct => System.Collections.Generic.EqualityComparer<T>.Default.Equals(value, emptyValue) ? null : value;
+
 		public static System.Collections.Generic.IReadOnlyDictionary<TKey, TValue>? Nullify<TKey, TValue>(this System.Collections.Generic.IReadOnlyDictionary<TKey, TValue>? value) => value is null || value.Count == 0 ? null : value;
 	}
 }

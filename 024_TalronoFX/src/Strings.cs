@@ -1,0 +1,11 @@
+/// <summary>
+/// The messages of 001_Forms' own classes (the resource class that their resource file would have
+/// generated).
+/// </summary>
+static class Strings
+{
+    /// <summary>
+    /// A platform version text that does not parse.
+    /// </summary>
+    internal const string String000 = "The platform version is not in a correct format.";
+}
