@@ -32,6 +32,7 @@ public class CompositionTests
 			parts.SatisfyImportsOnce(reporter);
 			source.GetProperties()[StringTable4.Get(-662464178)] = new System.Exception("outer", new System.IO.IOException("in use", unchecked((int)0x80070020)));
 			Assert.Equal(StringTable4.Get(-662466383), reporter.GetAccessViolationMessage());
+			Assert.Same(Talrono.Evsatia.NET.Deployment.ProductInformationService.Default, parts.GetExportedValue<Talrono.Evsatia.NET.Deployment.IProductInformationService>());
 		}
 		finally
 		{
