@@ -26,7 +26,7 @@ internal readonly struct EndMarkerCode : IEquatable<EndMarkerCode>
     public static explicit operator EndMarkerCode(PackedCode2 code)
     {
         if (code.GetTag() != 112)
-            ErrorThrower.atob();
+            ErrorThrower.ThrowInvalidCast();
         return new EndMarkerCode(code.GetValue());
     }
 
