@@ -1,0 +1,6 @@
+/// <summary>
+/// One entry of a DocumentInfo, kept in its live entry list.
+/// </summary>
+internal class ChildItem
+{
+}
