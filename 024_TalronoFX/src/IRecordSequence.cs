@@ -1,0 +1,6 @@
+/// <summary>
+/// A session of records, as a context holder keeps it.
+/// </summary>
+internal interface IRecordSequence
+{
+}
