@@ -31,7 +31,7 @@ internal sealed class FileSystemViewProvider : ViewProviderBase, IReadOnlyFileSy
 
     public string RootPath => _viewProvider.GetRootPath();
 
-    public string ResolvePath(string? path) => _viewProvider.ResolvePath(path);
+    public string ResolvePath(string? path) => _viewProvider.GetPathWithin(path);
 
     /// <summary>
     /// Lazily cached; the semantic version is converted to System.Version and normalized before

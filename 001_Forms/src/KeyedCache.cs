@@ -10,7 +10,7 @@ sealed class KeyedCache : IOptionStoreProvider
     /// </summary>
     private Dictionary<string, IOptionStore> _pm = new Dictionary<string, IOptionStore>(StringComparer.Ordinal);
 
-    public IOptionStore NewStore() => NewStore(default);
+    public IOptionStore GetDefaultStore() => NewStore(default);
 
     public IOptionStore NewStore(string name) => new ScopedStore(name);
 

@@ -14,10 +14,10 @@ readonly struct NativeLibraryResolver : IPathResolver2
     }
 
     /// <inheritdoc/>
-    public string RootPath =>
+    public string DefaultPath =>
         _rootPath;
 
     /// <inheritdoc/>
-    public string Qualify(string? path, Architecture? architecture) =>
-        PathHelper2.GetDirectoryPath(RootPath, path);
+    public string GetPath(string? path, Architecture? architecture) =>
+        PathHelper2.GetDirectoryPath(DefaultPath, path);
 }

@@ -15,11 +15,11 @@ readonly struct ReadOnlyViewProvider : IReadOnlyFileSystemViewProvider, IReadOnl
 
     public string GetRootPath() => _root;
 
-    public string ResolvePath(string? path)
+    public string GetPathWithin(string? path)
     {
         // Paths are resolved against the trimmed root through the given view, not directly against
         // the local disk.
-        return VfsPathHelper.ResolveDirectoryPath(_fileSystemView, GetRootPath(), path);
+        return PathUtilities.ResolveDirectoryPath(_fileSystemView, GetRootPath(), path);
     }
 
     public IReadOnlyFileSystemView FileSystemView => _fileSystemView;
