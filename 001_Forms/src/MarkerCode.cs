@@ -10,8 +10,8 @@ internal readonly struct MarkerCode : IEquatable<MarkerCode>
 
     private MarkerCode(int value)
     {
-        if (!RangeValidator.aten(value))
-            ErrorThrower.atnv(ErrorCode.Marker, value);
+        if (!RangeValidator.IsValidRowNumber(value))
+            ErrorThrower.ThrowBadImageToken(ErrorCode.Marker, value);
         this.value = value;
     }
 
@@ -30,15 +30,15 @@ internal readonly struct MarkerCode : IEquatable<MarkerCode>
     public static explicit operator MarkerCode(PackedCode2 code)
     {
         if (code.GetTag() != 48)
-            ErrorThrower.atob();
-        return new MarkerCode(code.GetPayload());
+            ErrorThrower.ThrowInvalidCast();
+        return new MarkerCode(code.GetValue());
     }
 
     public static explicit operator MarkerCode(Token2 token)
     {
         // Only the prefix is compared, so tokens with any other prefix are rejected.
         if (token.azza() != 0x30000000u)
-            ErrorThrower.atob();
+            ErrorThrower.ThrowInvalidCast();
         return new MarkerCode(token.blkw());
     }
 

@@ -12,4 +12,12 @@ internal static class ErrorThrower
     {
         throw new InvalidCastException();
     }
+
+    /// <summary>
+    /// A row number out of range for its table.
+    /// </summary>
+    public static void ThrowBadImageToken(ErrorCode table, int value)
+    {
+        throw new BadImageFormatException();
+    }
 }

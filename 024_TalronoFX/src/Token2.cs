@@ -1,0 +1,19 @@
+/// <summary>
+/// A metadata token: the table in the high byte, the row in the low three bytes. The typed row
+/// codes (MarkerCode…) convert into it and back, checking the table bits.
+/// </summary>
+internal readonly struct Token2
+{
+    readonly uint m_Value;
+
+    public Token2(uint value)
+    {
+        m_Value = value;
+    }
+
+    /// <summary>The table bits (high byte, in place).</summary>
+    public uint azza() => m_Value & 0xFF000000u;
+
+    /// <summary>The row number (low three bytes).</summary>
+    public int blkw() => (int)(m_Value & 0x00FFFFFFu);
+}
