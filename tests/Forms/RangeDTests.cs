@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using Xunit;
+
+public class RangeDTests
+{
+	sealed class Node : TreeNode6
+	{
+		public Node() : base(new Descriptor3())
+		{
+		}
+	}
+
+	[Fact]
+	public void OnlyADirectChildMovesToTheLinkedNodesAndKeepsItsParent()
+	{
+		var root = new Node();
+		var child = new Node();
+		var grandchild = new Node();
+		root.AddChild(child);
+		child.AddChild(grandchild);
+
+		Assert.Empty(root.GetLinked());
+		Assert.False(root.MoveToLinked(grandchild));
+		Assert.False(root.HasLinked());
+
+		Assert.True(root.MoveToLinked(child));
+		Assert.Empty(root.GetChildren());
+		Assert.Equal(new TreeNode6[] { child }, root.GetLinked());
+		Assert.Same(root, child.Parent);
+	}
+
+	[Fact]
+	public void RuleSetsAreEqualOnlyOverTheSameItemList()
+	{
+		var target = new RuleTarget();
+		var items = new List<RuleItem> { new RuleItem() };
+		var set = new RuleSet(target, items);
+
+		Assert.True(set == set.Clone());
+		Assert.Equal(set.GetHashCode(), set.Clone().GetHashCode());
+		Assert.False(set == new RuleSet(target, new List<RuleItem>(items)));
+		Assert.False(set == new RuleSet(new RuleTarget(), items));
+	}
+}
