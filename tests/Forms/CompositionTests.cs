@@ -1,4 +1,6 @@
 using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Primitives;
+using System.Linq;
 using Talrono.Components.G1206.Wizard;
 using Xunit;
 
@@ -56,5 +58,16 @@ public class CompositionTests
 		{
 			master.Close();
 		}
+	}
+
+	[Fact]
+	public void EveryPartThatTheProgramExportsHasItsImportsFilledByTheProgramsOwnParts()
+	{
+		using var parts = ProgramParts.CreateContainer();
+		var unfilled = parts.Catalog.Parts
+			.SelectMany(part => part.ExportDefinitions)
+			.Where(export => !parts.GetExports(new ContractBasedImportDefinition(export.ContractName, null, null, ImportCardinality.ZeroOrMore, false, false, CreationPolicy.Any)).Any())
+			.Select(export => export.ToString());
+		Assert.Empty(unfilled);
 	}
 }
