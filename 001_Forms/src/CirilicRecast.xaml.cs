@@ -268,7 +268,7 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		switch (kind)
 		{
 			case ConfigHost.PropertyComplexStart:
-				var property = new PropertyRecord();
+				var property = new PropertyRecord2();
 				property.Width(lineNumber);
 				property.Depth(linePosition);
 				property.Position(_depth);
@@ -281,7 +281,7 @@ sealed partial class MarkupBinaryWriter : IDisposable
 				break;
 
 			case ConfigHost.PropertyArrayStart:
-				var value = new ValueRecord();
+				var value = new ValueRecord3();
 				value.Width(lineNumber);
 				value.Depth(linePosition);
 				value.Position(_depth);
@@ -333,7 +333,7 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		if (kind != ConfigHost.ElementStart && kind != ConfigHost.KeyElementStart)
 			throw new InvalidOperationException();
 
-		var record = new ReferenceInfo();
+		var record = new ReferenceInfo2();
 		record.Width(lineNumber);
 		record.Depth(linePosition);
 		record.Position(_depth);
@@ -451,10 +451,10 @@ sealed partial class MarkupBinaryWriter : IDisposable
 					_sink.Write((ClosingRecord)record);
 					break;
 				case ListingKind.Property:
-					_sink.Write((ReferenceInfo)record);
+					_sink.Write((ReferenceInfo2)record);
 					break;
 				case ListingKind.PropertyComplexStart:
-					_sink.Write((PropertyRecord)record);
+					_sink.Write((PropertyRecord2)record);
 					break;
 				case ListingKind.PropertyComplexEnd:
 					_sink.Write((PopRecord)record);
@@ -568,7 +568,7 @@ sealed partial class MarkupBinaryWriter : IDisposable
 				break;
 
 			case ConfigHost.PropertyIDictionaryStart:
-				var dictionary = new DefaultRecord();
+				var dictionary = new DefaultRecord2();
 				dictionary.Width(lineNumber);
 				dictionary.Depth(linePosition);
 				dictionary.Position(_depth);
@@ -616,7 +616,7 @@ sealed partial class MarkupBinaryWriter : IDisposable
 	{
 		VerifyState();
 
-		var record = new FlagRecord();
+		var record = new FlagRecord2();
 		record.Width(lineNumber);
 		record.Depth(linePosition);
 		record.Position(_depth);

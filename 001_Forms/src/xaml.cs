@@ -62,11 +62,11 @@ struct Point3D : IFormattable
         IFormatProvider provider = UriResolution.GetInvariantCulture();
         var reader = new NumberTokenReader(source, provider);
 
-        string first = reader.NextToken();
+        string first = reader.NextTokenRequired();
         var result = new Point3D(
             Convert.ToDouble(first, provider),
-            Convert.ToDouble(reader.NextToken(), provider),
-            Convert.ToDouble(reader.NextToken(), provider));
+            Convert.ToDouble(reader.NextTokenRequired(), provider),
+            Convert.ToDouble(reader.NextTokenRequired(), provider));
 
         // Throws when text is left after the third number, so "1,2,3,4" is rejected.
         reader.EnsureEnd();
@@ -123,7 +123,7 @@ struct Point3D : IFormattable
     {
         // The separator comes from the provider, so formatted text reads back through Parse only
         // when it uses the same separator.
-        char separator = NumberTokenReader.GetSeparator(provider);
+        char separator = NumberTokenReader.GetNumericListSeparator(provider);
         return string.Format(
             provider,
             StringTable4.Get(-661697596) + format + StringTable4.Get(-661697986) + format + StringTable4.Get(-661697802) + format + StringTable4.Get(-662491206),
