@@ -1,48 +1,10 @@
 /// <summary>
-/// The listing record of MarkupBinaryWriter.WriteElementStart: the start of an element with its
-/// types and flags.
+/// The listing record of MarkupBinaryWriter.WriteElementStart: the start of an element.
 /// </summary>
-internal sealed class FieldBinding : BaseDescriptor
+internal sealed class FieldBinding : ElementRecord
 {
-	FileHandle _primary;
-	FileHandle _secondary;
-	FileHandle _tertiary;
-	FileHandle _quaternary;
-	bool _locked;
-	bool _enabled;
-
 	public FieldBinding()
 		: base(ListingKind.ElementStart)
 	{
-	}
-
-	public void Primary(FileHandle value)
-	{
-		_primary = value;
-	}
-
-	public void Secondary(FileHandle value)
-	{
-		_secondary = value;
-	}
-
-	public void Tertiary(FileHandle value)
-	{
-		_tertiary = value;
-	}
-
-	public void Quaternary(FileHandle value)
-	{
-		_quaternary = value;
-	}
-
-	public void IsLocked(bool value)
-	{
-		_locked = value;
-	}
-
-	public void IsEnabled(bool value)
-	{
-		_enabled = value;
 	}
 }

@@ -1,23 +1,10 @@
 /// <summary>
 /// The listing record of MarkupBinaryWriter.WriteValueRecord: the start of an array property.
 /// </summary>
-internal sealed class ValueRecord3 : BaseDescriptor
+internal sealed class ValueRecord3 : PropertyStartRecord
 {
-	MemberReference _member;
-	MemberReference _relatedMember;
-
 	public ValueRecord3()
 		: base(ListingKind.PropertyArrayStart)
 	{
-	}
-
-	public void SetMember(MemberReference value)
-	{
-		_member = value;
-	}
-
-	public void SetRelatedMember(MemberReference value)
-	{
-		_relatedMember = value;
 	}
 }
