@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Primitives;
 using System.Linq;
+using System.Reflection;
 using Talrono.Components.G1206.Wizard;
 using Xunit;
 
@@ -61,13 +62,28 @@ public class CompositionTests
 	}
 
 	[Fact]
-	public void EveryPartThatTheProgramExportsHasItsImportsFilledByTheProgramsOwnParts()
+	public void EveryImportOfTheProgramIsFilledByTheProgramsOwnParts()
 	{
 		using var parts = ProgramParts.CreateContainer();
-		var unfilled = parts.Catalog.Parts
-			.SelectMany(part => part.ExportDefinitions)
-			.Where(export => !parts.GetExports(new ContractBasedImportDefinition(export.ContractName, null, null, ImportCardinality.ZeroOrMore, false, false, CreationPolicy.Any)).Any())
-			.Select(export => export.ToString());
+		var members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		var unfilled = typeof(ProgramParts).Assembly.GetTypes()
+			.Where(type => !type.IsAbstract && type.GetMembers(members).Any(member => member.IsDefined(typeof(ImportAttribute), true)))
+			.SelectMany(type => AttributedModelServices.CreatePartDefinition(type, null).ImportDefinitions)
+			.Where(import => !Filled(import))
+			.Select(import => import.ToString());
 		Assert.Empty(unfilled);
+
+		bool Filled(ImportDefinition import)
+		{
+			try
+			{
+				parts.GetExports(import);
+				return true;
+			}
+			catch (ImportCardinalityMismatchException)
+			{
+				return false;
+			}
+		}
 	}
 }
