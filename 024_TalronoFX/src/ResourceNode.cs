@@ -7,6 +7,17 @@ using System.Linq;
 /// </summary>
 internal abstract class ResourceNode
 {
+	protected ResourceNode()
+	{
+	}
+
+	/// <summary>
+	/// A node made with its kind (BinaryPayload); nothing reads the kind back, so it is not kept.
+	/// </summary>
+	protected ResourceNode(ihi kind)
+	{
+	}
+
 	protected virtual IEnumerable<ResourceNode> GetChildren()
 	{
 		return Enumerable.Empty<ResourceNode>();
