@@ -20,4 +20,12 @@ internal static class ThrowHelper
     {
         throw new InvalidCastException("The token belongs to another table.");
     }
+
+    /// <summary>
+    /// An index outside a range of tokens.
+    /// </summary>
+    public static void ThrowArgumentOutOfRange()
+    {
+        throw new ArgumentOutOfRangeException("index");
+    }
 }

@@ -11,6 +11,9 @@ internal readonly struct Token2
         m_Value = value;
     }
 
+    /// <summary>The token of the given value (table bits and row).</summary>
+    public static Token2 FromValue(int value) => new Token2((uint)value);
+
     /// <summary>The table bits (high byte, in place).</summary>
     public uint azza() => m_Value & 0xFF000000u;
 
