@@ -1,4 +1,7 @@
 using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Primitives;
+using System.Linq;
+using System.Reflection;
 using Talrono.Components.G1206.Wizard;
 using Xunit;
 
@@ -55,6 +58,32 @@ public class CompositionTests
 		finally
 		{
 			master.Close();
+		}
+	}
+
+	[Fact]
+	public void EveryImportOfTheProgramIsFilledByTheProgramsOwnParts()
+	{
+		using var parts = ProgramParts.CreateContainer();
+		var members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		var unfilled = typeof(ProgramParts).Assembly.GetTypes()
+			.Where(type => !type.IsAbstract && type.GetMembers(members).Any(member => member.IsDefined(typeof(ImportAttribute), true)))
+			.SelectMany(type => AttributedModelServices.CreatePartDefinition(type, null).ImportDefinitions)
+			.Where(import => !Filled(import))
+			.Select(import => import.ToString());
+		Assert.Empty(unfilled);
+
+		bool Filled(ImportDefinition import)
+		{
+			try
+			{
+				parts.GetExports(import);
+				return true;
+			}
+			catch (ImportCardinalityMismatchException)
+			{
+				return false;
+			}
 		}
 	}
 }
