@@ -41,4 +41,14 @@ public class RangeDTests
 		Assert.False(set == new RuleSet(target, new List<RuleItem>(items)));
 		Assert.False(set == new RuleSet(new RuleTarget(), items));
 	}
+
+	[Fact]
+	public void PointerWidthsFollowTheMachineAndUnknownMachinesAre32Bit()
+	{
+		Assert.Equal(64, CodecKind.Amd64.GetPointerBits());
+		Assert.Equal(64, CodecKind.Ia64.GetPointerBits());
+		Assert.Equal(128, CodecKind.RiscV128.GetPointerBits());
+		Assert.Equal(32, CodecKind.I386.GetPointerBits());
+		Assert.Equal(32, ((CodecKind)0x1234).GetPointerBits());
+	}
 }
