@@ -51,4 +51,27 @@ public class RangeDTests
 		Assert.Equal(32, CodecKind.I386.GetPointerBits());
 		Assert.Equal(32, ((CodecKind)0x1234).GetPointerBits());
 	}
+
+	sealed class CoreTypes : IAssemblyResolver2
+	{
+		public System.Reflection.Assembly GetPrimaryAssembly() => typeof(object).Assembly;
+
+		public System.Type GetTypeByReference(ArgumentKind2 kind) => typeof(object).Assembly.GetType("System." + kind, true);
+	}
+
+	[Fact]
+	public void AssignabilityFollowsInheritanceVarianceOverReferenceTypesAndArraysOfOneSize()
+	{
+		var core = new CoreTypes();
+
+		Assert.True(TypeAssignability.IsAssignable(typeof(object), typeof(string), core));
+		Assert.False(TypeAssignability.IsAssignable(typeof(string), typeof(object), core));
+		Assert.False(TypeAssignability.IsAssignable(typeof(string), null, core));
+		Assert.True(TypeAssignability.IsAssignable(typeof(IEnumerable<object>), typeof(List<string>), core));
+		Assert.False(TypeAssignability.IsAssignable(typeof(IEnumerable<object>), typeof(List<int>), core));
+		Assert.True(TypeAssignability.IsAssignable(typeof(object[]), typeof(string[]), core));
+		Assert.True(TypeAssignability.IsAssignable(typeof(uint[]), typeof(int[]), core));
+		Assert.False(TypeAssignability.IsAssignable(typeof(long[]), typeof(int[]), core));
+		Assert.False(TypeAssignability.IsAssignable(typeof(object[]), typeof(string[,]), core));
+	}
 }
