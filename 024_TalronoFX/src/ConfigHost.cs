@@ -14,8 +14,10 @@ internal enum ConfigHost
 	PropertyArrayStart = 9,
 	PropertyIListStart = 11,
 	PropertyIDictionaryStart = 13,
+	DefAttribute = 25,
 	KeyElementStart = 40,
 	KeyElementEnd = 41,
 	ConstructorParametersStart = 42,
 	ConstructorParametersEnd = 43,
+	PresentationOptionsAttribute = 52,
 }
