@@ -37,9 +37,9 @@ internal readonly struct MarkerCode : IEquatable<MarkerCode>
     public static explicit operator MarkerCode(Token2 token)
     {
         // Only the prefix is compared, so tokens with any other prefix are rejected.
-        if (token.azza() != 0x30000000u)
+        if (token.GetKind() != 0x30000000u)
             ErrorThrower.ThrowInvalidCast();
-        return new MarkerCode(token.blkw());
+        return new MarkerCode(token.GetRowNumber());
     }
 
     public bool IsZero() => RawValue() == 0;

@@ -35,7 +35,7 @@ readonly struct StatusCode4
         if (code.GetTag() != 0x0E)
             ErrorThrower.ThrowInvalidCast();
 
-        return new(code.GetPayload());
+        return new(code.GetValue());
     }
 
     public static explicit operator StatusCode4(Token2 token)

@@ -35,7 +35,7 @@ readonly struct TypeCode3
         if (code.GetTag() != 0x27)
             ErrorThrower.ThrowInvalidCast();
 
-        return new(code.GetPayload());
+        return new(code.GetValue());
     }
 
     public static explicit operator TypeCode3(Token2 token)

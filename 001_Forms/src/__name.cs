@@ -368,9 +368,9 @@ internal readonly struct StatusCode3 : System.IEquatable<StatusCode3>
 
     public static explicit operator StatusCode3(Token2 token)
     {
-        if (token.azza() != 822083584U)
+        if (token.GetKind() != 822083584U)
             ErrorThrower.atob();
-        return new StatusCode3(token.blkw());
+        return new StatusCode3(token.GetRowNumber());
     }
 
     public bool IsZero() => value == 0;

@@ -4,5 +4,7 @@
 /// </summary>
 internal enum ErrorCode
 {
+    DeclSecurity = 0x0E,
+    ManifestResource = 0x28,
     Marker = 0x30,
 }

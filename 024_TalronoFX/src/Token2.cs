@@ -15,8 +15,8 @@ internal readonly struct Token2
     public static Token2 FromValue(int value) => new Token2((uint)value);
 
     /// <summary>The table bits (high byte, in place).</summary>
-    public uint azza() => m_Value & 0xFF000000u;
+    public uint GetKind() => m_Value & 0xFF000000u;
 
     /// <summary>The row number (low three bytes).</summary>
-    public int blkw() => (int)(m_Value & 0x00FFFFFFu);
+    public int GetRowNumber() => (int)(m_Value & 0x00FFFFFFu);
 }
