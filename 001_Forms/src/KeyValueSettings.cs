@@ -73,8 +73,8 @@ sealed class KeyValueSettings
     }
 
     static EvaluateOnce<Regex> Regex => EvaluateOnce.Create(() => new Regex(
-        "(?<extension-group>remsigcheck|progresscheck|proginfo|proggcinfo|progctorinfo|tamperinfo|sigcheck|tamperremove)" +
-        "(?<environment-variables>tamperinfo-dumpedge)?" + @"(=([^;.]*))?($|;)",
+        "(?<extension_group>remsigcheck|progresscheck|proginfo|proggcinfo|progctorinfo|tamperinfo|sigcheck|tamperremove)" +
+        "(?<environment_variable>tamperinfo-dumpedge)?" + @"(=([^;.]*))?($|;)",
         RegexOptions.Singleline | RegexOptions.ExplicitCapture | RegexOptions.Compiled));
 
     /// <summary>
@@ -92,14 +92,14 @@ sealed class KeyValueSettings
         Match? previousMatch = null;
         while (match.Success)
         {
-            var extensionGroupName = match.Groups["extension-group"].Value;
+            var extensionGroupName = match.Groups["extension_group"].Value;
             if (extensionGroupName == group)
             {
                 e.Remove(match);
 
-                if (previousMatch is not null && !match.Groups["environment-variable"].Success)
+                if (previousMatch is not null && !match.Groups["environment_variable"].Success)
                 {
-                    var environmentVariableGroup = previousMatch.Groups["environment-variable"];
+                    var environmentVariableGroup = previousMatch.Groups["environment_variable"];
                     if (environmentVariableGroup.Success)
                         e.Remove(environmentVariableGroup);
                 }

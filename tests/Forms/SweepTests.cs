@@ -58,4 +58,15 @@ public class SweepTests
 		wrongMarker[0] = 1;
 		Assert.Throws<InvalidOperationException>(() => transform.Transform(wrongMarker, 0, 16, output, 0, null));
 	}
+
+	[Fact]
+	public void KeyValueSettingsKeepTheLastValueOfAKeyAndDropOnlyTheNamedSegment()
+	{
+		var settings = new KeyValueSettings("a=1; b = x=y ;a=2");
+		Assert.Equal("a=2;b=x=y", settings.ToString());
+		Assert.Throws<Exception>(() => new KeyValueSettings("a=1;b"));
+
+		Assert.Equal("sigcheck=1;proginfo=x",
+			KeyValueSettings.RemoveMatchingSegments("sigcheck=1;tamperinfo=3;proginfo=x", "tamperinfo"));
+	}
 }
