@@ -574,21 +574,6 @@ internal sealed class ArchiveWriter2
     }
 }
 
-internal struct OffsetValue
-{
-    private int value;
-
-    public OffsetValue(int value)
-    {
-        this.value = value;
-    }
-
-    public void WriteValue(BinaryWriter writer)
-    {
-        writer.Write(value);
-    }
-}
-
 internal struct FileHeader
 {
     public string signature;
