@@ -134,7 +134,7 @@ namespace Talrono.Evsatia.NET.Ceip
                     // without deciding, they are asked again only after another 5 runs.
                     GetSettings().OptInSuggestRunCounter = 0;
                     GetSettings().Save();
-                    PlatformServiceLocator.Instance.SetState(true, false);
+                    PlatformServiceLocator.Instance.Reset();
                 }
             }
             catch
