@@ -1,4 +1,4 @@
-// Stand-in for the resource strings of the licence dialogs (`Resources2`), which DocumentLoadForm
+// Stand-in for the resource strings of the license dialogs (`Resources2`), which DocumentLoadForm
 // and ItemNameDialog show in their messages; the resources are not in the tree. Like the string
 // tables, each gives the text "S<number>" (its number here), and nothing is decoded.
 

@@ -1,12 +1,12 @@
 using System;
 
 /// <summary>
-/// Thrown by the licence client (AuthenticationService) when the server answers so.
+/// Thrown by the license client (AuthenticationService) when the server answers so.
 /// </summary>
 internal sealed class AuthenticationFailedException : Exception
 {
     public AuthenticationFailedException()
-        : base("The licence server refused the licence key.")
+        : base("The license server refused the license key.")
     {
     }
 }

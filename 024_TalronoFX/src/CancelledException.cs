@@ -1,12 +1,12 @@
 using System;
 
 /// <summary>
-/// Thrown by the licence client (AuthenticationService) when the server answers so.
+/// Thrown by the license client (AuthenticationService) when the server answers so.
 /// </summary>
 internal sealed class CancelledException : Exception
 {
     public CancelledException()
-        : base("The licence server did not deauthenticate the licence.")
+        : base("The license server did not deauthenticate the license.")
     {
     }
 }

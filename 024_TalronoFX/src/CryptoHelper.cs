@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Xml;
 
 /// <summary>
-/// The licence client's cryptography: arguments go to the server encrypted with a fresh session
+/// The license client's cryptography: arguments go to the server encrypted with a fresh session
 /// algorithm, whose key and IV travel encrypted with the server's public key; the server's answers
 /// come back encrypted with the same session algorithm.
 /// </summary>

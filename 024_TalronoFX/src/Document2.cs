@@ -4,8 +4,8 @@ using System.Text;
 using System.Xml;
 
 /// <summary>
-/// A licence as the licence client keeps it: the licence key, the computer it was authenticated
-/// for and the authentication key the licence server gave for the two (the server's signature).
+/// A license as the license client keeps it: the license key, the computer it was authenticated
+/// for and the authentication key the license server gave for the two (the server's signature).
 /// Its status is set by the repository's check; until then it is Unvalidated.
 /// </summary>
 internal sealed class Document2
@@ -39,7 +39,7 @@ internal sealed class Document2
     }
 
     /// <summary>
-    /// The licence's details as the dialog shows them.
+    /// The license's details as the dialog shows them.
     /// </summary>
     public string bkdi()
     {
@@ -66,7 +66,7 @@ internal sealed class Document2
     }
 
     /// <summary>
-    /// Reads a licence written by Save; null where the file holds none.
+    /// Reads a license written by Save; null where the file holds none.
     /// </summary>
     public static Document2 Load(string fileName)
     {

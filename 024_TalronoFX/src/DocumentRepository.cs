@@ -4,9 +4,9 @@ using System.Security.Cryptography;
 using System.Text;
 
 /// <summary>
-/// The licence of one product on this computer: kept in a file, authenticated, renewed and given
-/// back through the licence server (AuthenticationService), and checked against the server's
-/// signature. A licence counts as Valid only when the server's key verifies its authentication key
+/// The license of one product on this computer: kept in a file, authenticated, renewed and given
+/// back through the license server (AuthenticationService), and checked against the server's
+/// signature. A license counts as Valid only when the server's key verifies its authentication key
 /// for this computer.
 /// </summary>
 internal sealed class DocumentRepository
@@ -28,7 +28,7 @@ internal sealed class DocumentRepository
     public ProductContext ngv() => m_Context;
 
     /// <summary>
-    /// The stored licence, checked; null where none is stored.
+    /// The stored license, checked; null where none is stored.
     /// </summary>
     public Document2 Load()
     {
@@ -41,7 +41,7 @@ internal sealed class DocumentRepository
     }
 
     /// <summary>
-    /// Authenticates the licence key for this computer with the licence server.
+    /// Authenticates the license key for this computer with the license server.
     /// </summary>
     public Document2 __nbe4c0f21eefe067328ab1577(string licenseKey)
     {
@@ -54,7 +54,7 @@ internal sealed class DocumentRepository
     }
 
     /// <summary>
-    /// Keeps the licence in the store.
+    /// Keeps the license in the store.
     /// </summary>
     public void __nbe4c0f21eefe067328ab1577(Document2 document)
     {
@@ -73,7 +73,7 @@ internal sealed class DocumentRepository
     }
 
     /// <summary>
-    /// Tells the user why the licence is not valid.
+    /// Tells the user why the license is not valid.
     /// </summary>
     public void __n1e5973992ac89787a9dabd31(Document2 document)
     {
@@ -81,7 +81,7 @@ internal sealed class DocumentRepository
     }
 
     /// <summary>
-    /// A request for authenticating the licence key elsewhere (on a computer that reaches the
+    /// A request for authenticating the license key elsewhere (on a computer that reaches the
     /// server): the key and this computer, without an authentication key.
     /// </summary>
     public Document2 __n8b87f9f5fab3978405e97ed0(string licenseKey)
@@ -97,7 +97,7 @@ internal sealed class DocumentRepository
     }
 
     /// <summary>
-    /// Gives the licence back to the server, which frees it for another computer.
+    /// Gives the license back to the server, which frees it for another computer.
     /// </summary>
     public void __nafee581d7a8c6e97dc92612e(Document2 document)
     {
@@ -105,7 +105,7 @@ internal sealed class DocumentRepository
     }
 
     /// <summary>
-    /// Reads a licence from a file; null where the file holds none.
+    /// Reads a license from a file; null where the file holds none.
     /// </summary>
     public Document2 __nafee581d7a8c6e97dc92612e(string fileName)
     {
@@ -113,8 +113,8 @@ internal sealed class DocumentRepository
     }
 
     /// <summary>
-    /// Checks the licence: it must carry an authentication key, be for this computer, and the
-    /// server's key must verify the authentication key over the product, licence key and computer.
+    /// Checks the license: it must carry an authentication key, be for this computer, and the
+    /// server's key must verify the authentication key over the product, license key and computer.
     /// </summary>
     public void __n9339953eef031113b0ba0b6e(Document2 document)
     {
@@ -143,7 +143,7 @@ internal sealed class DocumentRepository
     }
 
     /// <summary>
-    /// Renews the licence's authentication with the server.
+    /// Renews the license's authentication with the server.
     /// </summary>
     public Document2 ngv(Document2 document, bool renew)
     {
@@ -156,7 +156,7 @@ internal sealed class DocumentRepository
     }
 
     /// <summary>
-    /// The status line for the licence (none where no licence is held).
+    /// The status line for the license (none where no license is held).
     /// </summary>
     public string __nf0106b03ec2cbf3c43396d7f(Document2 document)
     {
@@ -164,7 +164,7 @@ internal sealed class DocumentRepository
     }
 
     /// <summary>
-    /// What the dialog shows while no licence is held: this computer's id, which a request made
+    /// What the dialog shows while no license is held: this computer's id, which a request made
     /// elsewhere needs.
     /// </summary>
     public string __n176b92f36cbee82bcb8fa161()

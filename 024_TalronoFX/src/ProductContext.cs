@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 
 /// <summary>
-/// What the licence client knows of the product it licenses: the product's name on the licence
+/// What the license client knows of the product it licenses: the product's name on the license
 /// server, the address of that server, the server's public key (which encrypts each session key
 /// and checks what the server signs) and, for the publisher's own calls, the key that signs them.
 /// </summary>
@@ -22,17 +22,17 @@ internal sealed class ProductContext
     }
 
     /// <summary>
-    /// The product's name on the licence server.
+    /// The product's name on the license server.
     /// </summary>
     public string aelc() => m_ProductName;
 
     /// <summary>
-    /// The address of the licence server.
+    /// The address of the license server.
     /// </summary>
     public string azao() => m_ServiceUrl;
 
     /// <summary>
-    /// The licence server's public key.
+    /// The license server's public key.
     /// </summary>
     public RSACryptoServiceProvider blgi() => m_ServerKey;
 

@@ -1,6 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using Talrono.Evsatia.NET.Deployment.Installer;
+using Talrono.Evsatia.NET.Deployment.Prerequisites;
+using Talrono.Evsatia.NET.Updating;
+using Talrono.FX.Scripting.Lisp;
+using UpdateEngineStartScope = SELVARIA.Deployment.Updating.UpdateEngineStartScope;
 
 /// <summary>
 /// The program's start: the first argument is the word of a job, and the rest are handed to the
@@ -24,23 +30,69 @@ sealed class Program : ConsoleColorWriter
 	static readonly Dictionary<string, Func<Program, string[], int>> Jobs =
 		new Dictionary<string, Func<Program, string[], int>>(StringComparer.OrdinalIgnoreCase)
 		{
-			["prerequisites"] = (program, args) => { Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisites.Satisfy(args.Length == 0 ? Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions.AllPrerequisites : (Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions)Enum.Parse(typeof(Talrono.Evsatia.NET.Deployment.Prerequisites.ProductPrerequisitesOptions), string.Join(",", args), true)); return 0; },
-			["update"] = (program, args) => { Talrono.Evsatia.NET.Updating.UpdateEngine.Instance.ForcedUpdateCheck = true; Talrono.Evsatia.NET.Updating.UpdateEngine.Instance.AtStart(SELVARIA.Deployment.Updating.UpdateEngineStartScope.CheckForUpdates); return 0; },
-			["/checkforupdates-silent"] = (program, args) => { Talrono.Evsatia.NET.Updating.UpdateEngine.Instance.HostingEntry(); return 0; },
+			["prerequisites"] = (program, arguments) =>
+			{
+				var options = ProductPrerequisitesOptions.AllPrerequisites;
+				if (arguments.Length != 0)
+					options = (ProductPrerequisitesOptions)Enum.Parse(
+						typeof(ProductPrerequisitesOptions), string.Join(",", arguments), true);
+				ProductPrerequisites.Satisfy(options);
+				return 0;
+			},
+			["update"] = (program, arguments) =>
+			{
+				UpdateEngine.Instance.ForcedUpdateCheck = true;
+				UpdateEngine.Instance.AtStart(UpdateEngineStartScope.CheckForUpdates);
+				return 0;
+			},
+			["/checkforupdates-silent"] = (program, arguments) =>
+			{
+				UpdateEngine.Instance.HostingEntry();
+				return 0;
+			},
 			["metadata"] = (program, arguments) => MetadataJob.Run(program.Output, arguments),
 			["locate"] = (program, arguments) => LocateJob.Run(program.Output, arguments),
 			["frameworks"] = (program, arguments) => FrameworksJob.Run(program.Output, arguments),
-			["installer"] = (program, args) => { var installer = new Talrono.Evsatia.NET.Deployment.Installer.ProductInstaller(); foreach (var arg in args) { int i = arg.IndexOf('='); if (i <= 0) throw new ArgumentException("An installer parameter is NAME=VALUE: '" + arg + "'."); installer.Parameters[arg.Substring(0, i)] = arg.Substring(i + 1); } installer.Run(); return 0; },
-			["lisp"] = (program, args) => { new Talrono.FX.Scripting.Lisp.LispRepl(new Talrono.FX.Scripting.Lisp.LispMachine(null) { Environment = new Talrono.FX.Scripting.Lisp.LispEnvironment() }) { InputReader = program.Input, OutputWriter = program.Output, ErrorWriter = program.Error }.Run(); return 0; },
-			["licence"] = (program, arguments) => LicenceJob.Run(program.Output, arguments),
-			["licenceserver"] = (program, arguments) => LicenceJob.Serve(program.Input, program.Output),
+			["installer"] = (program, arguments) =>
+			{
+				var installer = new ProductInstaller();
+				foreach (string argument in arguments)
+				{
+					int i = argument.IndexOf('=');
+					if (i <= 0)
+						throw new ArgumentException("An installer parameter is NAME=VALUE: '" + argument + "'.");
+					installer.Parameters[argument.Substring(0, i)] = argument.Substring(i + 1);
+				}
+				installer.Run();
+				return 0;
+			},
+			["lisp"] = (program, arguments) =>
+			{
+				var machine = new LispMachine(null) { Environment = new LispEnvironment() };
+				var repl = new LispRepl(machine)
+				{
+					InputReader = program.Input,
+					OutputWriter = program.Output,
+					ErrorWriter = program.Error,
+				};
+				repl.Run();
+				return 0;
+			},
+			["license"] = (program, arguments) => LicenseJob.Run(program.Output, arguments),
+			["licenseserver"] = (program, arguments) => LicenseJob.Serve(program.Input, program.Output),
 			["itemname"] = (program, arguments) => ItemNameJob.Run(program.Output, arguments),
-			["report"] = (program, arguments) => { var reporter = new DiagnosticReporter(); reporter.SetOutput(program.Output); reporter.WriteReport(); return 0; },
+			["report"] = (program, arguments) =>
+			{
+				var reporter = new DiagnosticReporter();
+				reporter.SetOutput(program.Output);
+				reporter.WriteReport();
+				return 0;
+			},
 		};
 
 	public static IEnumerable<string> JobWords => Jobs.Keys;
 
-	public static System.Globalization.CultureInfo GetCulture() => System.Globalization.CultureInfo.CurrentCulture; // the culture DiagnosticReporter reports
+	public static CultureInfo GetCulture() => CultureInfo.CurrentCulture; // the culture DiagnosticReporter reports
 
 	protected override void RunCore()
 	{

@@ -1,6 +1,6 @@
-// Stand-in for the licence server that AuthenticationService (001_Forms/src/IceDragon.Web.cs)
+// Stand-in for the license server that AuthenticationService (001_Forms/src/IceDragon.Web.cs)
 // calls over SOAP; the real server can't be had. It listens on this machine at the address of the
-// setting LicenceServiceUrl and refuses every call with a SOAP fault, so no licence is ever
+// setting LicenseServiceUrl and refuses every call with a SOAP fault, so no license is ever
 // authenticated, renewed or given back through it.
 
 using System;
@@ -9,17 +9,17 @@ using System.Net;
 using System.Text;
 using System.Threading;
 
-sealed class LicenceServer : IDisposable
+sealed class LicenseServer : IDisposable
 {
 	readonly HttpListener m_Listener = new HttpListener();
 	readonly Thread m_Thread;
 
-	public LicenceServer(string serviceUrl)
+	public LicenseServer(string serviceUrl)
 	{
 		var uri = new Uri(serviceUrl);
 		m_Listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
 		m_Listener.Start();
-		m_Thread = new Thread(Serve) { IsBackground = true, Name = "LicenceServer" };
+		m_Thread = new Thread(Serve) { IsBackground = true, Name = "LicenseServer" };
 		m_Thread.Start();
 	}
 
@@ -50,7 +50,7 @@ sealed class LicenceServer : IDisposable
 			byte[] fault = Encoding.UTF8.GetBytes(
 				"<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
 				"<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><soap:Fault>" +
-				"<faultcode>soap:Server</faultcode><faultstring>The licence server refuses every call.</faultstring>" +
+				"<faultcode>soap:Server</faultcode><faultstring>The license server refuses every call.</faultstring>" +
 				"</soap:Fault></soap:Body></soap:Envelope>");
 			context.Response.StatusCode = 500;
 			context.Response.ContentType = "text/xml; charset=utf-8";

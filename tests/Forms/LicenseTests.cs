@@ -8,7 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
-public class LicenceTests
+public class LicenseTests
 {
 	static string ScratchFile() => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
 
@@ -22,7 +22,7 @@ public class LicenceTests
 	}
 
 	[Fact]
-	public void TheLicenceJobShowsTheDialogForTheStoredLicenceAndWritesItsStatus()
+	public void TheLicenseJobShowsTheDialogForTheStoredLicenseAndWritesItsStatus()
 	{
 		string store = ScratchFile();
 		new Document2("KEY-1", Environment.MachineName, Convert.ToBase64String(new byte[128])).Save(store);
@@ -43,7 +43,7 @@ public class LicenceTests
 			var output = new StringWriter();
 			using var program = new Program();
 			program.SetOutput(output);
-			program.SetArguments(new[] { "licence", store });
+			program.SetArguments(new[] { "license", store });
 			program.Run();
 			Assert.Equal("KEY-1", shown);
 			Assert.Equal(nameof(ValidationStatus.InvalidSignature), output.ToString().Trim());
@@ -57,17 +57,17 @@ public class LicenceTests
 	}
 
 	[Fact]
-	public void TheLicenceServerStandInRefusesAKeySoNothingIsLicensed()
+	public void TheLicenseServerStandInRefusesAKeySoNothingIsLicensed()
 	{
 		string url = LocalUrl();
-		using var server = new LicenceServer(url);
+		using var server = new LicenseServer(url);
 		var repository = new DocumentRepository(new ProductContext("Security", url, new RSACryptoServiceProvider()), ScratchFile(), "computer");
 		Assert.ThrowsAny<Exception>(() => repository.__nbe4c0f21eefe067328ab1577("KEY-1"));
 		Assert.Equal(1, server.Refused);
 	}
 
 	[Fact]
-	public void ALicenceIsValidOnlyWithTheServersSignatureForThisComputer()
+	public void ALicenseIsValidOnlyWithTheServersSignatureForThisComputer()
 	{
 		var serverKey = new RSACryptoServiceProvider();
 		var repository = new DocumentRepository(new ProductContext("Security", "http://localhost/", serverKey), ScratchFile(), "here");
