@@ -118,9 +118,9 @@ internal sealed class AssemblyTypeContext : ProviderBase
         if (!IsCoreLibrary)
             type = m_Assembly.GetType(name);
         if (type == null)
-            type = CoreLibraryAssembly.GetType(name);
+            type = CoreLibraryAssembly.GetType(name, throwOnError);
 
-        // If neither assembly knows the name the result is null, whatever throwOnError says.
+        // If neither assembly knows the name the result is null, unless throwOnError asks for an exception.
         return WrapType(type);
     }
 
