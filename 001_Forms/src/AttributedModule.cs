@@ -410,7 +410,7 @@ sealed partial class AttributedModule :
                     throw new InvalidOperationException(StringTable4.Get(-661715920));
                 if (!ReferenceEquals(((AssemblyWrapper)assembly).GetHost(), host))
                     throw new InvalidOperationException(ErrorMessages.AssemblyFromOtherHost());
-                return assembly.GetType(name, true);
+                return assembly.GetType(exportedType.FullName, true);
 
             case ErrorCode.ModuleRef:
                 return ResolveModuleRef((TwentySixBlockAddress)implementation).GetType(exportedType.FullName);
