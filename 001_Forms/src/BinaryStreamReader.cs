@@ -115,7 +115,7 @@ sealed class BinaryStreamReader : IDisposable
     /// <returns>A new relative position within the current stream.</returns>
     public long Seek(long offset, SeekOrigin origin)
     {
-        return this.stream!.Seek(offset + this.basePosition, origin) - this.basePosition;
+        return this.stream!.Seek(origin == SeekOrigin.Begin ? offset + this.basePosition : offset, origin) - this.basePosition;
     }
 
     /// <summary>
