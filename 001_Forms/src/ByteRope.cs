@@ -271,9 +271,9 @@ internal partial class ByteRope
                 otherPosition = 0;
             }
         }
-        // The totals are equal, so both enumerations should end together; a mismatch means a
-        // leftover empty block on one side.
-        return hasNode == hasOtherNode;
+        // The totals are equal, so once one side runs out every octet has been compared; any
+        // blocks left on the other side are empty.
+        return true;
     }
 
     /// <summary>
@@ -393,7 +393,7 @@ internal partial class ByteRope
 
         // Links the item's chain between this buffer's older blocks and its current head block,
         // keeping the last-to-first ring closed.
-        link = last != this ? last : item;
+        link = item;
         item.link = first != this ? first : itemFirst != item ? itemFirst : item;
         if (last != this)
             last.link = itemFirst != item ? itemFirst : item;
