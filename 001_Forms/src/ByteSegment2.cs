@@ -130,14 +130,14 @@ internal readonly struct ByteSegment2 : IEquatable<ByteSegment2>
     {
         if (Length != other.Length)
             return false;
-        // When both segments share a buffer, including two null buffers, only the offsets are
-        // compared. Empty segments are always equal.
-        if (ReferenceEquals(Buffer, other.Buffer))
-            return Length == 0 || Offset == other.Offset;
+        // When both segments share a buffer, including two null buffers, equal offsets mean equal
+        // segments. Empty segments are always equal.
+        if (ReferenceEquals(Buffer, other.Buffer) && (Length == 0 || Offset == other.Offset))
+            return true;
         if (Buffer == null || other.Buffer == null)
             return false;
 
-        // Different buffers are compared byte by byte, so equal contents mean equal segments.
+        // Otherwise the segments are compared byte by byte, so equal contents mean equal segments.
         for (int i = 0; i < Length; i++)
         {
             if (ReadByte(i) != other.ReadByte(i))
