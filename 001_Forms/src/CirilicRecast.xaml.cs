@@ -121,8 +121,8 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		record.Depth(linePosition);
 		record.Position(_depth);
 		record.SetPrimaryType(type);
-		// The primary type is passed to both setters, so secondType is not stored.
-		record.SetSecondaryType(type);
+		// Each type is passed to its own setter.
+		record.SetSecondaryType(secondType);
 
 		if (IsDeferring())
 			_deferredRecords.Add(record);
