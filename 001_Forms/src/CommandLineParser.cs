@@ -525,9 +525,9 @@ sealed partial class CommandLineParser
             }
         }
 
-        // With five tokens and three consumed before a terminal option, this gives 5 - 2 - 1 = 2;
-        // when every token was consumed it is one less than the input count.
-        var nargs = initNargs - inputArgs.Count - 1;
+        // With five tokens and three consumed before a terminal option, this gives 5 - 2 = 3;
+        // when every token was consumed it equals the input count.
+        var nargs = initNargs - inputArgs.Count;
         return new(Resolver, specs.ToArray(), nargs);
     }
 
