@@ -203,7 +203,7 @@ sealed class ConfigNode : ConfigSource3
         {
             // Prefixes above rootPath are skipped. Once one falls inside, later ones do as well.
             if (!FileSystem.PathStartsWith(subpath, rootPath))
-                break;
+                continue;
 
             foreach (var candidateFileName in PathHelpers2.EnumerateMatchingDirectories(rootPath, subpath, FileSystemPaths.GetHiddenNames(), SearchOption.TopDirectoryOnly))
             {
@@ -279,6 +279,9 @@ sealed class ConfigNode : ConfigSource3
             return new ConfigFile(directoryPath, splitFileName, isFixed);
         }
         catch (XmlException)
+        {
+        }
+        catch (InvalidOperationException)
         {
         }
 
