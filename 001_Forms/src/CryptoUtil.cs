@@ -41,12 +41,12 @@ static class CryptoUtil
         if (first.Length != second.Length)
             return false;
 
+        int diff = 0;
         for (int i = 0; i != first.Length; ++i)
         {
-            if (first[i] != second[i])
-                return false;
+            diff |= first[i] ^ second[i];
         }
 
-        return true;
+        return diff == 0;
     }
 }
