@@ -18,9 +18,9 @@ internal sealed class DateTimeSerializer : IHkcEncoder
 
         writer.Write((ushort)24872);
         writer.Write(date.Year);
-        // Integer division gives 0 for January–February, 1 for March–May, and so on up to 4 for
-        // December, so the quarter value spans five values, not four.
-        writer.Write(date.Month / 3);
+        // Integer division of the zero-based month gives 0 for January–March, 1 for April–June, and so on up to 3 for
+        // October–December, so the quarter value spans four values.
+        writer.Write((date.Month - 1) / 3);
         writer.Flush();
 
         // Output is always 10 bytes: 2 for the marker and 4 each for the two int values.
