@@ -36,12 +36,12 @@ sealed class GroupNode2 : ScopeNode
     public override ScopeNode Parent
     {
         get => base.Parent;
-        // Assigns the new parent to every child before setting this node's own parent.
+        // Sets this node's own parent, then reassigns this node as the parent of every child.
         internal set
         {
-            foreach (var child in GetChildren())
-                child.Parent = value;
             base.Parent = value;
+            foreach (var child in GetChildren())
+                child.Parent = this;
         }
     }
 }
