@@ -101,7 +101,7 @@ abstract class ToolchainLocatorBase : IVersionSource
                 gcConcurrent = value;
             else if (key.Equals("System.GC.Server", StringComparison.OrdinalIgnoreCase))
                 gcServer = value;
-            else if (key.Equals("System.Runtime.TieredCompilation", StringComparison.OrdinalIgnoreCase))
+            else if (key.Equals("rollForward", StringComparison.OrdinalIgnoreCase))
                 rollForward = value;
         }
 
