@@ -103,7 +103,7 @@ internal sealed class HeaderParser
         // name separator and it must equal the expected assignment token exactly (ordinal), or
         // parsing fails.
         int valueSeparator = StringUtil.IndexOfOrdinal(raw, StringTable4.GetString(-662459247));
-        if (-1 == valueSeparator)
+        if (valueSeparator < assignmentStart)
         {
             if (generateError)
             {
