@@ -37,7 +37,7 @@ internal static partial class IndexMath {
                     int row = OperandCodec.ReadCompressedInt(blob, position, out position);
                     currentDocument = new PackedHandle(HandleKind.Document, row);
                 }
-                offset = IndexMath.AddUShortOffset(current.GetStart(), delta);
+                offset = IndexMath.AddBoundedOffset(current.GetStart(), delta);
             }
             int deltaLines = OperandCodec.ReadCompressedInt(blob, position, out position);
             int deltaColumns;
