@@ -149,17 +149,17 @@ internal sealed partial class JsonObject2 : TreeNode, System.Collections.Generic
 		// Starts from the base hash so nodes of different kinds with the same entries still tend
 		// to differ.
 		int hash = base.GetHashCode();
-		// Hash depends on enumeration order, so two equal maps hash alike only if they enumerate
-		// in the same order.
+		// Pair hashes are summed, so two equal maps hash alike whatever order they enumerate in.
+		int entriesHash = 0;
 		using (System.Collections.Generic.IEnumerator<System.Collections.Generic.KeyValuePair<TreeNode, TreeNode>> enumerator = entries.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				System.Collections.Generic.KeyValuePair<TreeNode, TreeNode> pair = enumerator.Current;
-				hash = TreeNode.Combine(hash, TreeNode.HashOf(pair.Key));
-				hash = TreeNode.Combine(hash, TreeNode.HashOf(pair.Value));
+				entriesHash = unchecked(entriesHash + TreeNode.Combine(TreeNode.HashOf(pair.Key), TreeNode.HashOf(pair.Value)));
 			}
 		}
+		hash = TreeNode.Combine(hash, entriesHash);
 		return hash;
 	}
 	public override System.Collections.Generic.IEnumerable<TreeNode> GetChildren()
