@@ -222,10 +222,10 @@ internal sealed class LazyMethodInfo : MethodInfo
         if (!m_Module.Equals(that.m_Module))
             return false;
 
-        if (!DeclaringType.Equals(that.DeclaringType))
+        if (!Equals(DeclaringType, that.DeclaringType))
             return false;
 
-        if (!ReflectedType.Equals(that.ReflectedType))
+        if (!Equals(ReflectedType, that.ReflectedType))
             return false;
 
         if (IsGenericMethod != that.IsGenericMethod)
@@ -730,7 +730,7 @@ internal sealed class LazyMethodInfo : MethodInfo
         throw new NotSupportedException();
 
     public override IList<CustomAttributeData> GetCustomAttributesData() =>
-        System.Linq.Enumerable.ToList(CustomAttributes);
+        throw ExceptionFactory2.CustomAttributesNotSupported();
 
     #endregion
 
