@@ -377,6 +377,7 @@ internal partial class MarkupParser2
                     }
 
                     ExpectChar('[');
+                    parsedText = false;
                     CData();
                     break;
                 }
