@@ -139,6 +139,7 @@ sealed class MaskedComboBox : ComboBox
         // native layer.
 
         savedSelectedIndex = SelectedIndex;
+        listOpen = true;
 
         // Free text is kept only when no item is selected; otherwise the index alone is enough to
         // restore.
@@ -160,7 +161,8 @@ sealed class MaskedComboBox : ComboBox
 
     protected override void OnSelectedIndexChanged(EventArgs e)
     {
-        savedSelectedIndex = -2;
+        if (!listOpen)
+            savedSelectedIndex = -2;
         base.OnSelectedIndexChanged(e);
     }
 
@@ -190,11 +192,13 @@ sealed class MaskedComboBox : ComboBox
             }
         }
 
+        listOpen = false;
         base.OnDropDownClosed(e);
     }
 
     int savedSelectedIndex;
     string savedText;
+    bool listOpen;
 
     static class MaskDefaults
     {

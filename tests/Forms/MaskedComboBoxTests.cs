@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -22,8 +23,17 @@ public class MaskedComboBoxTests
 		combo.DroppedDown = false;
 		Assert.Equal((-1, "gamma"), (combo.SelectedIndex, combo.Text));
 
+		// An index that only moves while the list is open (hovering) is no choice.
 		combo.DroppedDown = true;
 		combo.SelectedIndex = 1;
+		combo.DroppedDown = false;
+		Assert.Equal((-1, "gamma"), (combo.SelectedIndex, combo.Text));
+
+		var commit = typeof(MaskedComboBox).GetMethod("OnSelectionChangeCommitted",
+			BindingFlags.Instance | BindingFlags.NonPublic);
+		combo.DroppedDown = true;
+		combo.SelectedIndex = 1;
+		commit.Invoke(combo, new object[] { EventArgs.Empty });
 		combo.DroppedDown = false;
 		Assert.Equal((1, "beta"), (combo.SelectedIndex, combo.Text));
 		form.Close();
