@@ -30,6 +30,7 @@ internal abstract class MetadataImporter : ImporterBase
     protected SymbolEntry[] events;
     protected FlaggedNode[] fields;
     protected IArgumentList[] typeBindings;
+    private readonly HashSet<int> loadingMethodRecords = new HashSet<int>();
 
     /// <summary>
     /// These sentinels mark cache slots whose result depends on the generic context. A slot holding
@@ -631,6 +632,9 @@ internal abstract class MetadataImporter : ImporterBase
         if (methods[index] != null)
             return;
 
+        if (!loadingMethodRecords.Add(index))
+            return;
+
         var moduleRecord = moduleRef[index];
 
         ITextSink scope = null;
@@ -667,6 +671,8 @@ internal abstract class MetadataImporter : ImporterBase
                     break;
             }
         }
+
+        loadingMethodRecords.Remove(index);
 
         var reference = new ScopedItem(names.bkat().blfb()[moduleRecord.End], names.bkat().blfb()[moduleRecord.Begin], scope);
         reference.WriteOwner(PackedHandle.Create(HandleKind.TypeRef, index));
