@@ -163,7 +163,7 @@ internal sealed class NamedItemCollection2 :
     /// <summary>
     /// The cast throws if a slot holds something that is not a ScopedItem.
     /// </summary>
-    IEnumerator<ScopedItem> IEnumerable<ScopedItem>.GetEnumerator() => this.Cast<ScopedItem>().GetEnumerator();
+    IEnumerator<ScopedItem> IEnumerable<ScopedItem>.GetEnumerator() => BaseGetAllValues().Cast<ScopedItem>().GetEnumerator();
 
     readonly ArchiveSource m_Container;
 
