@@ -385,10 +385,12 @@ sealed partial class PackageNode
             return true;
 
         reader.ReadStartElement();
+        bool advanced;
         // ReadStartElement moves past the root element, so the loop begins at its first child;
         // each pass handles one child and the loop stops at the root's end element.
         do
         {
+            advanced = false;
             var nodeType = reader.NodeType;
             if (nodeType == XmlNodeType.EndElement)
                 break;
@@ -458,15 +460,16 @@ sealed partial class PackageNode
             }
 
             // An element with content has its text and end tag used up here, which leaves the
-            // reader on the next sibling before reader.Read() runs. Empty elements have nothing
-            // left to read.
+            // reader on the next sibling, so reader.Read() is not called for that pass. Empty
+            // elements have nothing left to read.
             if (!reader.IsEmptyElement)
             {
                 reader.ReadString();
                 reader.ReadEndElement();
+                advanced = true;
             }
         }
-        while (reader.Read());
+        while (advanced || reader.Read());
 
         return true;
     }
