@@ -34,7 +34,8 @@ internal static partial class PathHelpers2
                 searchPatterns
                 .SelectMany(x => EnumerateDirectoriesForPattern(pattern, rootPath, searchOption, x))
                 .Distinct(FileSystem.PathComparer)
-                .Select(x => MapDirectoryPath(pattern, rootPath, x));
+                .Select(x => MapDirectoryPath(pattern, rootPath, x))
+                .ToList();
         }
         catch (UnauthorizedAccessException) { }
         catch (IOException) { }
