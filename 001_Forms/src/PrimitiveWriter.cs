@@ -49,7 +49,7 @@ internal sealed class PrimitiveWriter : IDisposable
 
     public long Seek(long offset, SeekOrigin origin)
     {
-        return _disposableStream.Seek(offset + _offset, origin) - _offset;
+        return _disposableStream.Seek(origin == SeekOrigin.Begin ? offset + _offset : offset, origin) - _offset;
     }
 
     public void WriteInt64(long value)
