@@ -412,8 +412,8 @@ internal static partial class ProjectFileLocator2
         if (schema == SchemaVersion.Classic)
         {
             var attribute = document.Root.Attribute(StringTable4.Get(-662439949));
-            if (attribute != null)
-                version = new Version(attribute.Value);
+            if (attribute != null && Version.TryParse(attribute.Value, out var parsedVersion))
+                version = parsedVersion;
         }
 
         if (version == null)
