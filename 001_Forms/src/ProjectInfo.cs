@@ -127,8 +127,8 @@ internal sealed partial class ProjectInfo : IRecord2
         statusFlagOverride = GuidListParser.TryParseFlag(GuidListParser.EmptyIfNull(parameters.GetValue(StringTable4.GetString(-662447431))));
         detailsFlagOverride = GuidListParser.TryParseFlag(GuidListParser.EmptyIfNull(parameters.GetValue(StringTable4.GetString(-662447296))));
         detailsPathOverride = ResolvePath(GuidListParser.EmptyIfNull(parameters.GetValue(StringTable4.GetString(-662447261))));
-        detailsTextOverride = GuidListParser.EmptyIfNull(parameters.GetValue(StringTable4.GetString(-662447357)));
-        descriptionOverride = GuidListParser.EmptyIfNull(parameters.GetValue(StringTable4.GetString(-662447299)));
+        detailsTextOverride = GuidListParser.NullIfEmpty(parameters.GetValue(StringTable4.GetString(-662447357)));
+        descriptionOverride = GuidListParser.NullIfEmpty(parameters.GetValue(StringTable4.GetString(-662447299)));
 
         // Runs last so the directory-to-file substitution sees the normalized project path.
         ResolveProjectPath();
