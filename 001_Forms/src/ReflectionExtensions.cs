@@ -72,7 +72,7 @@ internal static class ReflectionExtensions
         if (type == typeof(System.Type))
             return ArgumentKind2.SystemType;
 
-        System.TypeCode code = System.Type.GetTypeCode(type);
+        System.TypeCode code = type.IsEnum ? System.TypeCode.Object : System.Type.GetTypeCode(type);
 
         switch (code)
         {
