@@ -114,6 +114,10 @@ static class ReflectionExtensions3 {
             if (reader.GetRemainingLength() != 0)
                 mAttrib.IidParameterIndex = ByteReaderExtensions.ReadCompressedInt(ref reader);
             break;
+        case UnmanagedType.ByValTStr:
+            if (reader.GetRemainingLength() != 0)
+                mAttrib.SizeConst = ByteReaderExtensions.ReadCompressedInt(ref reader);
+            break;
         default:
             break;
         }
