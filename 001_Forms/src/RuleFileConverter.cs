@@ -219,7 +219,8 @@ static partial class RuleFileConverter
                 exceptions.Add(i);
             else if (basePath == null)
                 basePath = i.Item1.Substring(0, i.Item1.Length - i.Item2.Length);
-            else if (!i.Item1.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+            else if (!i.Item1.StartsWith(basePath, StringComparison.OrdinalIgnoreCase) ||
+                i.Item1.Length - i.Item2.Length != basePath.Length)
                 exceptions.Add(i);
         }
 
