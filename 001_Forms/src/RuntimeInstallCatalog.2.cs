@@ -190,7 +190,7 @@ static partial class RuntimeInstallCatalog
                     if (!awhs.Contains(VersionHelpers.bajc()))
                         yield break;
 
-                    var sdkInfo = awfv(hive, RegistryView.Registry64, (PlatformVersion)VersionHelpers.bajc(), Architecture.X86);
+                    var sdkInfo = awfv(hive, RegistryView.Registry32, (PlatformVersion)VersionHelpers.bajc(), Architecture.X86);
                     if (sdkInfo is not null)
                         yield return sdkInfo;
 

@@ -228,7 +228,7 @@ static partial class DotNetLocator
                 if (!range.Contains(VersionCatalog.GetVersion60()))
                     yield break;
 
-                var sdkInfo = mbx(hive, RegistryView.Registry64, VersionCatalog.GetVersion60(), Architecture.X86);
+                var sdkInfo = mbx(hive, RegistryView.Registry32, VersionCatalog.GetVersion60(), Architecture.X86);
                 if (sdkInfo != null)
                     yield return sdkInfo;
 
