@@ -79,7 +79,7 @@ sealed class SizedRecordTable : IRecordSource, IEquatable<SizedRecordTable>
                     // start: 12 bytes of fields plus 12 per record. For example, 3 records need 48
                     // bytes. If the list does not fit, the count has already been consumed but no
                     // records are read.
-                    if (cb >= 12 + recordCount * 12)
+                    if (cb >= 12 + (long)recordCount * 12)
                     {
                         records = new PointRecord[recordCount];
 
