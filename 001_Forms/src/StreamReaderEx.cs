@@ -32,7 +32,7 @@ class StreamReaderEx
         if (_length > 0)
             SeekTo(0);
         else
-            _bufpos = 0;
+            _bufpos = _buftop = 0;
 
         // When the first window covers the whole stream, everything is in memory and the stream is
         // no longer needed.
