@@ -66,10 +66,12 @@ internal sealed record Entry(int Id, BlockLocation Kind, string Label) : RecordB
 
         var id = reader.ReadInt32();
         var kind = BlockLocation.Read(reader);
-        // Any alignment padding after the terminator is not consumed, so the caller must skip it
-        // before the next record.
+        // The alignment padding after the terminator is consumed, so the next record starts
+        // right after it.
         var label = BinaryExtensions.ReadNullTerminatedString(reader);
 
-        return new Entry(id, kind, label);
+        var entry = new Entry(id, kind, label);
+        reader.ReadBytes(entry.Size - 14 - Encoding.UTF8.GetByteCount(label) - 1);
+        return entry;
     }
 }

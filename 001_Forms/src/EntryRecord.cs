@@ -179,7 +179,7 @@ internal sealed class EntryRecord : RecordBase3, IEquatable<EntryRecord>
 
         // Named-argument evaluation follows source order, which must match the byte order in
         // Write.
-        return new EntryRecord(
+        var record = new EntryRecord(
             key: reader.ReadUInt32(),
             width: reader.ReadInt32(),
             offset: reader.ReadUInt32(),
@@ -191,6 +191,8 @@ internal sealed class EntryRecord : RecordBase3, IEquatable<EntryRecord>
             kind: (dsu)reader.ReadByte(),
             tag: reader.ReadUInt16(),
             label: BinaryExtensions.ReadNullTerminatedString(reader));
+        reader.ReadBytes(record.Size - 41 - Encoding.UTF8.GetByteCount(record.Label) - 1);
+        return record;
     }
 
     public override string ToString()

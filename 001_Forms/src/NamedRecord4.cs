@@ -111,7 +111,9 @@ sealed class NamedRecord4 : RecordBase3, IEquatable<NamedRecord4>
         var flags = (RecordFlags)reader.ReadUInt32();
         var payload = BlockLocation.Read(reader);
         string name = BinaryExtensions.ReadNullTerminatedString(reader);
-        return new NamedRecord4(name, flags, payload);
+        var record = new NamedRecord4(name, flags, payload);
+        reader.ReadBytes(record.Size - 14 - Encoding.UTF8.GetByteCount(name) - 1);
+        return record;
     }
 
     /// <summary>

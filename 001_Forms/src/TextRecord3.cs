@@ -68,7 +68,9 @@ internal sealed class TextRecord3 : RecordBase3, IEquatable<TextRecord3>
                 throw new InvalidOperationException(string.Format(StringTable4.airm(-662164502), kind));
         }
 
-        return new TextRecord3(BinaryExtensions.ReadNullTerminatedString(reader));
+        var record = new TextRecord3(BinaryExtensions.ReadNullTerminatedString(reader));
+        reader.ReadBytes(record.Size - 4 - Encoding.UTF8.GetByteCount(record.Text) - 1);
+        return record;
     }
 
     public override string ToString()

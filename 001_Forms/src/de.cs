@@ -309,6 +309,7 @@ internal sealed record NamedEntry (int EntryId, BlockLocation Location, string N
 
         string name = BinaryExtensions.ReadNullTerminatedString (a);
         var item = new NamedEntry (id, fileElementId, name);
+        a.ReadBytes (item.Size - 14 - Encoding.UTF8.GetByteCount (name) - 1);
 
         return item;
     }
