@@ -77,7 +77,8 @@ internal static partial class VersionedDirectories
                     // For example from 3.0 to 3.5 the query is "3.*"; from 2.0 to 3.5 the common
                     // prefix is empty and the query is "*". The prefix only narrows the listing,
                     // and the range filter still applies.
-                    query = GetCommonPrefix(fromText, toText) + "*";
+                    string prefix = GetCommonPrefix(fromText, toText);
+                    query = prefix.Substring(0, prefix.LastIndexOf('.') + 1) + "*";
                 }
             }
         }
