@@ -92,7 +92,7 @@ sealed class EnvironmentInstallation : LocatedAssembly
             {
                 var match = System.Text.RegularExpressions.Regex.Match(
                     wdkArchitecture,
-                    "win(\\d+)",
+                    "win(?<Version>\\d+)",
                     System.Text.RegularExpressions.RegexOptions.CultureInvariant | System.Text.RegularExpressions.RegexOptions.ExplicitCapture);
 
                 if (match.Success)
