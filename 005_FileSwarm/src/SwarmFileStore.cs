@@ -397,9 +397,18 @@ sealed class SwarmFileStore
 
         if (options.AutoClear)
         {
-            // The list is cleared before any file is processed, so a failing action does not leave
-            // entries for a later run.
-            Clear();
+            // The taken entries are removed from the list before any file is processed, so a failing
+            // action does not leave them for a later run. When fewer than the limit were taken,
+            // nothing beyond them is left and the whole list goes.
+            if (options.FileCountLimit > 0 && files.Count() == options.FileCountLimit)
+            {
+                foreach (var file in files)
+                    DetachFile(file.Path);
+            }
+            else
+            {
+                Clear();
+            }
         }
 
         if (!files.Any())

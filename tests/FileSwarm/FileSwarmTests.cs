@@ -88,4 +88,22 @@ public class FileSwarmTests : IDisposable
 		Assert.Equal(new[] { files[2], files[1] }, seen);
 		Assert.True(swarm.HasFiles);
 	}
+
+	[Fact]
+	public void ALimitedTouchLeavesTheEntriesBeyondTheLimitForTheNextRun()
+	{
+		var swarm = new FileSwarmServiceProvider().OpenFileSwarm("limit");
+		var files = new[] { NewFile("a"), NewFile("b"), NewFile("c") };
+		foreach (var f in files)
+			swarm.AttachFile(f);
+
+		var seen = new List<string>();
+		var options = new FileSwarmOperationOptions { FileCountLimit = 2, CustomAction = seen.Add };
+		swarm.TouchFiles(options);
+		Assert.True(swarm.HasFiles);
+		swarm.TouchFiles(options);
+
+		Assert.Equal(new[] { files[1], files[0], files[2] }, seen);
+		Assert.False(swarm.HasFiles);
+	}
 }
