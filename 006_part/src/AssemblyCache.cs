@@ -34,7 +34,7 @@ sealed class AssemblyCache
 
     internal string GetCultureName() => GetString(8);
 
-    internal byte[] GetPublicKey() => GetByteArray(1);
+    internal byte[] GetPublicKey() => GetByteArray(0);
 
     /// <summary>
     /// Display name flags are passed as 167 on both calls so the probed size matches the filled
