@@ -906,6 +906,8 @@ internal abstract partial class AssemblyFormat : ResolverBase
                 {
                     text = GetTypeName(ownerNode);
                     record.Add(text);
+                    state.fieldRows.Clear();
+                    state.propertyRows.Clear();
                 }
                 else
                 {
