@@ -158,9 +158,9 @@ readonly partial struct ByteSegment : IEquatable<ByteSegment>
         if (Length != values.Length)
             return false;
 
-        // With the same buffer, segments are equal only at the same offset, unless both are empty.
-        if (ReferenceEquals(Buffer, values.Buffer))
-            return Length == 0 || Offset == values.Offset;
+        // With the same buffer, segments at the same offset are equal, as are two empty ones.
+        if (ReferenceEquals(Buffer, values.Buffer) && (Length == 0 || Offset == values.Offset))
+            return true;
 
         if (Buffer is null || values.Buffer is null)
             return false;
