@@ -61,13 +61,14 @@ static partial class DirectoryScanner
                     var to = versionInterval.To.Kind == IntervalBoundaryKind.Inclusive ?
                         string.Format(@"{0}", toVersion) :
                         toVersion.Minor == 0 ? string.Format(@"{0}", toVersion.Major - 1) : string.Format(@"{0}.{1}", toVersion.Major, toVersion.Minor - 1);
-                    searchPattern = GetCommonPrefix(from, to) + "*";
+                    var prefix = GetCommonPrefix(from, to);
+                    searchPattern = prefix.Substring(0, prefix.LastIndexOf('.') + 1) + "*";
                 }
             }
         }
 
         if (searchPattern == null)
-            searchPattern = "[ZA]";
+            searchPattern = "*";
 
         // The pattern only narrows the listing; each name must still parse as a semantic version
         // that falls inside the interval.
