@@ -113,10 +113,10 @@ internal sealed partial class ManifestScanner
             return null;
 
         var identifier = tfm.GetIdentifier();
-        // Only .NETFramework and .NETCoreApp get a name prefix; every other identifier gives null,
+        // Only .NETFramework and .NETCoreApp get a name; every other identifier gives null,
         // which makes ResolveName throw.
-        return (identifier == ".NETFramework" ? ".NETFramework,Version=v" :
-            (identifier == ".NETCoreApp" ? ".NETCoreApp,Version=v" : null));
+        return (identifier == ".NETFramework" ? ".NETFramework,Version=v" + tfm.GetVersion().ToString() :
+            (identifier == ".NETCoreApp" ? ".NETCoreApp,Version=v" + tfm.GetVersion().ToString() : null));
     }
 
     #endregion
@@ -453,9 +453,11 @@ internal sealed partial class ManifestScanner
         }
 
         reader.ReadStartElement();
+        bool advanced;
 
         while (reader.NodeType != XmlNodeType.EndElement)
         {
+            advanced = false;
             switch (reader.NodeType)
             {
                 case XmlNodeType.Text:
@@ -533,14 +535,15 @@ internal sealed partial class ManifestScanner
                         }
                     }
 
-                    // Text inside a child element is consumed up to its end tag, so the loop's
-                    // next Read lands on the following sibling.
+                    // Text inside a child element is consumed up to its end tag, which leaves the
+                    // reader on the following sibling, so Read is not called for that pass.
                     if (!reader.IsEmptyElement)
                     {
                         reader.ReadString();
 
                         // </Whatever>
                         reader.ReadEndElement();
+                        advanced = true;
                     }
 
                     break;
@@ -551,7 +554,7 @@ internal sealed partial class ManifestScanner
                     throw new XmlException(string.Format(MessageResources.XmlInvalidTokenTypeReadExceptionMessage(), reader.Name, reader.NodeType));
             }
 
-            if (!reader.Read())
+            if (!advanced && !reader.Read())
                 break;
         }
 
