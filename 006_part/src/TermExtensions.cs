@@ -331,7 +331,7 @@ internal static partial class TermExtensions {
                 }
                 DesignNode child = attribute as DesignNode;
                 if (child != null) {
-                    TypeSymbol found = FindByName(child, name);
+                    TypeSymbol found = FindInAttributes(child, name);
                     if (found != null) {
                         return found;
                     }
@@ -341,6 +341,23 @@ internal static partial class TermExtensions {
         node = node.GetParent() as DesignNode;
         if (node != null) {
             return FindByName(node, name);
+        }
+        return null;
+    }
+    private static TypeSymbol FindInAttributes(DesignNode node, string name) {
+        if (node.HasAttributes()) {
+            foreach (TypeSymbol attribute in System.Linq.Enumerable.Select<TypeBinding, TypeSymbol>(node.GetAttributes(), TermExtensions.SelectorCache.CachedSelector ?? (TermExtensions.SelectorCache.CachedSelector = new System.Func<TypeBinding, TypeSymbol>(TermExtensions.SelectorCache.Instance.SelectTerm)))) {
+                if (attribute.GetFullNameValue() == name) {
+                    return attribute;
+                }
+                DesignNode child = attribute as DesignNode;
+                if (child != null) {
+                    TypeSymbol found = FindInAttributes(child, name);
+                    if (found != null) {
+                        return found;
+                    }
+                }
+            }
         }
         return null;
     }
