@@ -314,7 +314,7 @@ internal partial class TypeSymbol
         // type's own namespace and name are appended to it. The parent chain is walked recursively
         // up to the outermost type.
         if (HasParent())
-            return wsn!.ResolveName(separator) + StringTable2.pzc(1680879523) + BuildSimpleFullName();
+            return wsn!.ResolveName(separator) + (separator ?? StringTable2.pzc(1680879523)) + BuildSimpleFullName();
 
         if (string.IsNullOrEmpty(name))
             return Name;
