@@ -29,17 +29,19 @@ internal static class ExternalCommand
             psi.RedirectStandardOutput = true;
             psi.StandardOutputEncoding = Encoding.Default;
 
-            // The handlers run on thread-pool threads and share one unsynchronized StringBuilder.
+            // The handlers run on thread-pool threads and share one StringBuilder, guarded by a lock.
             process.ErrorDataReceived += (sender, e) =>
             {
                 // A null Data value marks end of stream and is ignored.
                 if (e.Data != null)
-                    output.AppendLine(e.Data);
+                    lock (output)
+                        output.AppendLine(e.Data);
             };
             process.OutputDataReceived += (sender, e) =>
             {
                 if (e.Data != null)
-                    output.AppendLine(e.Data);
+                    lock (output)
+                        output.AppendLine(e.Data);
             };
 
             try
