@@ -29,6 +29,23 @@ internal static partial class NativeMethods
 
     #endregion
 
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct Win32FindData
+    {
+        public uint FileAttributes;
+        public System.Runtime.InteropServices.ComTypes.FILETIME CreationTime;
+        public System.Runtime.InteropServices.ComTypes.FILETIME LastAccessTime;
+        public System.Runtime.InteropServices.ComTypes.FILETIME LastWriteTime;
+        public uint FileSizeHigh;
+        public uint FileSizeLow;
+        public uint Reserved0;
+        public uint Reserved1;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+        public string FileName;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
+        public string AlternateFileName;
+    }
+
     /// <summary>
     /// Method order must match the native vtable exactly; reordering or removing any member shifts
     /// every later call to the wrong slot.
@@ -45,7 +62,7 @@ internal static partial class NativeMethods
             [MarshalAs(UnmanagedType.LPWStr), Out]
             StringBuilder file,
             int maxPath,
-            out nint findData,
+            out Win32FindData findData,
             int flags);
 
         void GetIDList(out nint idList);
