@@ -82,7 +82,7 @@ internal static class ProcessRunner
         if (s == null)
             return EmptyArgument();
 
-        var sb = new StringBuilder("\"");
+        var sb = new StringBuilder("@\"");
         sb.AppendLine();
 
         for (int i = 0; i < s.Length; i++)
@@ -99,7 +99,7 @@ internal static class ProcessRunner
             sb.Append(ch);
         }
 
-        return sb.AppendLine().Append('\"').ToString();
+        return sb.AppendLine().Append("\"@").ToString();
     }
 
     public static string EmptyArgument() => "$null";
