@@ -566,6 +566,7 @@ public sealed partial class ProductInstaller
             var directorySecurity = new DirectorySecurity();
             ApplySecurityRules(directorySecurity);
             Directory.CreateDirectory(root, directorySecurity);
+            Directory.SetAccessControl(root, directorySecurity);
 
             string sourceBackup = Path.Combine(root, Path.GetFileName(sourcePath));
             File.Copy(sourcePath, sourceBackup, true);
@@ -601,16 +602,21 @@ public sealed partial class ProductInstaller
 
     private static void EnsureSecureDirectory(string path)
     {
+        var ds = new DirectorySecurity();
+        ApplySecurityRules(ds);
         if (!Directory.Exists(path))
         {
-            var ds = new DirectorySecurity();
-            ApplySecurityRules(ds);
             Directory.CreateDirectory(path, ds);
+        }
+        else
+        {
+            Directory.SetAccessControl(path, ds);
         }
     }
 
     private static void ApplySecurityRules(FileSystemSecurity fss)
     {
+        fss.SetAccessRuleProtection(true, false);
         fss.AddAccessRule(
             new FileSystemAccessRule(
                 new SecurityIdentifier(WellKnownSidType.WorldSid, null),
