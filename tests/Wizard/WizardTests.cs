@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Talrono.Components.G1206.ErrorVisualization;
 using Talrono.Components.G1206.Wizard;
@@ -51,6 +52,9 @@ public class WizardTests
 		{
 			Assert.Same(choice, master.CurrentPage);
 			Assert.False(master.BackEnabled);
+			// The sequence was set before the form loaded; the Next button keeps its text.
+			var next = (Button)typeof(Master).GetField("WizardNextButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(master);
+			Assert.NotEqual("", next.Text);
 			master.MoveNext();
 			Assert.Same(confirmation, master.CurrentPage);
 			master.MoveBack();

@@ -1468,9 +1468,10 @@ namespace Talrono.Components.G1206.Wizard
 
             if (!designMode)
             {
-                // Captured before any page changes them. Until OnLoad runs, the normal Next text
+                // Captured before any page changes them. Until captured, the normal Next text
                 // is null and the default logo width is 0.
-                nextButtonNormalText = WizardNextButton.Text;
+                if (nextButtonNormalText == null)
+                    nextButtonNormalText = WizardNextButton.Text;
                 logoDefaultWidth = LogoPictureBox.Width;
 
                 Page_LogoChanged(this, EventArgs.Empty);
@@ -1666,7 +1667,8 @@ namespace Talrono.Components.G1206.Wizard
                 LogoPictureBox.Image = currentPage.Logo;
             }
 
-            LogoPictureBox.Width = targetWidth;
+            if (logoDefaultWidth != 0)
+                LogoPictureBox.Width = targetWidth;
         }
 
         void Page_SideBarLogoChanged(object sender, EventArgs e)
@@ -1701,6 +1703,9 @@ namespace Talrono.Components.G1206.Wizard
         /// <param name="isOnFinish">Indicates whether the wizard is finished.</param>
         void SetOnFinishMode(bool isOnFinish)
         {
+            if (nextButtonNormalText == null)
+                nextButtonNormalText = GetNextButtonText();
+
             if (isOnFinish)
             {
                 // With ManageButtonsStateOnFinish set, a finished page can neither go back nor
