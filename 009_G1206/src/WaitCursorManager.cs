@@ -10,6 +10,7 @@ sealed class WaitCursorManager : IMessageFilter
     static CursorSwitcher _switcher = new CursorSwitcher(Cursors.WaitCursor, false);
     static EventHandler _idleHandler = new EventHandler(OnApplicationIdle);
     static WaitCursorManager _instance = new WaitCursorManager();
+    static bool _registered;
 
     const int WM_NCLBUTTONDOWN = 0xA1;
 
@@ -25,17 +26,19 @@ sealed class WaitCursorManager : IMessageFilter
     public static void SetCursor(Cursor cursor)
     {
         // Handlers are added or removed only when the cursor switches between null and non-null.
-        // Repeated calls therefore never register twice, and the auto-release flag serves as the
+        // Repeated calls therefore never register twice, and _registered holds the
         // registered state.
-        if (cursor != null && !_switcher.GetAutoRelease())
+        if (cursor != null && !_registered)
         {
             Application.Idle += _idleHandler;
             Application.AddMessageFilter(_instance);
+            _registered = true;
         }
-        else if (cursor == null && _switcher.GetAutoRelease())
+        else if (cursor == null && _registered)
         {
             Application.Idle -= _idleHandler;
             Application.RemoveMessageFilter(_instance);
+            _registered = false;
         }
 
         _switcher.SetActiveCursor(cursor);
