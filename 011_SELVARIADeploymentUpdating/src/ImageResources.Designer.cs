@@ -21,7 +21,7 @@ namespace SELVARIA.Deployment.Updating {
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Resources.ResourceManager GetResourceManager() {
             if ((resourceMan == null)) {
-                global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("SELVARIA.Deployment.Updating.Strings", typeof(ImageResources).Assembly);
+                global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("SELVARIA.Deployment.Updating.ImageResources", typeof(ImageResources).Assembly);
                 resourceMan = temp;
             }
             return resourceMan;
