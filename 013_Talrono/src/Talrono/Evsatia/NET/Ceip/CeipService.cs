@@ -544,9 +544,11 @@ namespace Talrono.Evsatia.NET.Ceip
                 isTrackingEnabled = m_TrackingEnabled;
                 m_TrackingEnabled = false;
 
-                // Only the error cache is cleared here. The feature and event caches keep their
-                // entries across sessions within the same process.
+                // The error, feature and event caches are cleared here, so each session starts
+                // with empty caches.
                 m_ErrorCache = null;
+                m_FeatureUsageCache = null;
+                m_EventId = null;
             }
 
             // No writer means nothing was ever logged, for example because tracking was off from
@@ -1069,8 +1071,8 @@ namespace Talrono.Evsatia.NET.Ceip
 
                 lock (m_SyncRoot)
                 {
-                    // Feature names are deduplicated per process, because this cache is never
-                    // cleared between sessions.
+                    // Feature names are deduplicated per session, because this cache is cleared
+                    // in FinalizeSession.
                     m_FeatureUsageCache ??= new HashSet<string?>(StringComparer.Ordinal);
 
                     if (!m_FeatureUsageCache.Add(feature))
