@@ -71,9 +71,10 @@ public class CeipTests
 	[Fact]
 	public void EventDataIsFlattenedAndReadBackThroughTheConverters()
 	{
-		var data = CeipSerialization.ToHashtable(new { Name = "x", Version = new Version(1, 2), Missing = (string)null, Nested = new { Count = 3 } });
-		Assert.Equal(new[] { "Name", "Nested", "Version" }, data.Keys.Cast<string>().OrderBy(k => k));
+		var data = CeipSerialization.ToHashtable(new { Name = "x", Version = new Version(1, 2), Missing = (string)null, Nested = new { Count = 3 }, Day = DayOfWeek.Monday });
+		Assert.Equal(new[] { "Day", "Name", "Nested", "Version" }, data.Keys.Cast<string>().OrderBy(k => k));
 		Assert.Equal(3, ((Hashtable)data["Nested"])["Count"]);
+		Assert.Equal(DayOfWeek.Monday, data["Day"]);
 
 		var json = JsonSerializer.Serialize(new Hashtable { ["a"] = 1, ["b"] = new Hashtable { ["c"] = "d" } }, CeipSerialization.JsonSerializerOptions);
 		var back = JsonSerializer.Deserialize<Hashtable>(json, CeipSerialization.JsonSerializerOptions);

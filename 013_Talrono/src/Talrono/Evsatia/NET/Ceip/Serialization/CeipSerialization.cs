@@ -76,9 +76,12 @@ namespace Talrono.Evsatia.NET.Ceip.Serialization
             if (valueTypeOrActual != null)
             {
                 var primitiveTypes = _PrimitiveTypes;
-                // Primitives and the listed value types are stored as-is; anything else is
-                // flattened recursively. An object graph with a cycle recurses without end.
-                if (!(valueTypeOrActual.IsPrimitive || primitiveTypes.Contains(valueTypeOrActual)))
+                var actualType = value.GetType();
+                // Primitives, enums and the listed value types (declared or runtime) are stored
+                // as-is; anything else is flattened recursively. An object graph with a cycle
+                // recurses without end.
+                if (!(valueTypeOrActual.IsPrimitive || primitiveTypes.Contains(valueTypeOrActual)
+                    || actualType.IsPrimitive || actualType.IsEnum || primitiveTypes.Contains(actualType)))
                 {
                     var dict = ToHashtable(value);
                     if (dict.Count == 0)
