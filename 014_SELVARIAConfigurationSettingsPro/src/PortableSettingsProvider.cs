@@ -52,9 +52,9 @@ namespace SELVARIA.Configuration.SettingsProviders
 
             if (!IsRoaming(property))
             {
-                var machineName = Environment.MachineName;
+                var machineName = XmlConvert.EncodeLocalName(Environment.MachineName);
 
-                // The machine name is used directly as an XPath expression and element name.
+                // The encoded machine name is used as an XPath expression and element name.
                 var machineNode = node.SelectSingleNode(machineName);
                 if (machineNode == null)
                 {
