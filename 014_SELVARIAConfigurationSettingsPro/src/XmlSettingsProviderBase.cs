@@ -312,8 +312,8 @@ namespace SELVARIA.Configuration.SettingsProviders
                 var valueName = context[SettingsContextKeys.CollapsedPropertyPath] as string;
                 if (!string.IsNullOrEmpty(valueName))
                 {
-                    // The combined path is also passed to CreateElement, so a "/" in it would be
-                    // an invalid element name.
+                    // The combined path is created one element per segment, since a "/" is not
+                    // valid in an element name.
                     nodeName = nodeName + "/" + valueName;
                 }
 
@@ -321,14 +321,17 @@ namespace SELVARIA.Configuration.SettingsProviders
                 // Settings node.
                 //
 
-                var settingsNode = node.SelectSingleNode(nodeName);
-                if (settingsNode == null)
+                foreach (var name in nodeName.Split('/'))
                 {
-                    settingsNode = node.OwnerDocument!.CreateElement(nodeName);
-                    node.AppendChild(settingsNode);
-                }
+                    var settingsNode = node.SelectSingleNode(name);
+                    if (settingsNode == null)
+                    {
+                        settingsNode = node.OwnerDocument!.CreateElement(name);
+                        node.AppendChild(settingsNode);
+                    }
 
-                node = settingsNode;
+                    node = settingsNode;
+                }
             }
         }
 
@@ -489,6 +492,7 @@ namespace SELVARIA.Configuration.SettingsProviders
                 }
                 catch (XmlException)
                 {
+                    document = new XmlDocument();
                 }
             }
 

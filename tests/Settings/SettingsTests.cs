@@ -88,6 +88,15 @@ public class SettingsTests : IDisposable
 		var version = typeof(General).Assembly.GetName().Version!.ToString();
 		var file = Directory.GetFiles(m_Folder, "General.config", SearchOption.AllDirectories).Single();
 		Assert.Equal(version, Path.GetFileName(Path.GetDirectoryName(file)));
+
+		// A file cut short after its declaration reads as defaults and is written anew.
+		File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><Priority>5");
+		StartAfresh();
+		Assert.Equal(0, ProductSettings.General.Priority);
+		ProductSettings.General.Priority = 4;
+		ProductSettings.General.Save(true);
+		StartAfresh();
+		Assert.Equal(4, ProductSettings.General.Priority);
 	}
 
 	[Fact]
