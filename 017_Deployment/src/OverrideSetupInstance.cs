@@ -18,7 +18,8 @@ sealed class OverrideSetupInstance(string baseDirectory, IProductSetupInstance? 
         if (parent != null)
         {
             var parentFilePath = parent.ResolvePath(path);
-            if (!parentFilePath.Equals(filePath, FileSystem.PathComparison) && FileSystem.EntryExists(parentFilePath))
+            if (parentFilePath != null && !parentFilePath.Equals(filePath, FileSystem.PathComparison) &&
+                FileSystem.EntryExists(parentFilePath))
                 filePath = parentFilePath;
         }
 

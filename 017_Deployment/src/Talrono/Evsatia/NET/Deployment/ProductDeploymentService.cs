@@ -69,7 +69,8 @@ namespace Talrono.Evsatia.NET.Deployment
         ProductDeploymentKind DetermineDeploymentKind()
         {
             // Development is never returned here; only NuGet or Installation.
-            if (IsNuGetPackagePath(DeploymentPath, true))
+            _ = DeploymentPath;
+            if (nugetPackagePath != null && IsNuGetPackagePath(nugetPackagePath, true))
                 return ProductDeploymentKind.NuGet;
 
             return ProductDeploymentKind.Installation;
@@ -155,9 +156,9 @@ namespace Talrono.Evsatia.NET.Deployment
                 if (DeploymentKind != ProductDeploymentKind.NuGet)
                     return default;
 
-                // The package folder name sits one level above the deployment path, e.g.
+                // The package folder name sits one level above the package content path, e.g.
                 // "evsatia.net.tools.2023.4.0".
-                var dn = Path.GetFileName(Path.GetDirectoryName(DeploymentPath))!;
+                var dn = Path.GetFileName(Path.GetDirectoryName(nugetPackagePath ?? DeploymentPath))!;
 
                 // After the prefix is stripped, "2023.4.0" parses to version 2023.4.0; an
                 // unparsable name gives null.
@@ -258,7 +259,7 @@ namespace Talrono.Evsatia.NET.Deployment
             var futurePath = futureInstance.ResolvePath(relativePath);
             var currentPath = CurrentSetupInstance.ResolvePath(relativePath);
             // An identical resolved path means the future layout adds nothing.
-            if (futurePath.Equals(currentPath, FileSystem.PathComparison))
+            if (futurePath == null || futurePath.Equals(currentPath, FileSystem.PathComparison))
                 return default;
 
             // The future path is returned only when a file or directory actually exists there.
