@@ -49,7 +49,7 @@ static partial class ToolDiscovery
                             var probeFlags = ProbeFlags.None;
 
                             string? shellPath = "pwsh";
-                            if (!File.Exists(shellPath))
+                            if (!File.Exists(Path.Combine(rootPath, shellPath)))
                             {
                                 // The fallback shell found on the search path sets the Environment
                                 // flag.
