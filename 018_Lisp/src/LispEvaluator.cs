@@ -87,7 +87,7 @@ static partial class LispEvaluator
         {
             // The empty case: strict mode throws, lenient mode yields null.
             if (EnumerableExtensions.HasAnyElement(sequence))
-                return sequence.Select(x => EvaluateValue(x, e)).Last();
+                return sequence.Select(x => EvaluateValue(x, e)).ToList().Last();
 
             if (strict)
                 throw new LispException(ResourceStrings.GetString(-1465056043));
@@ -380,12 +380,17 @@ static partial class LispEvaluator
     private static Expression EvalSetExpression(Symbol target, object value, LispEnvironment e, bool assignExisting)
     {
         var name = target.GetName();
-        if (assignExisting)
-            LispFunctions.SetSymbol(name, value, e);
-        else
-            LispFunctions.DefineSymbol(name, value, e);
+        Func<LispEnvironment, object> assign = env =>
+        {
+            if (assignExisting)
+                LispFunctions.SetSymbol(name, value, env);
+            else
+                LispFunctions.DefineSymbol(name, value, env);
 
-        return EvalExpression((object)null, e);
+            return null;
+        };
+
+        return Expression.Invoke(Expression.Constant(assign), EnvironmentParameter);
     }
 
     static Expression EvalDefinitionsExpression(IEnumerable<object> list, LispEnvironment e)

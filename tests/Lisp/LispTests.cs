@@ -44,10 +44,23 @@ public class LispTests
 	}
 
 	[Fact]
+	public void EveryFormOfABodyRunsAndAnAssignmentRunsOnlyWhereItIsReached()
+	{
+		var machine = Machine();
+		Assert.Equal(6, machine.Evaluate("((lambda (x) (define y 5) (+ x y)) 1)"));
+		Assert.Equal(1, machine.Evaluate("(define n 1) (if (< 2 1) (set! n 2) 0) n"));
+
+		// set! in a child machine changes the parent's binding, not a copy in the child.
+		new LispMachine(machine).Evaluate("(set! n 3)");
+		Assert.Equal(3, machine.Evaluate("n"));
+	}
+
+	[Fact]
 	public void TheTemplateRemovesTheVariablesOfItsText()
 	{
 		var machine = Machine();
 		Assert.Equal("3", LispTemplate.Evaluate("sum: @(+ 1 2)@", machine));
+		Assert.Equal(" end", LispTemplate.Evaluate("@(+ 1 2)@ end", machine));
 		Assert.DoesNotContain(machine.Environment, entry => entry.Value is object[]);
 	}
 
