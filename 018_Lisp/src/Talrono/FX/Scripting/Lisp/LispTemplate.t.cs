@@ -83,7 +83,16 @@ namespace Talrono.FX.Scripting.Lisp
 
             IEnumerable<object?> Execute()
             {
-                yield return a;
+                if (a is object[] array)
+                {
+                    foreach (var element in array)
+                        foreach (var x in Evaluate(element))
+                            yield return x;
+                }
+                else
+                {
+                    yield return a;
+                }
             }
         }
 
