@@ -165,9 +165,9 @@ static class JsonEscaper
 
     public static string EscapeToString(string s, char quote, bool appendQuotes)
     {
-        // An initial capacity is taken from parsing s; otherwise it is 16. It is only a buffer
+        // An initial capacity is taken from the length of s; otherwise it is 16. It is only a buffer
         // size hint.
-        int? length = StringHelpers.ParseNullableInt(s);
+        int? length = s != null ? (int?)s.Length : null;
         using (var sw = StringHelpers.CreateStringWriter(length.HasValue ? length.Value : 16))
         {
             // Any quote other than the double quote selects the single-quote table.
