@@ -14,7 +14,7 @@ internal static class StringHelpers
     {
         if (s == null)
             return null;
-        return s.Length;
+        return int.Parse(s, NumberStyles.Integer, CultureInfo.InvariantCulture);
     }
 
     /// <summary>
