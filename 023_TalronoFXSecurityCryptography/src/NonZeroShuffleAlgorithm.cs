@@ -47,9 +47,10 @@ namespace Talrono.FX.Security.Cryptography
         {
             CheckObjectState();
 
-            // A list of 0 or 1 items can never change order, so the loop below never ends for such
-            // input.
+            // A list of 0 or 1 items can never change order, so such input is left as it is.
             int count = list.Count;
+            if (count < 2)
+                return;
 
             // Shuffle the sequence in such a way that sequence has a changed position for at least one of its items.
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using Talrono.FX.Security.Cryptography;
 using Xunit;
 
@@ -46,6 +47,19 @@ public class CryptographyTests
 		var shuffled = shuffle.Shuffle(items, rng).ToArray();
 		Assert.NotEqual(items, shuffled);
 		Assert.Equal(items, shuffled.OrderBy((i) => i));
+
+		// One item has no other order; it comes back as it is.
+		var single = Task.Run(() => shuffle.Shuffle(new[] { 7 }, rng).ToArray());
+		Assert.True(single.Wait(5000));
+		Assert.Equal(new[] { 7 }, single.Result);
+	}
+
+	[Fact]
+	public void ARangeWiderThanInt32MaxValueStaysInItsBounds()
+	{
+		using var rng = new MersenneTwisterManaged(1);
+		for (int i = 0; i < 100; i++)
+			Assert.InRange(rng.Next(-2000000000, 2000000000), -2000000000, 1999999999);
 	}
 
 	[Fact]
