@@ -97,9 +97,9 @@ namespace Talrono.FX.Security.Cryptography
                 throw new ArgumentOutOfRangeException();
             if (minValue == maxValue)
                 return minValue;
-            // maxValue - minValue overflows Int32 when the range is wider than Int32.MaxValue, for
+            // The width is computed as Int64 because it can exceed Int32.MaxValue, for
             // example from Int32.MinValue to Int32.MaxValue.
-            return (Int32)(NextDouble(rng) * (maxValue - minValue)) + minValue;
+            return (Int32)((Int64)(NextDouble(rng) * ((Int64)maxValue - minValue)) + minValue);
         }
 
         /// <summary>
