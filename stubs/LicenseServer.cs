@@ -1,4 +1,4 @@
-// Stand-in for the license server that AuthenticationService (001_Forms/src/IceDragon.Web.cs)
+// Stand-in for the license server that AuthenticationService (src/IceDragon.Web.cs)
 // calls over SOAP; the real server can't be had. It listens on this machine at the address of the
 // setting LicenseServiceUrl and refuses every call with a SOAP fault, so no license is ever
 // authenticated, renewed or given back through it.

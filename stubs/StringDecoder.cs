@@ -1,5 +1,5 @@
 // Stand-in for the obfuscator's string decoder `StringDecoder` that 019_Json and 020_Dom call
-// (`Decode`, `LookupString`). Its decoder (020_Dom/src/StringDecoder.cs) reads an encrypted
+// (`Decode`, `LookupString`). Its decoder (src/StringDecoder.cs) reads an encrypted
 // resource that is not in the tree; like the other string tables, each key gives the text
 // "S<number>" and nothing is decoded.
 

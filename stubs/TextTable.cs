@@ -1,4 +1,4 @@
-// Stand-in for the lookups of the obfuscator's string table `TextTable` (007_Installer/src/TextTable.cs
+// Stand-in for the lookups of the obfuscator's string table `TextTable` (src/TextTable.cs
 // holds only its fields): `jt` and `GetString`. Like the other string tables, each key gives the
 // text "S<number>"; nothing is decoded.
 

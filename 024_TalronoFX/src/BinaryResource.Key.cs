@@ -1,6 +1,0 @@
-// The rest of BinaryResource (006_part/src/BinaryResource.cs): the setter of its public key or
-// token.
-internal sealed partial class BinaryResource
-{
-  void oez(byte[] value) => publicKey = value;
-}

@@ -1,8 +1,0 @@
-// The rest of SortableEntry2 (006_part/src/SortableEntry2.cs): the key that entries sort by.
-internal sealed partial class SortableEntry2
-{
-  /// <summary>
-  /// An entry's sort key: its order.
-  /// </summary>
-  static uint ocs(SortableEntry2 entry) => entry.order;
-}

@@ -1,0 +1,6 @@
+// The rest of BinaryResource (src/BinaryResource.cs): the setter of its public key or
+// token.
+internal sealed partial class BinaryResource
+{
+  void oez(byte[] value) => publicKey = value;
+}
