@@ -7,7 +7,7 @@ using Microsoft.Win32;
 using Talrono.FX.Math.Intervals;
 using RA = System.Runtime.InteropServices.Architecture;
 
-// The rest of FrameworkDetection (007_Installer/src/FrameworkDetection*.cs): the registry probes
+// The rest of FrameworkDetection (the other src/FrameworkDetection*.cs): the registry probes
 // behind Enumerate. Each architecture entry (Win32Entry, X64Entry, Arm64Entry) names the setup
 // key of the frameworks in its registry view; under it each release has its key ("v4\Full",
 // "v3.5", "v2.0.50727", ...) with the folder of its binaries ("InstallPath") and, from 4.5 on, the

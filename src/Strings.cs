@@ -1,6 +1,6 @@
 /// <summary>
-/// The messages of 001_Forms' own classes (the resource class that their resource file would have
-/// generated).
+/// The messages of the global-namespace classes (the resource class that their resource file would
+/// have generated).
 /// </summary>
 static class Strings
 {

@@ -1,5 +1,5 @@
-// Stand-in for the lookups of the obfuscator's string table `ResourceStrings` that 017_Deployment
-// and 018_Lisp call (`Get`, `GetString`). Its decoder (src/ResourceStrings.cs) reads a resource that
+// Stand-in for the lookups of the obfuscator's string table `ResourceStrings` that the deployment
+// and Lisp code call (`Get`, `GetString`). Its decoder (src/ResourceStrings.cs) reads a resource that
 // is not in the tree; like the other string tables, each key gives the text "S<number>" and
 // nothing is decoded.
 

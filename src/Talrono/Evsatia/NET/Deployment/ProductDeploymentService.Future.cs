@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace Talrono.Evsatia.NET.Deployment
 {
-	// The rest of ProductDeploymentService (017_Deployment/src/Talrono/Evsatia/NET/Deployment/
+	// The rest of ProductDeploymentService (src/Talrono/Evsatia/NET/Deployment/
 	// ProductDeploymentService.cs): the test that an SDK of the operating system carries the
 	// future layout.
 	public sealed partial class ProductDeploymentService
