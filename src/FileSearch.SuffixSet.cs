@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-// The rest of FileSearch.SuffixSet (src/FileSearch.2.cs): the suffixes it appends.
+// The rest of FileSearch.SuffixSet (src/FileSearch.Enumeration.cs): the suffixes it appends.
 static partial class FileSearch
 {
 	sealed partial class SuffixSet

@@ -5,7 +5,7 @@ using System.Linq;
 using Talrono.FX.IO.Vfs;
 using Talrono.FX.Math.Intervals;
 
-// The rest of InstallationLocator (src/InstallationLocator.cs, .2.cs): turning the
+// The rest of InstallationLocator (src/InstallationLocator.cs, .Sources.cs): turning the
 // places found into SDK candidates, and the checks and path forms they use.
 static partial class InstallationLocator
 {

@@ -4,7 +4,7 @@ using System.IO;
 using Microsoft.Win32;
 using Talrono.FX.Math.Intervals;
 
-// The rest of ReleaseCatalog (src/ReleaseCatalog.cs, .2.cs): reading a release from
+// The rest of ReleaseCatalog (src/ReleaseCatalog.cs, .RegisteredReleases.cs): reading a release from
 // its registry key.
 static partial class ReleaseCatalog
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-// The rest of ToolDiscovery (src/ToolDiscovery.cs, ToolDiscovery.2.cs): the probe
+// The rest of ToolDiscovery (src/ToolDiscovery.cs, ToolDiscovery.ProbeEnumerator.cs): the probe
 // catalogs and the enumerator plumbing around ProbeEnumerator.MoveNext.
 static partial class ToolDiscovery
 {

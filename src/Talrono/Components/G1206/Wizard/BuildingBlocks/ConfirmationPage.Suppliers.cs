@@ -1,24 +1,5 @@
 using System.Collections.Generic;
 
-namespace Talrono.Components.G1206.Wizard
-{
-    public enum PageLayout
-    {
-        /// <summary>
-        /// Use interior page layout with a header.
-        /// </summary>
-        Interior,
-        /// <summary>
-        /// Use exterior page layout without a header.
-        /// </summary>
-        Exterior,
-        /// <summary>
-        /// Do not use any page layout.
-        /// </summary>
-        None
-    };
-}
-
 namespace Talrono.Components.G1206.Wizard.BuildingBlocks
 {
     public partial class ConfirmationPage : Page

@@ -1,6 +1,0 @@
-/// <summary>
-/// Holds no members here.
-/// </summary>
-static class IndexFilters
-{
-}
