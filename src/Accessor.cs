@@ -1,9 +1,9 @@
 internal sealed class Accessor : EntryBase
 {
-  private readonly bka entry;
+  private readonly AccessorName entry;
 
   public Accessor(string name)
   {
-    this.entry = new bka(name);
+    this.entry = new AccessorName(name);
   }
 }

@@ -1,9 +1,9 @@
 /// <summary>
 /// The name record of an accessor entry.
 /// </summary>
-internal sealed class bka
+internal sealed class AccessorName
 {
-    public bka(string name)
+    public AccessorName(string name)
     {
         this.name = name;
     }
