@@ -1,7 +1,7 @@
-internal sealed class ArrayNode : baf
+internal sealed class ArrayNode : SignatureNode
 {
   public Slot2[] slots;
-  public baf element;
+  public SignatureNode element;
 
   public ArrayNode()
     : base((ConstantType) 16)

@@ -2,9 +2,9 @@
 /// The base of the signature nodes that the metadata writer lays out, known by their element
 /// type.
 /// </summary>
-internal abstract class baf
+internal abstract class SignatureNode
 {
-    protected baf(ConstantType kind)
+    protected SignatureNode(ConstantType kind)
     {
         this.kind = kind;
     }
