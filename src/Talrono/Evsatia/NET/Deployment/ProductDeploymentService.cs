@@ -231,7 +231,7 @@ namespace Talrono.Evsatia.NET.Deployment
         /// </summary>
         static Guid CreateDeploymentId()
         {
-            return du.dv.tc();
+            return DeploymentIdProvider.Default.GetDeploymentId();
         }
 
         /// <summary>

@@ -7,13 +7,13 @@ using Talrono.Evsatia.NET.Deployment;
 /// Source of the deployment ID: one ID per deployment folder, the same on every run (a name-based
 /// GUID made from the folder's full path).
 /// </summary>
-static class du
+static class DeploymentIdProvider
 {
-	public static readonly DeploymentIdSource dv = new();
+	public static readonly DeploymentIdSource Default = new();
 
 	public sealed class DeploymentIdSource
 	{
-		public Guid tc()
+		public Guid GetDeploymentId()
 		{
 			var path = ProductDeploymentService.Default.DeploymentPath;
 			using var md5 = MD5.Create();
