@@ -9,7 +9,7 @@ internal sealed class BinaryPayload : ResourceNode
     private readonly byte[] bytes;
 
     public BinaryPayload(byte[] a)
-        : base(ihi.Binary)
+        : base(ResourceNodeKind.Binary)
     {
         bytes = a;
     }

@@ -14,7 +14,7 @@ internal abstract class ResourceNode
 	/// <summary>
 	/// A node made with its kind (BinaryPayload); nothing reads the kind back, so it is not kept.
 	/// </summary>
-	protected ResourceNode(ihi kind)
+	protected ResourceNode(ResourceNodeKind kind)
 	{
 	}
 
