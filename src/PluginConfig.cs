@@ -16,7 +16,7 @@ internal sealed partial class PluginConfig
 
 	private bool enabled;
 
-	private PluginConfig.asr state;
+	private PluginConfig.State state;
 
 	private TermNameSource termNames;
 
