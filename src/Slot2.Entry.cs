@@ -3,7 +3,7 @@ internal sealed partial class Slot2
     /// <summary>
     /// What a signature slot holds besides its token.
     /// </summary>
-    internal struct bnx
+    internal struct Entry
     {
     }
 }
