@@ -5,7 +5,7 @@ using Talrono.FX.AppModel;
 /// <summary>
 /// Encodes only a coarse date: a fixed marker, the year, and the quarter index.
 /// </summary>
-internal sealed class DateTimeSerializer : IHkcEncoder
+internal sealed class DateTimeSerializer : IAppEventEncoder
 {
     public static readonly DateTimeSerializer Instance = new DateTimeSerializer();
 

@@ -3,7 +3,7 @@ using Talrono.FX.AppModel;
 /// <summary>
 /// Encodes an application event as bytes (DateTimeSerializer writes its date).
 /// </summary>
-internal interface IHkcEncoder
+internal interface IAppEventEncoder
 {
     byte[] Encode(AppEventBase appEvent);
 }
