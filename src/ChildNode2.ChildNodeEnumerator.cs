@@ -6,7 +6,7 @@ internal sealed partial class ChildNode2
 {
     /// <summary>
     /// The lazy sequence of a node's children that GetChildren gives: it reads the node's list
-    /// (afpx) as it goes, so children added meanwhile show up; a node without a list has none.
+    /// (m_Node) as it goes, so children added meanwhile show up; a node without a list has none.
     /// Built in the iterator's state -2, it hands itself out for the first enumeration and a fresh
     /// copy for each further one.
     /// </summary>
@@ -15,7 +15,7 @@ internal sealed partial class ChildNode2
         int m_State;
         int m_Index;
         ResourceNode m_Current;
-        internal ChildNode2 afpx;
+        internal ChildNode2 m_Node;
 
         public ChildNodeEnumerator(int state)
         {
@@ -28,7 +28,7 @@ internal sealed partial class ChildNode2
 
         public IEnumerator<ResourceNode> GetEnumerator()
         {
-            ChildNodeEnumerator enumerator = m_State == -2 ? this : new ChildNodeEnumerator(-2) { afpx = afpx };
+            ChildNodeEnumerator enumerator = m_State == -2 ? this : new ChildNodeEnumerator(-2) { m_Node = m_Node };
             enumerator.m_State = 0;
             enumerator.m_Index = 0;
             return enumerator;
@@ -38,7 +38,7 @@ internal sealed partial class ChildNode2
 
         public bool MoveNext()
         {
-            IList<ChildNode2> children = afpx.children;
+            IList<ChildNode2> children = m_Node.children;
             if (m_State != 0 || children == null || m_Index >= children.Count)
             {
                 m_State = -1;

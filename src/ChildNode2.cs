@@ -50,7 +50,7 @@ internal sealed partial class ChildNode2 : ResourceNode
     {
         return new ChildNodeEnumerator(-2)
         {
-            afpx = this,
+            m_Node = this,
         };
     }
 }
