@@ -2,5 +2,5 @@
 // token.
 internal sealed partial class BinaryResource
 {
-  void oez(byte[] value) => publicKey = value;
+  void SetPublicKey(byte[] value) => publicKey = value;
 }

@@ -10,7 +10,7 @@ internal sealed partial class BinaryResource : ManagedMethodBase
   public BinaryResource(string name, NameSource flags, byte[] publicKeyOrToken)
     : base(name, flags)
   {
-    // The key or token is stored through oez rather than assigned directly.
-    oez(publicKeyOrToken);
+    // The key or token is stored through SetPublicKey rather than assigned directly.
+    SetPublicKey(publicKeyOrToken);
   }
 }
