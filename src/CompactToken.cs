@@ -15,7 +15,7 @@ internal readonly struct CompactToken
     /// <summary>
     /// The table number.
     /// </summary>
-    public int wwt()
+    public int GetTable()
     {
         return table;
     }
@@ -23,7 +23,7 @@ internal readonly struct CompactToken
     /// <summary>
     /// The row.
     /// </summary>
-    public int dfj()
+    public int GetRow()
     {
         return row;
     }

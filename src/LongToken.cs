@@ -14,7 +14,7 @@ internal readonly struct LongToken
     /// <summary>
     /// The table bits of the token (its top byte, in place).
     /// </summary>
-    public uint kms()
+    public uint GetTableBits()
     {
         return value & 0xFF000000U;
     }
@@ -22,7 +22,7 @@ internal readonly struct LongToken
     /// <summary>
     /// The row of the token.
     /// </summary>
-    public int ymt()
+    public int GetRow()
     {
         return (int)(value & 0x00FFFFFFU);
     }

@@ -7,7 +7,7 @@ internal readonly struct TokenHandle20 : IEquatable<TokenHandle20>
   private TokenHandle20(int tableIndex)
   {
     // Rejects an out-of-range row index before the handle is ever created.
-    if (!RangeChecker.kwf(tableIndex))
+    if (!RangeChecker.IsValidRow(tableIndex))
       ThrowHelper.iqa((AttributeTarget) (byte) 20, tableIndex);
     this.index = tableIndex;
   }
@@ -28,17 +28,17 @@ internal readonly struct TokenHandle20 : IEquatable<TokenHandle20>
   public static explicit operator TokenHandle20(CompactToken token)
   {
     // Casting a token from another table throws instead of reinterpreting it.
-    if (token.wwt() != 20)
+    if (token.GetTable() != 20)
       ThrowHelper.iqg();
-    return new TokenHandle20(token.dfj());
+    return new TokenHandle20(token.GetRow());
   }
 
   public static explicit operator TokenHandle20(LongToken token)
   {
-    // kms() must give exactly the table bits, 0x14000000.
-    if (token.kms() != 335544320U)
+    // GetTableBits() must give exactly the table bits, 0x14000000.
+    if (token.GetTableBits() != 335544320U)
       ThrowHelper.iqg();
-    return new TokenHandle20(token.ymt());
+    return new TokenHandle20(token.GetRow());
   }
 
   public static bool operator ==(TokenHandle20 x, TokenHandle20 y)

@@ -6,7 +6,7 @@ internal readonly struct TokenHandle27 : IEquatable<TokenHandle27>
 
   private TokenHandle27(int tableIndex)
   {
-    if (!RangeChecker.kwf(tableIndex))
+    if (!RangeChecker.IsValidRow(tableIndex))
       ThrowHelper.iqa((AttributeTarget) (byte) 27, tableIndex);
     this.index = tableIndex;
   }
@@ -24,17 +24,17 @@ internal readonly struct TokenHandle27 : IEquatable<TokenHandle27>
 
   public static explicit operator TokenHandle27(CompactToken token)
   {
-    if (token.wwt() != 27)
+    if (token.GetTable() != 27)
       ThrowHelper.iqg();
-    return new TokenHandle27(token.dfj());
+    return new TokenHandle27(token.GetRow());
   }
 
   public static explicit operator TokenHandle27(LongToken token)
   {
     // Tokens must carry the table bits 0x1B000000 exactly.
-    if (token.kms() != 452984832U)
+    if (token.GetTableBits() != 452984832U)
       ThrowHelper.iqg();
-    return new TokenHandle27(token.ymt());
+    return new TokenHandle27(token.GetRow());
   }
 
   public static bool operator ==(TokenHandle27 x, TokenHandle27 y)

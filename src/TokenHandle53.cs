@@ -6,7 +6,7 @@ internal readonly struct TokenHandle53 : IEquatable<TokenHandle53>
 
   private TokenHandle53(int tableIndex)
   {
-    if (!RangeChecker.kwf(tableIndex))
+    if (!RangeChecker.IsValidRow(tableIndex))
       ThrowHelper.iqa((AttributeTarget) (byte) 53, tableIndex);
     this.index = tableIndex;
   }
@@ -24,17 +24,17 @@ internal readonly struct TokenHandle53 : IEquatable<TokenHandle53>
 
   public static explicit operator TokenHandle53(CompactToken token)
   {
-    if (token.wwt() != 53)
+    if (token.GetTable() != 53)
       ThrowHelper.iqg();
-    return new TokenHandle53(token.dfj());
+    return new TokenHandle53(token.GetRow());
   }
 
   public static explicit operator TokenHandle53(LongToken token)
   {
     // Tokens must carry the table bits 0x35000000 exactly.
-    if (token.kms() != 889192448U)
+    if (token.GetTableBits() != 889192448U)
       ThrowHelper.iqg();
-    return new TokenHandle53(token.ymt());
+    return new TokenHandle53(token.GetRow());
   }
 
   public static bool operator ==(TokenHandle53 x, TokenHandle53 y)
