@@ -25,6 +25,6 @@ internal readonly partial struct TableLayout
     // Validation through oov is skipped when the layout is deterministic.
     if (deterministic || oov())
       return;
-    ThrowHelper.iqa((ElementKind) (byte) 9);
+    ThrowHelper.ThrowRowOutOfRange((ElementKind) (byte) 9);
   }
 }

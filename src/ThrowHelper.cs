@@ -8,7 +8,7 @@ internal static class ThrowHelper
     /// <summary>
     /// A row number that does not fit a token of the table.
     /// </summary>
-    public static void iqa(AttributeTarget table, int row)
+    public static void ThrowRowOutOfRange(AttributeTarget table, int row)
     {
         throw new ArgumentOutOfRangeException(nameof(row), row, "The row does not fit a token of table " + table + ".");
     }
@@ -16,7 +16,7 @@ internal static class ThrowHelper
     /// <summary>
     /// A token of another table cast to a handle of this one.
     /// </summary>
-    public static void iqg()
+    public static void ThrowTableMismatch()
     {
         throw new InvalidCastException("The token belongs to another table.");
     }

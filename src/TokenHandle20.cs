@@ -8,7 +8,7 @@ internal readonly struct TokenHandle20 : IEquatable<TokenHandle20>
   {
     // Rejects an out-of-range row index before the handle is ever created.
     if (!RangeChecker.IsValidRow(tableIndex))
-      ThrowHelper.iqa((AttributeTarget) (byte) 20, tableIndex);
+      ThrowHelper.ThrowRowOutOfRange((AttributeTarget) (byte) 20, tableIndex);
     this.index = tableIndex;
   }
 
@@ -29,7 +29,7 @@ internal readonly struct TokenHandle20 : IEquatable<TokenHandle20>
   {
     // Casting a token from another table throws instead of reinterpreting it.
     if (token.GetTable() != 20)
-      ThrowHelper.iqg();
+      ThrowHelper.ThrowTableMismatch();
     return new TokenHandle20(token.GetRow());
   }
 
@@ -37,7 +37,7 @@ internal readonly struct TokenHandle20 : IEquatable<TokenHandle20>
   {
     // GetTableBits() must give exactly the table bits, 0x14000000.
     if (token.GetTableBits() != 335544320U)
-      ThrowHelper.iqg();
+      ThrowHelper.ThrowTableMismatch();
     return new TokenHandle20(token.GetRow());
   }
 

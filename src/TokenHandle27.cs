@@ -7,7 +7,7 @@ internal readonly struct TokenHandle27 : IEquatable<TokenHandle27>
   private TokenHandle27(int tableIndex)
   {
     if (!RangeChecker.IsValidRow(tableIndex))
-      ThrowHelper.iqa((AttributeTarget) (byte) 27, tableIndex);
+      ThrowHelper.ThrowRowOutOfRange((AttributeTarget) (byte) 27, tableIndex);
     this.index = tableIndex;
   }
 
@@ -25,7 +25,7 @@ internal readonly struct TokenHandle27 : IEquatable<TokenHandle27>
   public static explicit operator TokenHandle27(CompactToken token)
   {
     if (token.GetTable() != 27)
-      ThrowHelper.iqg();
+      ThrowHelper.ThrowTableMismatch();
     return new TokenHandle27(token.GetRow());
   }
 
@@ -33,7 +33,7 @@ internal readonly struct TokenHandle27 : IEquatable<TokenHandle27>
   {
     // Tokens must carry the table bits 0x1B000000 exactly.
     if (token.GetTableBits() != 452984832U)
-      ThrowHelper.iqg();
+      ThrowHelper.ThrowTableMismatch();
     return new TokenHandle27(token.GetRow());
   }
 

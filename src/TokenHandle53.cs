@@ -7,7 +7,7 @@ internal readonly struct TokenHandle53 : IEquatable<TokenHandle53>
   private TokenHandle53(int tableIndex)
   {
     if (!RangeChecker.IsValidRow(tableIndex))
-      ThrowHelper.iqa((AttributeTarget) (byte) 53, tableIndex);
+      ThrowHelper.ThrowRowOutOfRange((AttributeTarget) (byte) 53, tableIndex);
     this.index = tableIndex;
   }
 
@@ -25,7 +25,7 @@ internal readonly struct TokenHandle53 : IEquatable<TokenHandle53>
   public static explicit operator TokenHandle53(CompactToken token)
   {
     if (token.GetTable() != 53)
-      ThrowHelper.iqg();
+      ThrowHelper.ThrowTableMismatch();
     return new TokenHandle53(token.GetRow());
   }
 
@@ -33,7 +33,7 @@ internal readonly struct TokenHandle53 : IEquatable<TokenHandle53>
   {
     // Tokens must carry the table bits 0x35000000 exactly.
     if (token.GetTableBits() != 889192448U)
-      ThrowHelper.iqg();
+      ThrowHelper.ThrowTableMismatch();
     return new TokenHandle53(token.GetRow());
   }
 
