@@ -18,7 +18,7 @@ static partial class MsBuildLocator
 
         if (useFallbacks)
         {
-            var package = PackageEntry.mgk(versions);
+            var package = PackageEntry.FindBundled(versions);
             if (package != null)
                 yield return package;
         }
@@ -36,7 +36,7 @@ static partial class MsBuildLocator
 
         if (useFallbacks)
         {
-            var fallback = RegistryFallback.hzl(versions);
+            var fallback = RegistryFallback.FindInRegistry(versions);
             if (fallback != null)
                 yield return fallback;
         }

@@ -10,7 +10,7 @@ static partial class MsBuildLocator
     /// </summary>
     static class RegistryFallback
     {
-        internal static DiscoveredTool hzl(Interval<Version> versions)
+        internal static DiscoveredTool FindInRegistry(Interval<Version> versions)
         {
             return KnownVersions.EnumerateKnownVersions()
                 .Intersect(ValueInterval.Inclusive(KnownVersions.GetVersion71(), KnownVersions.GetVersion14()))

@@ -9,7 +9,7 @@ internal sealed partial class PackageEntry
     /// The tools package bundled with the program, when its version lies in the range. This
     /// program is built without such a package, so there is none to offer.
     /// </summary>
-    internal static PackageEntry mgk(Interval<Version> versions)
+    internal static PackageEntry FindBundled(Interval<Version> versions)
     {
         return null;
     }
