@@ -17,7 +17,7 @@ sealed class WhitespaceFormatter : JsonFormatHelper
     /// <summary>
     /// Sets the object to format.
     /// </summary>
-    public void cf(JsonObject value)
+    public void SetObject(JsonObject value)
     {
         m_Object = value;
     }
@@ -26,7 +26,7 @@ sealed class WhitespaceFormatter : JsonFormatHelper
     /// Finds, nearest first, the whitespace before a value separator, before a name, after a
     /// name and after a name separator.
     /// </summary>
-    public void cf()
+    public void FormatObject()
     {
         var nodes = EnumerateDepthNodes(m_Object).Memoize();
 
@@ -65,7 +65,7 @@ sealed class WhitespaceFormatter : JsonFormatHelper
     /// <summary>
     /// Gets the whitespace before a value separator, or null.
     /// </summary>
-    public JsonText cg()
+    public JsonText GetBeforeValueSeparator()
     {
         return m_BeforeValueSeparator;
     }
@@ -73,7 +73,7 @@ sealed class WhitespaceFormatter : JsonFormatHelper
     /// <summary>
     /// Gets the whitespace before a name, or null.
     /// </summary>
-    public JsonText ch()
+    public JsonText GetBeforeName()
     {
         return m_BeforeName;
     }
@@ -81,7 +81,7 @@ sealed class WhitespaceFormatter : JsonFormatHelper
     /// <summary>
     /// Gets the whitespace between a name and its separator, or null.
     /// </summary>
-    public JsonText ci()
+    public JsonText GetAfterName()
     {
         return m_AfterName;
     }
@@ -89,7 +89,7 @@ sealed class WhitespaceFormatter : JsonFormatHelper
     /// <summary>
     /// Gets the whitespace between a name separator and the value, or null.
     /// </summary>
-    public JsonText cj()
+    public JsonText GetAfterNameSeparator()
     {
         return m_AfterNameSeparator;
     }

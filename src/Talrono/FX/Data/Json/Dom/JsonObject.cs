@@ -129,16 +129,17 @@ namespace Talrono.FX.Data.Json.Dom
             if ((LoadOptions & JsonLoadOptions.PreserveWhitespace) != 0)
             {
                 var formatter = new WhitespaceFormatter();
-                formatter.cf(this);
-                formatter.cf();
+                formatter.SetObject(this);
+                formatter.FormatObject();
 
                 var separatorNodes = new List<object>();
                 // A value separator is needed only when the object already holds a property.
                 if (HasValues)
-                    separatorNodes.AddRange(formatter.cg(), new JsonValueSeparator());
+                    separatorNodes.AddRange(formatter.GetBeforeValueSeparator(), new JsonValueSeparator());
 
                 var propertyNodes = new List<object>();
-                propertyNodes.AddRange(formatter.ch(), new JsonName(name), formatter.ci(), new JsonNameSeparator(), formatter.cj(), value);
+                propertyNodes.AddRange(formatter.GetBeforeName(), new JsonName(name), formatter.GetAfterName(),
+                    new JsonNameSeparator(), formatter.GetAfterNameSeparator(), value);
 
                 JsonText jsonText = null;
                 {
@@ -161,7 +162,7 @@ namespace Talrono.FX.Data.Json.Dom
                     // the preceding nodes.
                     if (FirstNode == null)
                     {
-                        if (formatter.ch() != null)
+                        if (formatter.GetBeforeName() != null)
                         {
                             var firstName = GetPrecedingNodes().OfType<JsonName>().FirstOrDefault();
                             if (firstName != null)
