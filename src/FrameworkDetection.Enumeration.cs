@@ -11,13 +11,13 @@ static partial class FrameworkDetection
         // 4.5 and later replace 4.0 in place, so 4.0 is only probed when no 4.5+ entry matched the
         // range.
         if (ValueInterval.InclusiveExclusive(FrameworkVersions.GetVersion45(), new Version(5, 0)).Overlaps(versions) &&
-            mi(in versions, mi, out entry) &&
+            TryProbe(in versions, ProbeByRelease, out entry) &&
             versions.Contains(entry.Configuration.Version))
         {
             yield return entry;
         }
         else if (versions.Contains(FrameworkVersions.GetVersion40()) &&
-            mi(new SingleItemList<Version>(FrameworkVersions.GetVersion40()), out entry))
+            TryProbeNewest(new SingleItemList<Version>(FrameworkVersions.GetVersion40()), out entry))
         {
             yield return entry;
         }
@@ -26,7 +26,7 @@ static partial class FrameworkDetection
         // reaches the older ones.
         var legacyRange = ValueInterval.Inclusive(FrameworkVersions.GetVersion20(), FrameworkVersions.GetVersion35());
         if (legacyRange.Overlaps(versions) &&
-            mi(FrameworkVersions.EnumerateVersions().Intersect(legacyRange), out entry))
+            TryProbeNewest(FrameworkVersions.EnumerateVersions().Intersect(legacyRange), out entry))
         {
             do
             {
@@ -46,13 +46,13 @@ static partial class FrameworkDetection
         }
 
         if (versions.Contains(FrameworkVersions.GetVersion11()) &&
-            mi(new SingleItemList<Version>(FrameworkVersions.GetVersion11()), out entry))
+            TryProbeNewest(new SingleItemList<Version>(FrameworkVersions.GetVersion11()), out entry))
         {
             yield return entry;
         }
 
         if (versions.Contains(FrameworkVersions.GetVersion10()) &&
-            mi(in versions, mj, out entry))
+            TryProbe(in versions, ProbeVersion10, out entry))
         {
             yield return entry;
         }

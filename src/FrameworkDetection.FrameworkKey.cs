@@ -55,7 +55,7 @@ static partial class FrameworkDetection
             var sb = new StringBuilder(TextTable.jt(1291589144));
             sb.Append(TextTable.jt(1291588852));
 
-            if (ng(sb))
+            if (AppendFields(sb))
                 sb.Append(' ');
 
             sb.Append('}');
@@ -84,7 +84,7 @@ static partial class FrameworkDetection
         /// </summary>
         public override int GetHashCode()
         {
-            return (((((EqualityComparer<Type>.Default.GetHashCode(sy()) * -1521134295 +
+            return (((((EqualityComparer<Type>.Default.GetHashCode(EqualityContract()) * -1521134295 +
                 EqualityComparer<string>.Default.GetHashCode(Name)) * -1521134295 +
                 EqualityComparer<string>.Default.GetHashCode(Subkey)) * -1521134295 +
                 EqualityComparer<string>.Default.GetHashCode(Label)) * -1521134295 +
@@ -107,7 +107,7 @@ static partial class FrameworkDetection
 
             return
                 other is not null &&
-                sy() == other.sy() &&
+                EqualityContract() == other.EqualityContract() &&
                 EqualityComparer<string>.Default.Equals(Name, other.Name) &&
                 EqualityComparer<string>.Default.Equals(Subkey, other.Subkey) &&
                 EqualityComparer<string>.Default.Equals(Label, other.Label) &&

@@ -37,7 +37,7 @@ static partial class FrameworkDetection
 
 	const string CurrentKey = @"v4\Full";
 
-	static bool mi(in ValueInterval<Version> versions, Func<ValueInterval<Version>, IRuntimeEntry?> probe, out IRuntimeEntry entry)
+	static bool TryProbe(in ValueInterval<Version> versions, Func<ValueInterval<Version>, IRuntimeEntry?> probe, out IRuntimeEntry entry)
 	{
 		entry = probe(versions)!;
 		return entry != null;
@@ -46,7 +46,7 @@ static partial class FrameworkDetection
 	/// <summary>
 	/// The newest of the versions that is installed; the older installed ones become its parents.
 	/// </summary>
-	static bool mi(IEnumerable<Version> versions, out IRuntimeEntry entry)
+	static bool TryProbeNewest(IEnumerable<Version> versions, out IRuntimeEntry entry)
 	{
 		IRuntimeEntry? found = null;
 		foreach (var version in versions.OrderBy(x => x))
@@ -59,7 +59,7 @@ static partial class FrameworkDetection
 	/// <summary>
 	/// 4.5 and later: the release number of the 4.0 key tells the version.
 	/// </summary>
-	static IRuntimeEntry? mi(ValueInterval<Version> versions)
+	static IRuntimeEntry? ProbeByRelease(ValueInterval<Version> versions)
 	{
 		int? release = ReadValue(Win32Entry, CurrentKey, "Release") as int?;
 		if (release == null)
@@ -72,7 +72,7 @@ static partial class FrameworkDetection
 	/// <summary>
 	/// 1.0, which has a key of its own.
 	/// </summary>
-	static IRuntimeEntry? mj(ValueInterval<Version> versions) =>
+	static IRuntimeEntry? ProbeVersion10(ValueInterval<Version> versions) =>
 		Probe(FrameworkVersions.GetVersion10(), GetKeyName(FrameworkVersions.GetVersion10()), null, null);
 
 	static string GetKeyName(Version version)
@@ -115,9 +115,9 @@ static partial class FrameworkDetection
 
 	sealed partial class FrameworkKey
 	{
-		Type sy() => typeof(FrameworkKey);
+		Type EqualityContract() => typeof(FrameworkKey);
 
-		bool ng(StringBuilder sb)
+		bool AppendFields(StringBuilder sb)
 		{
 			sb.Append("Name = ").Append(Name);
 			sb.Append(", Subkey = ").Append(Subkey);
