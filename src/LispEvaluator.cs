@@ -305,7 +305,7 @@ static partial class LispEvaluator
         var p1 = Expression.Parameter(typeof(object), ResourceStrings.GetString(-1465055885));
         var p2 = Expression.Parameter(typeof(LispEnvironment), ResourceStrings.GetString(-1465055894));
         var result = Expression.Invoke(Expression.Lambda<Func<object, LispEnvironment, object>>(
-            Expression.Call(null, typeof(LispFunctions).GetMethod("a", new[]
+            Expression.Call(null, typeof(LispFunctions).GetMethod(nameof(LispFunctions.FillQuasiquote), new[]
             {
                 typeof(object),
                 typeof(LispEnvironment)

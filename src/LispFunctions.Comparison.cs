@@ -19,7 +19,7 @@ static partial class LispFunctions
 	/// Fills a quasiquote template at run time: the compiled unquoted parts are evaluated, the
 	/// spliced ones spread into their list, and a nested quasiquote keeps its form.
 	/// </summary>
-	public static object a(object template, LispEnvironment e)
+	public static object FillQuasiquote(object template, LispEnvironment e)
 	{
 		var list = template as IEnumerable<object>;
 		if (list == null)
@@ -32,11 +32,11 @@ static partial class LispFunctions
 			{
 				if (items[1] is Expression unquoted)
 					return LispEvaluator.EvaluateValue(unquoted, e);
-				return new List<object> { Symbol.Intern(ReservedNames.Unquote), a(items[1], e) };
+				return new List<object> { Symbol.Intern(ReservedNames.Unquote), FillQuasiquote(items[1], e) };
 			}
 
 			if (items[0] == ReservedSymbols.ReservedSymbol2)
-				return new List<object> { Symbol.Intern(ReservedNames.Quasiquote), a(items[1], e) };
+				return new List<object> { Symbol.Intern(ReservedNames.Quasiquote), FillQuasiquote(items[1], e) };
 		}
 
 		var result = new List<object>();
@@ -46,7 +46,7 @@ static partial class LispFunctions
 			if (splice != null && splice.Length == 2 && splice[0] == ReservedSymbols.ReservedSymbol4)
 				result.AddRange(LispConvert.ToSequence(LispEvaluator.EvaluateValue(splice[1], e)));
 			else
-				result.Add(a(item, e));
+				result.Add(FillQuasiquote(item, e));
 		}
 
 		return result;
