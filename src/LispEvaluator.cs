@@ -195,14 +195,12 @@ static partial class LispEvaluator
         var p2 = Expression.Parameter(typeof(LispEnvironment), ResourceStrings.GetString(-1465055894));
         // The lookup is deferred to run time through the shared environment parameter, so the tree
         // stays valid if the binding changes later.
-        var result = Expression.Invoke(Expression.Lambda<Func<string, LispEnvironment, object>>(
+        return Expression.Invoke(Expression.Lambda<Func<string, LispEnvironment, object>>(
             Expression.Call(null, typeof(LispFunctions).GetMethod("GetSymbol", new[]
             {
                 typeof(string),
                 typeof(LispEnvironment)
             }), p1, p2), p1, p2), Expression.Constant(s), EnvironmentParameter);
-
-        return result;
     }
 
     static Expression EvalExpression(Expression target, IEnumerable<Expression> arguments)
@@ -221,7 +219,7 @@ static partial class LispEvaluator
 
         // Every call site is routed through Eval at run time, so dispatch on the target's kind
         // happens per call, not at compile time.
-        var result = Expression.Invoke(Expression.Lambda<Func<object, object[], LispEnvironment, object>>(
+        return Expression.Invoke(Expression.Lambda<Func<object, object[], LispEnvironment, object>>(
             Expression.Call(null, typeof(LispEvaluator).GetMethod("Eval", BindingFlags.Static | BindingFlags.NonPublic, null, new[]
             {
                 typeof(object),
@@ -229,8 +227,6 @@ static partial class LispEvaluator
                 typeof(LispEnvironment),
             }, null), p1, p2, p3), p1, p2, p3),
             args);
-
-        return result;
     }
 
     static Expression EvalExpression(object condition, object consequence, object alternative, LispEnvironment e)
@@ -304,14 +300,12 @@ static partial class LispEvaluator
 
         var p1 = Expression.Parameter(typeof(object), ResourceStrings.GetString(-1465055885));
         var p2 = Expression.Parameter(typeof(LispEnvironment), ResourceStrings.GetString(-1465055894));
-        var result = Expression.Invoke(Expression.Lambda<Func<object, LispEnvironment, object>>(
+        return Expression.Invoke(Expression.Lambda<Func<object, LispEnvironment, object>>(
             Expression.Call(null, typeof(LispFunctions).GetMethod(nameof(LispFunctions.FillQuasiquote), new[]
             {
                 typeof(object),
                 typeof(LispEnvironment)
             }), p1, p2), p1, p2), Expression.Constant(template, typeof(object)), EnvironmentParameter);
-
-        return result;
     }
 
     /// <summary>
@@ -367,14 +361,12 @@ static partial class LispEvaluator
 
         var p1 = Expression.Parameter(typeof(IEnumerable<object>), ResourceStrings.GetString(-1465055885));
         var p2 = Expression.Parameter(typeof(LispEnvironment), ResourceStrings.GetString(-1465055894));
-        var result = Expression.Invoke(Expression.Lambda<Func<IEnumerable<object>, LispEnvironment, object>>(
+        return Expression.Invoke(Expression.Lambda<Func<IEnumerable<object>, LispEnvironment, object>>(
             Expression.Call(null, typeof(LispFunctions).GetMethod("EvaluateAll", new[]
             {
                 typeof(IEnumerable<object>),
                 typeof(LispEnvironment)
             }), p1, p2), p1, p2), Expression.Constant(list), EnvironmentParameter);
-
-        return result;
     }
 
     private static Expression EvalSetExpression(Symbol target, object value, LispEnvironment e, bool assignExisting)
@@ -414,14 +406,12 @@ static partial class LispEvaluator
 
         var p1 = Expression.Parameter(typeof(string), ResourceStrings.GetString(-1465055725));
         var p2 = Expression.Parameter(typeof(LispEnvironment), ResourceStrings.GetString(-1465055735));
-        var result = Expression.Invoke(Expression.Lambda<Func<string, LispEnvironment, bool>>(
+        return Expression.Invoke(Expression.Lambda<Func<string, LispEnvironment, bool>>(
             Expression.Call(null, typeof(LispFunctions).GetMethod("IsDefined", new[]
             {
                 typeof(string),
                 typeof(LispEnvironment)
             }), p1, p2), p1, p2), Expression.Constant(name), EnvironmentParameter);
-
-        return result;
     }
 
     static IEnumerable<Expression> EvalExpressions(IEnumerable<object> items, LispEnvironment e)
