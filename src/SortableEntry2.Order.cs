@@ -4,5 +4,5 @@ internal sealed partial class SortableEntry2
   /// <summary>
   /// An entry's sort key: its order.
   /// </summary>
-  static uint ocs(SortableEntry2 entry) => entry.order;
+  static uint SortKey(SortableEntry2 entry) => entry.order;
 }

@@ -12,6 +12,6 @@ internal sealed partial class SortableEntry2 : EntityBase, IVisitable2, ICompara
 
   public int CompareTo(SortableEntry2 other)
   {
-    return ocs(this).CompareTo(ocs(other));
+    return SortKey(this).CompareTo(SortKey(other));
   }
 }
