@@ -12,7 +12,7 @@ namespace Talrono.Evsatia.NET.Deployment
 			/// <summary>
 			/// The future layout is built for x64 only.
 			/// </summary>
-			internal bool tf(IViewProvisionIntent sdk) => sdk.GetArchitecture() == Architecture.X64;
+			internal bool IsX64Sdk(IViewProvisionIntent sdk) => sdk.GetArchitecture() == Architecture.X64;
 		}
 	}
 }

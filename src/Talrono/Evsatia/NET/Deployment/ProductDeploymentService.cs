@@ -345,7 +345,7 @@ namespace Talrono.Evsatia.NET.Deployment
             return
                 InstallationLocator.EnumerateSdks(ProviderKind.OperatingSystem).Any(
                     FutureLayoutPredicateCache.filterPredicate ??
-                    (FutureLayoutPredicateCache.filterPredicate = FutureLayoutPredicateCache.instance.tf));
+                    (FutureLayoutPredicateCache.filterPredicate = FutureLayoutPredicateCache.instance.IsX64Sdk));
         }
 
         [Serializable]
