@@ -23,7 +23,7 @@ static partial class ReleaseCatalog
 			/// its executable (the key's default value); without both, or with a folder that is gone,
 			/// the key gives no release.
 			/// </summary>
-			static IReleaseInfo? li(RegistryKey key)
+			static IReleaseInfo? ReadRelease(RegistryKey key)
 			{
 				if (key.GetValue("InstallationDirectory") is not string directory ||
 					key.GetValue(null) is not string executable ||

@@ -16,8 +16,8 @@ static partial class ReleaseCatalog
                 using var key = root.OpenSubKey(TextTable.jt(1291588239));
                 if (key is not null)
                 {
-                    var release = li(key);
-                    // A key that li cannot turn into a release is skipped, not reported.
+                    var release = ReadRelease(key);
+                    // A key that ReadRelease cannot turn into a release is skipped, not reported.
                     if (release is not null)
                         yield return release;
                 }
