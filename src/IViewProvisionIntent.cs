@@ -8,7 +8,7 @@ using Talrono.FX.Versioning;
 interface IViewProvisionIntent :
     IReadOnlyFileSystemViewProvisionIntent
 {
-    string? __ne5d24ec59fcac1b928a609c5();
+    string? GetExecutablePath();
 
     string? ReadOnlyPath();
 

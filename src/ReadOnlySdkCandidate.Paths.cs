@@ -15,7 +15,7 @@ sealed partial class ReadOnlySdkCandidate
 	/// The full path of the candidate's executable (or of its folder when the name is not known),
 	/// worked out once.
 	/// </summary>
-	public string? __ne5d24ec59fcac1b928a609c5() => m_CachedPath ??= MapPath(ReadOnlyPath());
+	public string? GetExecutablePath() => m_CachedPath ??= MapPath(ReadOnlyPath());
 
 	/// <summary>
 	/// The executable's name within the candidate's folder, or null when it was not recorded.
