@@ -18,42 +18,42 @@ internal abstract class BaseDescriptor
 		_kind = kind;
 	}
 
-	public ListingKind Column()
+	public ListingKind Kind()
 	{
 		return _kind;
 	}
 
-	protected void Column(ListingKind value)
+	protected void Kind(ListingKind value)
 	{
 		_kind = value;
 	}
 
-	public int Width()
+	public int LineNumber()
 	{
 		return _lineNumber;
 	}
 
-	public void Width(int value)
+	public void LineNumber(int value)
 	{
 		_lineNumber = value;
 	}
 
-	public int Depth()
+	public int LinePosition()
 	{
 		return _linePosition;
 	}
 
-	public void Depth(int value)
+	public void LinePosition(int value)
 	{
 		_linePosition = value;
 	}
 
-	public int Position()
+	public int Depth()
 	{
 		return _depth;
 	}
 
-	public void Position(int value)
+	public void Depth(int value)
 	{
 		_depth = value;
 	}

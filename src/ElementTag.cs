@@ -7,7 +7,7 @@ internal sealed class ElementTag : TextRecordBase
 
 	public ElementTag()
 	{
-		Column(ListingKind.String);
+		Kind(ListingKind.String);
 	}
 
 	public void Tag(string value)

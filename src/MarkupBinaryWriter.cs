@@ -67,9 +67,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 			throw new InvalidOperationException(StringTable4.Get(-661735567));
 
 		var message = new TitledListingMessage();
-		message.Width(lineNumber);
-		message.Depth(linePosition);
-		message.Position(_depth);
+		message.LineNumber(lineNumber);
+		message.LinePosition(linePosition);
+		message.Depth(_depth);
 		message.SetTitle(prefix);
 		message.SetSubtitle(xmlNamespace);
 
@@ -98,9 +98,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		FlushDeferred();
 
 		var record = new RangePair();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.SetName(name);
 		record.SetFirst(first);
 		record.SetSecond(second);
@@ -117,9 +117,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		FlushDeferred();
 
 		var record = new TypeStartRecord();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.SetPrimaryType(type);
 		// Each type is passed to its own setter.
 		record.SetSecondaryType(secondType);
@@ -142,9 +142,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		PushScope(ConfigHost.ElementStart, primary);
 
 		var record = new FieldBinding();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.Primary(primary);
 		record.Secondary(secondary);
 		record.Tertiary(tertiary);
@@ -172,9 +172,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		PushScope(ConfigHost.KeyElementStart, primary);
 
 		var record = new DeferredRecord();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.Primary(primary);
 		record.Secondary(secondary);
 		record.Tertiary(tertiary);
@@ -199,11 +199,11 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		PopExpected(ConfigHost.KeyElementStart, ConfigHost.KeyElementEnd);
 
 		var record = new EndRecord();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
 		// Stamped before the depth is lowered, so the end record carries the child depth, unlike
 		// WriteClosingRecord which lowers first.
-		record.Position(_depth);
+		record.Depth(_depth);
 		_deferredRecords.Add(record);
 
 		// The end record is queued before the count drops, so it is held back with the rest of its
@@ -221,9 +221,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 			throw new InvalidOperationException(StringTable4.Get(-661735649));
 
 		var record = new SwitchState();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.SetFlag(flag);
 		_sink.Write(record);
 
@@ -242,9 +242,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		_depth++;
 
 		var record = new IndexRecord2();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 
 		if (IsDeferring())
 			_deferredRecords.Add(record);
@@ -269,9 +269,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		{
 			case ConfigHost.PropertyComplexStart:
 				var property = new PropertyRecord2();
-				property.Width(lineNumber);
-				property.Depth(linePosition);
-				property.Position(_depth);
+				property.LineNumber(lineNumber);
+				property.LinePosition(linePosition);
+				property.Depth(_depth);
 				property.SetMember(member);
 				property.SetRelatedMember(relatedMember);
 				if (IsDeferring())
@@ -282,9 +282,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 
 			case ConfigHost.PropertyArrayStart:
 				var value = new ValueRecord3();
-				value.Width(lineNumber);
-				value.Depth(linePosition);
-				value.Position(_depth);
+				value.LineNumber(lineNumber);
+				value.LinePosition(linePosition);
+				value.Depth(_depth);
 				value.SetMember(member);
 				value.SetRelatedMember(relatedMember);
 				_sink.Write(value);
@@ -292,9 +292,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 
 			case ConfigHost.PropertyIListStart:
 				var constant = new ConstantRecord2();
-				constant.Width(lineNumber);
-				constant.Depth(linePosition);
-				constant.Position(_depth);
+				constant.LineNumber(lineNumber);
+				constant.LinePosition(linePosition);
+				constant.Depth(_depth);
 				constant.SetMember(member);
 				constant.SetRelatedMember(relatedMember);
 				_sink.Write(constant);
@@ -302,9 +302,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 
 			case ConfigHost.PropertyIDictionaryStart:
 				var obj = new ObjectRecord();
-				obj.Width(lineNumber);
-				obj.Depth(linePosition);
-				obj.Position(_depth);
+				obj.LineNumber(lineNumber);
+				obj.LinePosition(linePosition);
+				obj.Depth(_depth);
 				obj.SetMember(member);
 				obj.SetRelatedMember(relatedMember);
 				_sink.Write(obj);
@@ -334,9 +334,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 			throw new InvalidOperationException();
 
 		var record = new ReferenceInfo2();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.SetOwner(owner);
 		record.SetFieldC(fieldC);
 		record.SetFieldD(fieldD);
@@ -359,9 +359,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		VerifyState();
 
 		var record = new ElementTag();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.Tag(tag);
 		record.Text(text);
 		_sink.Write(record);
@@ -378,9 +378,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 			_resourceKeys.Add(key, typeName, assembly);
 
 		var record = new ResourceRecord2();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.SetAssembly(new AssemblyIdentity(assembly));
 		record.SetTypeName(typeName);
 		record.SetKey(key);
@@ -393,9 +393,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		FlushDeferred();
 
 		var record = new StringKeyRecord();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.SetKey(key);
 		_sink.Write(record);
 	}
@@ -417,9 +417,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		_depth--;
 
 		var record = new ClosingRecord();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 
 		if (IsDeferring())
 			_deferredRecords.Add(record);
@@ -442,7 +442,7 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		{
 			// Each record is cast back to its concrete type so the matching sink overload is
 			// chosen; an unlisted kind throws and leaves the list unflushed.
-			switch (record.Column())
+			switch (record.Kind())
 			{
 				case ListingKind.ElementStart:
 					_sink.Write((FieldBinding)record);
@@ -501,9 +501,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		PopExpected(ConfigHost.DocumentStart, ConfigHost.DocumentEnd);
 
 		var record = new LineRecord();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		_sink.Write(record);
 	}
 
@@ -516,9 +516,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		_depth--;
 
 		var record = new AttributeEndRecord();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 
 		if (IsDeferring())
 			_deferredRecords.Add(record);
@@ -542,9 +542,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		{
 			case ConfigHost.PropertyComplexStart:
 				var pop = new PopRecord();
-				pop.Width(lineNumber);
-				pop.Depth(linePosition);
-				pop.Position(_depth);
+				pop.LineNumber(lineNumber);
+				pop.LinePosition(linePosition);
+				pop.Depth(_depth);
 				if (IsDeferring())
 					_deferredRecords.Add(pop);
 				else
@@ -553,25 +553,25 @@ sealed partial class MarkupBinaryWriter : IDisposable
 
 			case ConfigHost.PropertyArrayStart:
 				var complex = new ComplexRecord();
-				complex.Width(lineNumber);
-				complex.Depth(linePosition);
-				complex.Position(_depth);
+				complex.LineNumber(lineNumber);
+				complex.LinePosition(linePosition);
+				complex.Depth(_depth);
 				_sink.Write(complex);
 				break;
 
 			case ConfigHost.PropertyIListStart:
 				var text = new TextRecord2();
-				text.Width(lineNumber);
-				text.Depth(linePosition);
-				text.Position(_depth);
+				text.LineNumber(lineNumber);
+				text.LinePosition(linePosition);
+				text.Depth(_depth);
 				_sink.Write(text);
 				break;
 
 			case ConfigHost.PropertyIDictionaryStart:
 				var dictionary = new DefaultRecord2();
-				dictionary.Width(lineNumber);
-				dictionary.Depth(linePosition);
-				dictionary.Position(_depth);
+				dictionary.LineNumber(lineNumber);
+				dictionary.LinePosition(linePosition);
+				dictionary.Depth(_depth);
 				_sink.Write(dictionary);
 				break;
 
@@ -591,9 +591,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 			throw new InvalidOperationException(StringTable4.Get(-661739319));
 
 		var record = new TextTokenInfo();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.SetLabel(label);
 		record.Text(text);
 		_sink.Write(record);
@@ -602,9 +602,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 	public void WriteConstructorRecord(MemberReference head, MemberReference tail, FileHandle source, FileHandle target, int lineNumber, int linePosition)
 	{
 		var record = new JoinDescriptor();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.Head(head);
 		record.Tail(tail);
 		record.Source(source);
@@ -617,9 +617,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		VerifyState();
 
 		var record = new FlagRecord2();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.SetValue(value);
 		_sink.Write(record);
 	}
@@ -671,7 +671,7 @@ sealed partial class MarkupBinaryWriter : IDisposable
 			{
 				var record = new BoolRecord();
 				// Only the depth is set; the marker carries no line number or position.
-				record.Position(_depth);
+				record.Depth(_depth);
 
 				if (IsDeferring())
 					_deferredRecords.Add(record);
@@ -693,9 +693,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		VerifyState();
 
 		var record = new SlotHolder();
-		record.Position(_depth);
-		record.Width(lineNumber);
-		record.Depth(linePosition);
+		record.Depth(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
 		record.SetMember(member);
 		record.SetRelatedMember(relatedMember);
 		record.SetOwnerType(ownerType);
@@ -714,9 +714,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 	public void WriteObjectRecord(MemberReference member, MemberReference relatedMember, FileHandle keyType, FileHandle itemType, object key, object value, FileHandle keyConverter, FileHandle valueConverter, bool keyFlag, bool valueFlag, int lineNumber, int linePosition)
 	{
 		var record = new EventRecord();
-		record.Position(_depth);
-		record.Width(lineNumber);
-		record.Depth(linePosition);
+		record.Depth(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
 		record.SetMember(member);
 		record.SetRelatedMember(relatedMember);
 		record.SetKeyType(keyType);
@@ -737,9 +737,9 @@ sealed partial class MarkupBinaryWriter : IDisposable
 	public void WriteBindingRecord(FileHandle lower, FileHandle upper, int lineNumber, int linePosition)
 	{
 		var record = new ItemRecord();
-		record.Width(lineNumber);
-		record.Depth(linePosition);
-		record.Position(_depth);
+		record.LineNumber(lineNumber);
+		record.LinePosition(linePosition);
+		record.Depth(_depth);
 		record.SetLower(lower);
 		record.SetUpper(upper);
 		_sink.Write(record);

@@ -39,9 +39,9 @@ internal sealed class RecordSink
 			return;
 
 		var writer = _writer.Writer();
-		writer.Write((byte)record.Column());
-		writer.WritePackedInt(record.Width());
+		writer.Write((byte)record.Kind());
+		writer.WritePackedInt(record.LineNumber());
+		writer.WritePackedInt(record.LinePosition());
 		writer.WritePackedInt(record.Depth());
-		writer.WritePackedInt(record.Position());
 	}
 }

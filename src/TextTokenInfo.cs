@@ -7,7 +7,7 @@ internal sealed class TextTokenInfo : TextRecordBase
 
 	public TextTokenInfo()
 	{
-		Column(ListingKind.Text);
+		Kind(ListingKind.Text);
 	}
 
 	public void SetLabel(string value)
