@@ -36,12 +36,12 @@ internal abstract class ElementRecord : BaseDescriptor
 		_quaternary = value;
 	}
 
-	public void IsLocked(bool value)
+	public void SetLocked(bool value)
 	{
 		_locked = value;
 	}
 
-	public void IsEnabled(bool value)
+	public void SetEnabled(bool value)
 	{
 		_enabled = value;
 	}

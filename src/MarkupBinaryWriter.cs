@@ -149,8 +149,8 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		record.Secondary(secondary);
 		record.Tertiary(tertiary);
 		record.Quaternary(quaternary);
-		record.IsLocked(locked);
-		record.IsEnabled(enabled);
+		record.SetLocked(locked);
+		record.SetEnabled(enabled);
 
 		if (IsDeferring())
 			_deferredRecords.Add(record);
@@ -179,8 +179,8 @@ sealed partial class MarkupBinaryWriter : IDisposable
 		record.Secondary(secondary);
 		record.Tertiary(tertiary);
 		record.Quaternary(quaternary);
-		record.IsLocked(locked);
-		record.IsEnabled(enabled);
+		record.SetLocked(locked);
+		record.SetEnabled(enabled);
 
 		_depth++;
 		// From here every held-back record stays in _deferredRecords until the matching end record
