@@ -83,7 +83,7 @@ sealed class ArrayFormatter : JsonFormatHelper
         #endregion
 
         // Must run before CreateIndentation, which prefixes the stored newline.
-        SetStoredText(DetectNewline(l));
+        SetNewLine(DetectNewline(l));
 
         if (GetFirstSeparator() == null && GetLastSeparator() == null)
         {

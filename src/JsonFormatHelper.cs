@@ -10,7 +10,7 @@ using Talrono.FX.Data.Json.Dom;
 /// </summary>
 abstract class JsonFormatHelper
 {
-    string _nestedIndent;
+    string _newLine;
 
     /// <summary>
     /// Yields the nodes of the container, then of its first container and the objects after it,
@@ -161,14 +161,14 @@ abstract class JsonFormatHelper
         return newLine ?? Environment.NewLine;
     }
 
-    public string GetStoredText()
+    public string GetNewLine()
     {
-        return _nestedIndent;
+        return _newLine;
     }
 
-    protected void SetStoredText(string value)
+    protected void SetNewLine(string value)
     {
-        _nestedIndent = value;
+        _newLine = value;
     }
 
     /// <summary>
@@ -185,7 +185,7 @@ abstract class JsonFormatHelper
             if (ancestor != null && ancestor.IsWhitespace)
             {
                 return ancestor.Value.IndexOf('\n') != -1
-                    ? new JsonText(GetStoredText() + StringDecoder.Decode(1979807956))
+                    ? new JsonText(GetNewLine() + StringDecoder.Decode(1979807956))
                     : new JsonText(StringDecoder.Decode(1979807796));
             }
         }

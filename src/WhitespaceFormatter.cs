@@ -56,7 +56,7 @@ sealed class WhitespaceFormatter : JsonFormatHelper
             }
         }
 
-        SetStoredText(DetectNewline(nodes));
+        SetNewLine(DetectNewline(nodes));
 
         if (m_BeforeName == null)
             m_BeforeName = CreateIndentation(m_Object);
