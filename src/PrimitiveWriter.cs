@@ -7,7 +7,7 @@ internal sealed class PrimitiveWriter : IDisposable
     private Stream _disposableStream;
     private bool _leaveOpen;
     private long _offset;
-    private bool _useLittleEndian;
+    private bool _reverseBytes;
     private byte[] _workBuffer = new byte[16];
     private Encoding _encoding = Encoding.UTF8;
 
@@ -29,12 +29,12 @@ internal sealed class PrimitiveWriter : IDisposable
 
     public bool IsReverseBytes()
     {
-        return _useLittleEndian;
+        return _reverseBytes;
     }
 
-    public void SetReverseBytes(bool little)
+    public void SetReverseBytes(bool reverse)
     {
-        _useLittleEndian = little;
+        _reverseBytes = reverse;
     }
 
     public long GetPosition()
