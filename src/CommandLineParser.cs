@@ -269,78 +269,78 @@ sealed partial class CommandLineParser
     /// unresolved instead of failing. Otherwise a single letter given as a long option that matches
     /// a short option raises an ambiguity error.
     /// </summary>
-    NameFilter2 ResolveOption(MatchOptions a, IList<string> b, bool c, bool modifierAmbient)
+    NameFilter2 ResolveOption(MatchOptions spec, IList<string> args, bool leaveUnresolved, bool modifierConfirmed)
     {
-        var o = a.Pattern;
+        var o = spec.Pattern;
         if (string.IsNullOrEmpty(o))
             return null;
 
-        var op = options & a.GetFlags();
-        NameFilter2 alternativePair = Resolver.FindMatches(o, op, a.GetPreference().GetValueOrDefault());
+        var op = options & spec.GetFlags();
+        NameFilter2 alternativePair = Resolver.FindMatches(o, op, spec.GetPreference().GetValueOrDefault());
         if (alternativePair == null)
         {
-            if (c)
+            if (leaveUnresolved)
             {
-                a.SetActive(true);
-                if (modifierAmbient)
-                    a.Pattern = null;
+                spec.SetActive(true);
+                if (modifierConfirmed)
+                    spec.Pattern = null;
                 return null;
             }
             if (
                 (op & (MatchOptions2.LongOption | MatchOptions2.ShortOption)) == MatchOptions2.LongOption &&
                 o.Length == 1)
             {
-                var shortOptionAlt = Resolver.FindMatches(o, (op & ~MatchOptions2.LongOption) | MatchOptions2.ShortOption, a.GetPreference().GetValueOrDefault());
+                var shortOptionAlt = Resolver.FindMatches(o, (op & ~MatchOptions2.LongOption) | MatchOptions2.ShortOption, spec.GetPreference().GetValueOrDefault());
                 if (shortOptionAlt != null)
                 {
                     var pattern = shortOptionAlt.FirstPattern;
                     throw new CommandLineException(pattern != null
                         ? string.Format(
                             StringTable4.GetString(-661680226),
-                            a,
+                            spec,
                             "-" + shortOptionAlt.FirstName,
                             "--" + pattern)
                         : string.Format(
                             "{0}: the apparent '{1}' option is both a short option and a short option group. To resolve the ambiguity, use Intent interface to explicitly specify the intended option nature.",
-                            a,
+                            spec,
                             "-" + shortOptionAlt.FirstName));
                 }
             }
 
-            throw new CommandLineException(string.Format("{0}: unknown option.", a));
+            throw new CommandLineException(string.Format("{0}: unknown option.", spec));
         }
 
         var n = alternativePair.GetOptions();
-        if (!a.GetPreference().HasValue)
-            a.SetPreference(n.IsVerb());
+        if (!spec.GetPreference().HasValue)
+            spec.SetPreference(n.IsVerb());
 
-        a.SetLocked(a.IsLocked() | n.IsTerminal());
+        spec.SetLocked(spec.IsLocked() | n.IsTerminal());
 
-        a.Pattern = alternativePair.ResolveName(o);
+        spec.Pattern = alternativePair.ResolveName(o);
 
-        var ma2 = alternativePair.GetOptions().GetMinArgumentCount(); // min arguments required
+        var minArgs = alternativePair.GetOptions().GetMinArgumentCount(); // min arguments required
 
-        var p = alternativePair.GetOptions().GetMaxArgumentCount(); // max arguments consumed
+        var maxArgs = alternativePair.GetOptions().GetMaxArgumentCount(); // max arguments consumed
 
         // Values attached to the token count toward the minimum. Only the remaining capacity, the
         // maximum minus the attached count, is then taken from the following tokens, and each
         // taken token is recorded as both include and exclude.
-        if (a.GetIncludes().Count + b.Count >= ma2)
+        if (spec.GetIncludes().Count + args.Count >= minArgs)
         {
-            if (a.GetIncludes().Count != 0 && p == 0)
-                throw new CommandLineException(string.Format("{0}: '{1}' cannot have an argument.", a, a.GetIncludes()[0]));
+            if (spec.GetIncludes().Count != 0 && maxArgs == 0)
+                throw new CommandLineException(string.Format("{0}: '{1}' cannot have an argument.", spec, spec.GetIncludes()[0]));
 
-            p -= a.GetIncludes().Count;
-            while (b.Count != 0 && p-- != 0)
+            maxArgs -= spec.GetIncludes().Count;
+            while (args.Count != 0 && maxArgs-- != 0)
             {
-                a.GetIncludes().Add(b[0]);
-                a.GetExcludes().Add(b[0]);
-                b.RemoveAt(0);
+                spec.GetIncludes().Add(args[0]);
+                spec.GetExcludes().Add(args[0]);
+                args.RemoveAt(0);
             }
         }
         else
         {
-            throw new CommandLineException(string.Format("{0}: not enough arguments.", a));
+            throw new CommandLineException(string.Format("{0}: not enough arguments.", spec));
         }
 
         return alternativePair;
@@ -439,37 +439,37 @@ sealed partial class CommandLineParser
         // include and exclude, so every pass removes at least one token and the loop always ends.
         while (inputArgs.Count != 0)
         {
-            bool modifierAmbient = false, sideEffect = false;
-            foreach (var c in optionHandlers)
+            bool terminalSeen = false, sideEffect = false;
+            foreach (var optionHandler in optionHandlers)
             {
-                var bag_am = inputArgs.Count;
-                var bag_p = c(inputArgs);
-                if (bag_p is not null && bag_p.Count != 0)
+                var countBefore = inputArgs.Count;
+                var parsedSpecs = optionHandler(inputArgs);
+                if (parsedSpecs is not null && parsedSpecs.Count != 0)
                 {
                     var modifierConfirmed = localData.ConsumeModifier();
-                    var eio = IsStrict() || modifierConfirmed;
+                    var leaveUnresolved = IsStrict() || modifierConfirmed;
 
                     var specPending = new List<string>();
                     int i;
                     // Every spec but the last comes from inside a single bundled or split token,
                     // so it takes values only from an empty scratch list; only the last spec may
                     // consume the following tokens.
-                    for (i = 0; i < bag_p.Count - 1; ++i)
+                    for (i = 0; i < parsedSpecs.Count - 1; ++i)
                     {
-                        ResolveOption(bag_p[i], specPending, eio, modifierConfirmed);
+                        ResolveOption(parsedSpecs[i], specPending, leaveUnresolved, modifierConfirmed);
                     }
-                    var parsedSpec = ResolveOption(bag_p[i], inputArgs, eio, modifierConfirmed);
+                    var parsedSpec = ResolveOption(parsedSpecs[i], inputArgs, leaveUnresolved, modifierConfirmed);
 
                     if (parsedSpec != null)
-                        modifierAmbient |= parsedSpec.GetOptions().IsTerminal();
+                        terminalSeen |= parsedSpec.GetOptions().IsTerminal();
 
-                    OnSpecWhole(bag_p);
-                    specs.AddRange(bag_p);
+                    OnSpecWhole(parsedSpecs);
+                    specs.AddRange(parsedSpecs);
                 }
 
                 // A handler can drop a token and still return nothing, such as a modifier; the
                 // changed count alone is enough to restart the round from the first handler.
-                if (inputArgs.Count != bag_am)
+                if (inputArgs.Count != countBefore)
                 {
                     sideEffect = true;
                     break;
@@ -490,7 +490,7 @@ sealed partial class CommandLineParser
 
             // After a terminal option the loop stops and leaves the rest of the tokens unparsed;
             // they show up only through the count returned below.
-            if (modifierAmbient)
+            if (terminalSeen)
                 break;
         }
 
@@ -498,11 +498,11 @@ sealed partial class CommandLineParser
         {
             // Specs with no name are numbered 0, 1, 2 in input order, and these numbers are what
             // pick the positional names below.
-            int oi = 0;
+            int positionalIndex = 0;
             for (int i = 0; i < specs.Count; ++i)
             {
                 if (string.IsNullOrEmpty(specs[i].Pattern))
-                    specs[i].SetLevel(oi++);
+                    specs[i].SetLevel(positionalIndex++);
             }
         }
 
