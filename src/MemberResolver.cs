@@ -17,7 +17,7 @@ abstract class MemberResolver<T>
 
     public abstract IEnumerable<T> EnumerateMembers(TypeInfo typeInfo);
     public abstract IEnumerable<T> EnumerateMatches(RuntimeTypeProxy type, MemberLocator locator, RuntimeTypeProxy context);
-    public abstract void GetMethodFlags(T member, out MethodAttributes attributes, out bool flag1, out bool flag2, out bool flag3);
+    public abstract void GetMethodFlags(T member, out MethodAttributes access, out bool isStatic, out bool isVirtual, out bool isNewSlot);
     public abstract bool AreEquivalent(T first, T second);
     public abstract bool IsAvailable();
     public abstract bool TryFindMatch(T member, IReadOnlyList<T> candidates, int startIndex, int count, out T? match);

@@ -57,8 +57,8 @@ static class MethodMatching
     }
 
     /// <summary>
-    /// Returns the nearest base-class member this one overrides, or null when it is final, not
-    /// virtual, or has no declaring type.
+    /// Returns the nearest base-class member this one overrides, or null when it is a new slot,
+    /// not virtual, or has no declaring type.
     /// </summary>
     public static M? FindBaseDefinition<M>(this M method) where M : MemberInfo
     {
@@ -68,11 +68,11 @@ static class MethodMatching
 
         var resolver = MemberResolver<M>.Instance;
 
-        resolver.GetMethodFlags(method, out MethodAttributes flags, out bool rtSpecialName,
-            out bool requiredMethod, out bool isFinal);
+        resolver.GetMethodFlags(method, out MethodAttributes access, out bool isStatic,
+            out bool isVirtual, out bool isNewSlot);
 
-        // A final or non-virtual member cannot have a base definition to locate.
-        if (isFinal || !requiredMethod)
+        // A new-slot or non-virtual member cannot have a base definition to locate.
+        if (isNewSlot || !isVirtual)
             return null;
 
         string name = method.Name;
@@ -93,10 +93,10 @@ static class MethodMatching
                 if (moduleMethodInfo.Name != name)
                     continue;
 
-                resolver.GetMethodFlags(moduleMethodInfo, out MethodAttributes attributes,
-                    out bool rtSpecialName1, out bool requiredMethod1, out bool isFinal1);
+                resolver.GetMethodFlags(moduleMethodInfo, out MethodAttributes access1,
+                    out bool isStatic1, out bool isVirtual1, out bool isNewSlot1);
 
-                if (!requiredMethod1)
+                if (!isVirtual1)
                     continue;
 
                 if (resolver.AreEquivalent(moduleMethodInfo, method))
