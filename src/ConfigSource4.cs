@@ -15,5 +15,5 @@ internal sealed class ConfigSource4
 
     public IDictionary GetData() => m_Properties;
 
-    public IDictionary __n2c620c7604913ec5b84dde39() => m_Properties;
+    public IDictionary GetEntries() => m_Properties;
 }

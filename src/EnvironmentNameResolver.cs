@@ -7,7 +7,7 @@ sealed class EnvironmentNameResolver : ComponentBase
     {
         string instrumentationKey;
 
-        System.Collections.IDictionary entries = _propertyStore.__n2c620c7604913ec5b84dde39();
+        System.Collections.IDictionary entries = _propertyStore.GetEntries();
 
         if (entries["AssemblyConfigurationAttribute"] as string != "Release")
         {
