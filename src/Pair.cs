@@ -31,7 +31,7 @@ internal sealed class Pair<T0, T1>
   {
     Pair<T0, T1> other = obj as Pair<T0, T1>;
     // The same instance is equal to itself, while null or a different type is never equal.
-    if ((object) this == (object) other)
+    if (this == other)
       return true;
     return other != null && EqualityComparer<T0>.Default.Equals(this.first, other.first) && EqualityComparer<T1>.Default.Equals(this.second, other.second);
   }
@@ -48,6 +48,6 @@ internal sealed class Pair<T0, T1>
   public override string ToString()
   {
     // A null value is formatted as null rather than causing an exception.
-    return string.Format((IFormatProvider) null, StringTable2.pzc(1680915859), this.first != null ? (object) this.first.ToString() : (object) (string) null, this.second != null ? (object) this.second.ToString() : (object) (string) null);
+    return string.Format((IFormatProvider) null, StringTable2.pzc(1680915859), this.first != null ? (object) this.first.ToString() : null, this.second != null ? (object) this.second.ToString() : null);
   }
 }
