@@ -28,7 +28,7 @@ internal struct Address
 
   public override string ToString()
   {
-    return string.Format(StringTable2.pzc(1681038169), (object) this.value.ToString(StringTable2.pzc(1680996564)));
+    return string.Format(StringTable2.pzc(1681038169), this.value.ToString(StringTable2.pzc(1680996564)));
   }
 
   public static bool operator ==(Address lhs, Address rhs)
