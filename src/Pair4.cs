@@ -32,7 +32,7 @@ sealed class Pair4<T0, T1>
     {
         // The same reference is equal. Otherwise another Pair4 with the same type arguments is
         // equal when both elements match by their default comparers.
-        if (this == (object)obj)
+        if (this == obj)
             return true;
         var value = obj as Pair4<T0, T1>;
         return value != null &&
