@@ -74,10 +74,10 @@ sealed class RuleSet : IEquatable<RuleSet>
         // formatting the target or the items recurses.
         RuntimeHelpers.EnsureSufficientExecutionStack();
         builder.Append(StringTable4.GetString(-662164655));
-        builder.Append((object)GetTarget());
+        builder.Append(GetTarget());
         builder.Append(StringTable4.GetString(-662164639));
         // The list is formatted with its own ToString, not element by element.
-        builder.Append((object)GetItems());
+        builder.Append(GetItems());
         return true;
     }
 
