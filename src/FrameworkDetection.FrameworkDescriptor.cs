@@ -58,13 +58,13 @@ static partial class FrameworkDetection
             sb.Append(TextTable.jt(1291589946));
             sb.Append((object)Name);
             sb.Append(TextTable.jt(1291589909));
-            sb.Append((object)Version);
+            sb.Append(Version);
             sb.Append(TextTable.jt(1291589890));
             sb.Append((object)Label);
             sb.Append(TextTable.jt(1291590057));
-            sb.Append((object)Build);
+            sb.Append(Build);
             sb.Append(TextTable.jt(1291590013));
-            sb.Append((object?)Source);
+            sb.Append(Source);
 
             return true;
         }
