@@ -132,8 +132,7 @@ namespace Talrono.FX.Data.Json
 
 		public static JsonWriter Create (Stream output)
 		{
-			// The cast picks the settings overload instead of an ambiguous null argument.
-			return Create (output, (JsonWriterSettings)null);
+			return Create (output, null);
 		}
 		#endregion
 
@@ -146,7 +145,7 @@ namespace Talrono.FX.Data.Json
 
 		public static JsonWriter Create (TextWriter output)
 		{
-			return Create (output, (JsonWriterSettings)null);
+			return Create (output, null);
 		}
 		#endregion
 
@@ -159,7 +158,7 @@ namespace Talrono.FX.Data.Json
 
 		public static JsonWriter Create (string outputFileName)
 		{
-			return Create (outputFileName, (JsonWriterSettings)null);
+			return Create (outputFileName, null);
 		}
 		#endregion
 
