@@ -9,7 +9,7 @@ static partial class FileSearch
 {
     public static IEnumerable<string> SearchExecutable(string name)
     {
-        return SearchExecutableInPaths(name, (IEnumerable<string>)null);
+        return SearchExecutableInPaths(name, null);
     }
 
     /// <summary>
