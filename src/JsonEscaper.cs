@@ -167,7 +167,7 @@ static class JsonEscaper
     {
         // An initial capacity is taken from the length of s; otherwise it is 16. It is only a buffer
         // size hint.
-        int? length = s != null ? (int?)s.Length : null;
+        int? length = s != null ? s.Length : null;
         using (var sw = StringHelpers.CreateStringWriter(length.HasValue ? length.Value : 16))
         {
             // Any quote other than the double quote selects the single-quote table.
