@@ -191,7 +191,7 @@ namespace Talrono.FX.Scripting.Lisp
         private protected virtual bool? ContainsInScope(
             string name)
         {
-            return Defines(name) ? true : (bool?)null;
+            return Defines(name) ? true : null;
         }
 
         /// <summary>
