@@ -52,13 +52,9 @@ sealed class BinaryStreamReader : IDisposable
     /// </summary>
     public Stream GetBaseStream()
     {
-        BinaryStreamReader __this = this;
-        if (__this.stream == null)
+        if (this.stream == null)
             throw new ObjectDisposedException(StringTable4.GetString(-661710690));
-        {
-            Stream __result = __this.stream;
-            return __result;
-        }
+        return this.stream;
     }
 
     /// <summary>
@@ -66,11 +62,7 @@ sealed class BinaryStreamReader : IDisposable
     /// </summary>
     public Boolean IsBigEndian()
     {
-        BinaryStreamReader __this = this;
-        {
-            Boolean __result = __this.bigEndian;
-            return __result;
-        }
+        return this.bigEndian;
     }
 
     /// <summary>
