@@ -20,8 +20,7 @@ internal sealed class DocumentInfo
 
     public string Title()
     {
-        string result = this.title;
-        return result;
+        return this.title;
     }
 
     public void Title(string value)
@@ -31,8 +30,7 @@ internal sealed class DocumentInfo
 
     public string Subtitle()
     {
-        string result = this.subtitle;
-        return result;
+        return this.subtitle;
     }
 
     public void Subtitle(string value)
@@ -42,8 +40,7 @@ internal sealed class DocumentInfo
 
     public string Summary()
     {
-        string result = this.summary;
-        return result;
+        return this.summary;
     }
 
     public void Summary(string value)
@@ -56,7 +53,6 @@ internal sealed class DocumentInfo
     /// </summary>
     public IList<ChildItem> GetEntries()
     {
-        List<ChildItem> result = this.entries;
-        return result;
+        return this.entries;
     }
 }
