@@ -34,34 +34,29 @@ internal sealed class PaddedCipherTransform : IBlockTransform, IDisposable
 
     private int ComputeBlockSize()
     {
-        int result = this.inner.GetBlockSize();
-        return result;
+        return this.inner.GetBlockSize();
     }
 
     private int ComputeKeySize()
     {
         // Ten bytes of each block are reserved for padding, so at most key size minus 10 bytes of
         // payload come back.
-        int result = this.inner.GetKeySize() - 10;
-        return result;
+        return this.inner.GetKeySize() - 10;
     }
 
     public int GetBlockSize()
     {
-        int result = this.blockSize;
-        return result;
+        return this.blockSize;
     }
 
     public int GetKeySize()
     {
-        int result = this.keySize;
-        return result;
+        return this.keySize;
     }
 
     public int Transform(byte[] input, int inputOffset, int count, byte[] output, int outputOffset, RandomNumberGenerator random)
     {
-        int result = this.TransformCore(input, inputOffset, count, output, outputOffset, random);
-        return result;
+        return this.TransformCore(input, inputOffset, count, output, outputOffset, random);
     }
 
     private int TransformCore(byte[] input, int inputOffset, int count, byte[] output, int outputOffset, RandomNumberGenerator random)
