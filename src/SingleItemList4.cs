@@ -21,8 +21,7 @@ internal sealed class SingleItemList4<T> : IEnumerable, ICollection, IList,
     {
         // Each call hands back a fresh enumerator, so separate loops over the same list never
         // share position.
-        var result = new SingleItemEnumerator(_value);
-        return result;
+        return new SingleItemEnumerator(_value);
     }
 
     int ICollection.Count => 1;
@@ -70,8 +69,7 @@ internal sealed class SingleItemList4<T> : IEnumerable, ICollection, IList,
     bool IList.Contains(object value)
     {
         // The cast throws InvalidCastException when value is not a T, rather than returning false.
-        var result = EqualityComparer<T>.Default.Equals(_value, (T)value);
-        return result;
+        return EqualityComparer<T>.Default.Equals(_value, (T)value);
     }
 
     int IList.IndexOf(object value)
@@ -96,8 +94,7 @@ internal sealed class SingleItemList4<T> : IEnumerable, ICollection, IList,
 
     IEnumerator<T> IEnumerable<T>.GetEnumerator()
     {
-        var result = new SingleItemEnumerator(_value);
-        return result;
+        return new SingleItemEnumerator(_value);
     }
 
     int IReadOnlyCollection<T>.Count => 1;
@@ -128,8 +125,7 @@ internal sealed class SingleItemList4<T> : IEnumerable, ICollection, IList,
 
     bool ICollection<T>.Contains(T value)
     {
-        var result = EqualityComparer<T>.Default.Equals(_value, value);
-        return result;
+        return EqualityComparer<T>.Default.Equals(_value, value);
     }
 
     void ICollection<T>.CopyTo(T[] array, int arrayIndex)
