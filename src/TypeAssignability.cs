@@ -66,8 +66,7 @@ static class TypeAssignability
     static Type? GetRuntimeType(IAssemblyResolver2 context, string typeName)
     {
         var assembly = context.GetPrimaryAssembly();
-        var type = assembly.GetType(typeName, throwOnError: false, ignoreCase: false);
-        return type;
+        return assembly.GetType(typeName, throwOnError: false, ignoreCase: false);
     }
 
     /// <summary>
