@@ -32,8 +32,7 @@ static partial class PackageLocator
 
         var packageDirectory = fileSystemView.GetFullPath(baseDirectory);
         // No requirements and an infinite interval, so any found product version is accepted.
-        var result = CreatePackage(fileSystemView, packageDirectory, [], Interval.Infinite<Version>());
-        return result;
+        return CreatePackage(fileSystemView, packageDirectory, [], Interval.Infinite<Version>());
     }
 
     static SemanticVersion? GetProductVersion(IReadOnlyFileSystemView fileSystemView, string baseDirectory)
