@@ -105,12 +105,10 @@ static partial class InstallationLocator
 
         // Grouping by name under path equivalence merges one folder found through several sources
         // into a single candidate; invalid candidates are then dropped.
-        var sdks = EnumerateInstallations(kind, range)
+        return EnumerateInstallations(kind, range)
             .GroupBy(x => x.GetName(), FileSystem.PathEquivalenceComparer)
             .Select(group => CreateSdk(group, view, range))
             .Where(sdk => IsValidSdk(sdk));
-
-        return sdks;
     }
 
     static string ProbeDirectory(string directory)
