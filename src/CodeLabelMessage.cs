@@ -6,7 +6,7 @@ sealed class CodeLabelMessage : RecordBase2
 
     string Label = string.Empty;
 
-    public CodeLabelMessage() : base((ConfigHost)32, (MessageFlags)1) { }
+    public CodeLabelMessage() : base((ConfigHost)32, MessageFlags.VariableSize) { }
 
     public short GetCode() => Code;
 
