@@ -62,7 +62,7 @@ internal static partial class IndexMath {
                 line = OperandCodec.ReadCompressedInt(blob, position, out position);
                 int value = OperandCodec.ReadCompressedInt(blob, position, out position);
                 // A column must fit in 16 bits.
-                if (value > 65535) {
+                if (value > ushort.MaxValue) {
                     throw new BadImageFormatException(StringTable4.airm(-662155388));
                 }
                 column = (ushort)value;
