@@ -1221,12 +1221,12 @@ internal sealed partial class PeMetadataReader : IDisposable
     /// </summary>
     void LoadAssemblies()
     {
-        int count = tableRowCounts[32];
+        int count = tableRowCounts[(int)TableId.Assembly];
         Box[] rows = assemblies = new Box[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[32]);
+        view.Seek(tableOffsets[(int)TableId.Assembly]);
         for (int i = 0; i < count; i++)
         {
             Box row;
@@ -1245,12 +1245,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadAssemblyRefs()
     {
-        int count = tableRowCounts[35];
+        int count = tableRowCounts[(int)TableId.AssemblyRef];
         Grid[] rows = assemblyRefs = new Grid[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[35]);
+        view.Seek(tableOffsets[(int)TableId.AssemblyRef]);
         for (int i = 0; i < count; i++)
         {
             Grid row;
@@ -1270,30 +1270,30 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadClassLayouts()
     {
-        int count = tableRowCounts[15];
+        int count = tableRowCounts[(int)TableId.ClassLayout];
         Color3[] rows = classLayouts = new Color3[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[15]);
+        view.Seek(tableOffsets[(int)TableId.ClassLayout]);
         for (int i = 0; i < count; i++)
         {
             Color3 row;
             row.Red = view.ReadUInt16();
             row.Green = view.ReadInt32();
-            row.Blue = view.ReadIndex(tableIndexSizes[2]);
+            row.Blue = view.ReadIndex(tableIndexSizes[(int)TableId.TypeDef]);
             rows[i] = row;
         }
     }
 
     void LoadConstants()
     {
-        int count = tableRowCounts[11];
+        int count = tableRowCounts[(int)TableId.Constant];
         DateParts[] rows = constants = new DateParts[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[11]);
+        view.Seek(tableOffsets[(int)TableId.Constant]);
         for (int i = 0; i < count; i++)
         {
             DateParts row;
@@ -1309,12 +1309,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadCustomAttributes()
     {
-        int count = tableRowCounts[12];
+        int count = tableRowCounts[(int)TableId.CustomAttribute];
         Triple[] rows = customAttributes = new Triple[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[12]);
+        view.Seek(tableOffsets[(int)TableId.CustomAttribute]);
         for (int i = 0; i < count; i++)
         {
             Triple row;
@@ -1327,12 +1327,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadDeclSecurities()
     {
-        int count = tableRowCounts[14];
+        int count = tableRowCounts[(int)TableId.DeclSecurity];
         ModuleEntry[] rows = declSecurities = new ModuleEntry[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[14]);
+        view.Seek(tableOffsets[(int)TableId.DeclSecurity]);
         for (int i = 0; i < count; i++)
         {
             ModuleEntry row;
@@ -1345,45 +1345,45 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadEventMaps()
     {
-        int count = tableRowCounts[18];
+        int count = tableRowCounts[(int)TableId.EventMap];
         Range[] rows = eventMaps = new Range[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[18]);
+        view.Seek(tableOffsets[(int)TableId.EventMap]);
         for (int i = 0; i < count; i++)
         {
             Range row;
-            row.Min = view.ReadIndex(tableIndexSizes[2]);
-            row.Max = view.ReadIndex(tableIndexSizes[20]);
+            row.Min = view.ReadIndex(tableIndexSizes[(int)TableId.TypeDef]);
+            row.Max = view.ReadIndex(tableIndexSizes[(int)TableId.Event]);
             rows[i] = row;
         }
     }
 
     void LoadEventPtrs()
     {
-        int count = tableRowCounts[19];
+        int count = tableRowCounts[(int)TableId.EventPtr];
         Ordinal2[] rows = eventPtrs = new Ordinal2[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[19]);
+        view.Seek(tableOffsets[(int)TableId.EventPtr]);
         for (int i = 0; i < count; i++)
         {
             Ordinal2 row;
-            row.Value = view.ReadIndex(tableIndexSizes[20]);
+            row.Value = view.ReadIndex(tableIndexSizes[(int)TableId.Event]);
             rows[i] = row;
         }
     }
 
     void LoadEvents()
     {
-        int count = tableRowCounts[20];
+        int count = tableRowCounts[(int)TableId.Event];
         Size3[] rows = events = new Size3[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[20]);
+        view.Seek(tableOffsets[(int)TableId.Event]);
         for (int i = 0; i < count; i++)
         {
             Size3 row;
@@ -1396,12 +1396,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadExportedTypes()
     {
-        int count = tableRowCounts[39];
+        int count = tableRowCounts[(int)TableId.ExportedType];
         Margins[] rows = exportedTypes = new Margins[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[39]);
+        view.Seek(tableOffsets[(int)TableId.ExportedType]);
         for (int i = 0; i < count; i++)
         {
             Margins row;
@@ -1416,12 +1416,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadFields()
     {
-        int count = tableRowCounts[4];
+        int count = tableRowCounts[(int)TableId.Field];
         Texture[] rows = fields = new Texture[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[4]);
+        view.Seek(tableOffsets[(int)TableId.Field]);
         for (int i = 0; i < count; i++)
         {
             Texture row;
@@ -1435,29 +1435,29 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadFieldLayouts()
     {
-        int count = tableRowCounts[16];
+        int count = tableRowCounts[(int)TableId.FieldLayout];
         OffsetPair[] rows = fieldLayouts = new OffsetPair[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[16]);
+        view.Seek(tableOffsets[(int)TableId.FieldLayout]);
         for (int i = 0; i < count; i++)
         {
             OffsetPair row;
             row.Row = view.ReadInt32();
-            row.Column = view.ReadIndex(tableIndexSizes[4]);
+            row.Column = view.ReadIndex(tableIndexSizes[(int)TableId.Field]);
             rows[i] = row;
         }
     }
 
     void LoadFieldMarshals()
     {
-        int count = tableRowCounts[13];
+        int count = tableRowCounts[(int)TableId.FieldMarshal];
         Interval2[] rows = fieldMarshals = new Interval2[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[13]);
+        view.Seek(tableOffsets[(int)TableId.FieldMarshal]);
         for (int i = 0; i < count; i++)
         {
             Interval2 row;
@@ -1469,33 +1469,33 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadFieldPtrs()
     {
-        int count = tableRowCounts[3];
+        int count = tableRowCounts[(int)TableId.FieldPtr];
         FieldPtrEntry[] rows = fieldPtrs = new FieldPtrEntry[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[3]);
+        view.Seek(tableOffsets[(int)TableId.FieldPtr]);
         for (int i = 0; i < count; i++)
         {
             FieldPtrEntry row;
-            row.Value = view.ReadIndex(tableIndexSizes[4]);
+            row.Value = view.ReadIndex(tableIndexSizes[(int)TableId.Field]);
             rows[i] = row;
         }
     }
 
     void LoadFieldRvas()
     {
-        int count = tableRowCounts[29];
+        int count = tableRowCounts[(int)TableId.FieldRva];
         Span2[] rows = fieldRvas = new Span2[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[29]);
+        view.Seek(tableOffsets[(int)TableId.FieldRva]);
         for (int i = 0; i < count; i++)
         {
             Span2 row;
             row.Start = view.ReadInt32();
-            row.End = view.ReadIndex(tableIndexSizes[4]);
+            row.End = view.ReadIndex(tableIndexSizes[(int)TableId.Field]);
             row.Owner = SectionKind.None;
             rows[i] = row;
         }
@@ -1503,12 +1503,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadFiles()
     {
-        int count = tableRowCounts[38];
+        int count = tableRowCounts[(int)TableId.File];
         Chunk[] rows = files = new Chunk[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[38]);
+        view.Seek(tableOffsets[(int)TableId.File]);
         for (int i = 0; i < count; i++)
         {
             Chunk row;
@@ -1521,12 +1521,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadGenericParams()
     {
-        int count = tableRowCounts[42];
+        int count = tableRowCounts[(int)TableId.GenericParam];
         FileEntry2[] rows = genericParams = new FileEntry2[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[42]);
+        view.Seek(tableOffsets[(int)TableId.GenericParam]);
         // Rows of versions 1.0 and 1.1 carry a trailing field that is read and discarded, only to
         // keep the position aligned with the row width counted in ParseMetadata.
         bool isVersion10 = tableMajorVersion == 1 && tableMinorVersion == 0;
@@ -1549,16 +1549,16 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadGenericParamConstraints()
     {
-        int count = tableRowCounts[44];
+        int count = tableRowCounts[(int)TableId.GenericParamConstraint];
         Limits[] rows = genericParamConstraints = new Limits[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[44]);
+        view.Seek(tableOffsets[(int)TableId.GenericParamConstraint]);
         for (int i = 0; i < count; i++)
         {
             Limits row;
-            row.Min = view.ReadIndex(tableIndexSizes[42]);
+            row.Min = view.ReadIndex(tableIndexSizes[(int)TableId.GenericParam]);
             row.Max = view.ReadIndex(typeDefOrRefIndexSize);
             rows[i] = row;
         }
@@ -1566,35 +1566,35 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadImplMaps()
     {
-        int count = tableRowCounts[28];
+        int count = tableRowCounts[(int)TableId.ImplMap];
         Bounds4[] rows = implMaps = new Bounds4[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[28]);
+        view.Seek(tableOffsets[(int)TableId.ImplMap]);
         for (int i = 0; i < count; i++)
         {
             Bounds4 row;
             row.Row = view.ReadUInt16();
             row.Column = view.ReadIndex(memberForwardedIndexSize);
             row.Height = view.ReadIndex(stringIndexSize);
-            row.Width = view.ReadIndex(tableIndexSizes[26]);
+            row.Width = view.ReadIndex(tableIndexSizes[(int)TableId.ModuleRef]);
             rows[i] = row;
         }
     }
 
     void LoadInterfaceImpls()
     {
-        int count = tableRowCounts[9];
+        int count = tableRowCounts[(int)TableId.InterfaceImpl];
         InterfaceImplEntry[] rows = interfaceImpls = new InterfaceImplEntry[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[9]);
+        view.Seek(tableOffsets[(int)TableId.InterfaceImpl]);
         for (int i = 0; i < count; i++)
         {
             InterfaceImplEntry row;
-            row.First = view.ReadIndex(tableIndexSizes[2]);
+            row.First = view.ReadIndex(tableIndexSizes[(int)TableId.TypeDef]);
             row.Second = view.ReadIndex(typeDefOrRefIndexSize);
             rows[i] = row;
         }
@@ -1602,12 +1602,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadManifestResources()
     {
-        int count = tableRowCounts[40];
+        int count = tableRowCounts[(int)TableId.ManifestResource];
         Slot[] rows = manifestResources = new Slot[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[40]);
+        view.Seek(tableOffsets[(int)TableId.ManifestResource]);
         for (int i = 0; i < count; i++)
         {
             Slot row;
@@ -1621,12 +1621,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadMemberRefs()
     {
-        int count = tableRowCounts[10];
+        int count = tableRowCounts[(int)TableId.MemberRef];
         Batch2[] rows = memberRefs = new Batch2[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[10]);
+        view.Seek(tableOffsets[(int)TableId.MemberRef]);
         for (int i = 0; i < count; i++)
         {
             Batch2 row;
@@ -1641,12 +1641,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadMethods()
     {
-        int count = tableRowCounts[6];
+        int count = tableRowCounts[(int)TableId.Method];
         Node[] rows = methods = new Node[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[6]);
+        view.Seek(tableOffsets[(int)TableId.Method]);
         for (int i = 0; i < count; i++)
         {
             Node row;
@@ -1655,7 +1655,7 @@ internal sealed partial class PeMetadataReader : IDisposable
             row.Flags = view.ReadUInt16();
             row.Mode = view.ReadIndex(stringIndexSize);
             row.Level = view.ReadIndex(blobIndexSize);
-            row.Depth = view.ReadIndex(tableIndexSizes[8]);
+            row.Depth = view.ReadIndex(tableIndexSizes[(int)TableId.Param]);
             row.Parent = null;
             rows[i] = row;
         }
@@ -1663,16 +1663,16 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadMethodImpls()
     {
-        int count = tableRowCounts[25];
+        int count = tableRowCounts[(int)TableId.MethodImpl];
         Extent3[] rows = methodImpls = new Extent3[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[25]);
+        view.Seek(tableOffsets[(int)TableId.MethodImpl]);
         for (int i = 0; i < count; i++)
         {
             Extent3 row;
-            row.X = view.ReadIndex(tableIndexSizes[2]);
+            row.X = view.ReadIndex(tableIndexSizes[(int)TableId.TypeDef]);
             row.Y = view.ReadIndex(methodDefOrRefIndexSize);
             row.Z = view.ReadIndex(methodDefOrRefIndexSize);
             rows[i] = row;
@@ -1681,33 +1681,33 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadMethodPtrs()
     {
-        int count = tableRowCounts[5];
+        int count = tableRowCounts[(int)TableId.MethodPtr];
         Handle2[] rows = methodPtrs = new Handle2[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[5]);
+        view.Seek(tableOffsets[(int)TableId.MethodPtr]);
         for (int i = 0; i < count; i++)
         {
             Handle2 row;
-            row.Index = view.ReadIndex(tableIndexSizes[6]);
+            row.Index = view.ReadIndex(tableIndexSizes[(int)TableId.Method]);
             rows[i] = row;
         }
     }
 
     void LoadMethodSemantics()
     {
-        int count = tableRowCounts[24];
+        int count = tableRowCounts[(int)TableId.MethodSemantics];
         Link[] rows = methodSemantics = new Link[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[24]);
+        view.Seek(tableOffsets[(int)TableId.MethodSemantics]);
         for (int i = 0; i < count; i++)
         {
             Link row;
             row.Source = (MethodSemanticsKind)view.ReadUInt16();
-            row.Start = view.ReadIndex(tableIndexSizes[6]);
+            row.Start = view.ReadIndex(tableIndexSizes[(int)TableId.Method]);
             row.End = view.ReadIndex(hasSemanticsIndexSize);
             rows[i] = row;
         }
@@ -1715,12 +1715,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadMethodSpecs()
     {
-        int count = tableRowCounts[43];
+        int count = tableRowCounts[(int)TableId.MethodSpec];
         TokenEntry[] rows = methodSpecs = new TokenEntry[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[43]);
+        view.Seek(tableOffsets[(int)TableId.MethodSpec]);
         for (int i = 0; i < count; i++)
         {
             TokenEntry row;
@@ -1733,12 +1733,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadModules()
     {
-        int count = tableRowCounts[0];
+        int count = tableRowCounts[(int)TableId.Module];
         Timing[] rows = modules = new Timing[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[0]);
+        view.Seek(tableOffsets[(int)TableId.Module]);
         for (int i = 0; i < count; i++)
         {
             Timing row;
@@ -1753,12 +1753,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadModuleRefs()
     {
-        int count = tableRowCounts[26];
+        int count = tableRowCounts[(int)TableId.ModuleRef];
         Indexed[] rows = moduleRefs = new Indexed[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[26]);
+        view.Seek(tableOffsets[(int)TableId.ModuleRef]);
         for (int i = 0; i < count; i++)
         {
             Indexed row;
@@ -1770,29 +1770,29 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadNestedClasses()
     {
-        int count = tableRowCounts[41];
+        int count = tableRowCounts[(int)TableId.NestedClass];
         Offset[] rows = nestedClasses = new Offset[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[41]);
+        view.Seek(tableOffsets[(int)TableId.NestedClass]);
         for (int i = 0; i < count; i++)
         {
             Offset row;
-            row.X = view.ReadIndex(tableIndexSizes[2]);
-            row.Y = view.ReadIndex(tableIndexSizes[2]);
+            row.X = view.ReadIndex(tableIndexSizes[(int)TableId.TypeDef]);
+            row.Y = view.ReadIndex(tableIndexSizes[(int)TableId.TypeDef]);
             rows[i] = row;
         }
     }
 
     void LoadParams()
     {
-        int count = tableRowCounts[8];
+        int count = tableRowCounts[(int)TableId.Param];
         Size3Int[] rows = parameters = new Size3Int[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[8]);
+        view.Seek(tableOffsets[(int)TableId.Param]);
         for (int i = 0; i < count; i++)
         {
             Size3Int row;
@@ -1805,28 +1805,28 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadParamPtrs()
     {
-        int count = tableRowCounts[7];
+        int count = tableRowCounts[(int)TableId.ParamPtr];
         Counter[] rows = paramPtrs = new Counter[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[7]);
+        view.Seek(tableOffsets[(int)TableId.ParamPtr]);
         for (int i = 0; i < count; i++)
         {
             Counter row;
-            row.Value = view.ReadIndex(tableIndexSizes[8]);
+            row.Value = view.ReadIndex(tableIndexSizes[(int)TableId.Param]);
             rows[i] = row;
         }
     }
 
     void LoadProperties()
     {
-        int count = tableRowCounts[23];
+        int count = tableRowCounts[(int)TableId.Property];
         Segment[] rows = properties = new Segment[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[23]);
+        view.Seek(tableOffsets[(int)TableId.Property]);
         for (int i = 0; i < count; i++)
         {
             Segment row;
@@ -1839,45 +1839,45 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadPropertyMaps()
     {
-        int count = tableRowCounts[21];
+        int count = tableRowCounts[(int)TableId.PropertyMap];
         PointPair[] rows = propertyMaps = new PointPair[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[21]);
+        view.Seek(tableOffsets[(int)TableId.PropertyMap]);
         for (int i = 0; i < count; i++)
         {
             PointPair row;
-            row.Start = view.ReadIndex(tableIndexSizes[2]);
-            row.Length = view.ReadIndex(tableIndexSizes[23]);
+            row.Start = view.ReadIndex(tableIndexSizes[(int)TableId.TypeDef]);
+            row.Length = view.ReadIndex(tableIndexSizes[(int)TableId.Property]);
             rows[i] = row;
         }
     }
 
     void LoadPropertyPtrs()
     {
-        int count = tableRowCounts[22];
+        int count = tableRowCounts[(int)TableId.PropertyPtr];
         Position[] rows = propertyPtrs = new Position[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[22]);
+        view.Seek(tableOffsets[(int)TableId.PropertyPtr]);
         for (int i = 0; i < count; i++)
         {
             Position row;
-            row.Offset = view.ReadIndex(tableIndexSizes[23]);
+            row.Offset = view.ReadIndex(tableIndexSizes[(int)TableId.Property]);
             rows[i] = row;
         }
     }
 
     void LoadStandAloneSigs()
     {
-        int count = tableRowCounts[17];
+        int count = tableRowCounts[(int)TableId.StandAloneSig];
         Token[] rows = standAloneSigs = new Token[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[17]);
+        view.Seek(tableOffsets[(int)TableId.StandAloneSig]);
         for (int i = 0; i < count; i++)
         {
             Token row;
@@ -1888,12 +1888,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadTypeDefs()
     {
-        int count = tableRowCounts[2];
+        int count = tableRowCounts[(int)TableId.TypeDef];
         RenderState[] rows = typeDefs = new RenderState[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[2]);
+        view.Seek(tableOffsets[(int)TableId.TypeDef]);
         for (int i = 0; i < count; i++)
         {
             RenderState row;
@@ -1901,8 +1901,8 @@ internal sealed partial class PeMetadataReader : IDisposable
             row.Height = view.ReadIndex(stringIndexSize);
             row.X = view.ReadIndex(stringIndexSize);
             row.Y = view.ReadIndex(typeDefOrRefIndexSize);
-            row.Flags = view.ReadIndex(tableIndexSizes[4]);
-            row.Count = view.ReadIndex(tableIndexSizes[6]);
+            row.Flags = view.ReadIndex(tableIndexSizes[(int)TableId.Field]);
+            row.Count = view.ReadIndex(tableIndexSizes[(int)TableId.Method]);
             row.Mode = null;
             row.Path = null;
             row.Name = null;
@@ -1919,12 +1919,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadTypeRefs()
     {
-        int count = tableRowCounts[1];
+        int count = tableRowCounts[(int)TableId.TypeRef];
         Viewport[] rows = typeRefs = new Viewport[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[1]);
+        view.Seek(tableOffsets[(int)TableId.TypeRef]);
         for (int i = 0; i < count; i++)
         {
             Viewport row;
@@ -1938,12 +1938,12 @@ internal sealed partial class PeMetadataReader : IDisposable
 
     void LoadTypeSpecs()
     {
-        int count = tableRowCounts[27];
+        int count = tableRowCounts[(int)TableId.TypeSpec];
         Batch[] rows = typeSpecs = new Batch[count];
         if (count == 0)
             return;
         ByteStreamView view = cursor;
-        view.Seek(tableOffsets[27]);
+        view.Seek(tableOffsets[(int)TableId.TypeSpec]);
         for (int i = 0; i < count; i++)
         {
             Batch row;
