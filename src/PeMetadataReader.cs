@@ -953,28 +953,28 @@ internal sealed partial class PeMetadataReader : IDisposable
                         offset += rows * (resolutionScopeSize + 2 * stringSize);
                         break;
                     case TableId.TypeDef:
-                        offset += rows * (4 + 2 * stringSize + typeDefOrRefSize + indexSizes[4] + indexSizes[6]);
+                        offset += rows * (4 + 2 * stringSize + typeDefOrRefSize + indexSizes[(int)TableId.Field] + indexSizes[(int)TableId.Method]);
                         break;
                     case TableId.FieldPtr:
-                        offset += rows * indexSizes[4];
+                        offset += rows * indexSizes[(int)TableId.Field];
                         break;
                     case TableId.Field:
                         offset += rows * (2 + stringSize + blobSize);
                         break;
                     case TableId.MethodPtr:
-                        offset += rows * indexSizes[6];
+                        offset += rows * indexSizes[(int)TableId.Method];
                         break;
                     case TableId.Method:
-                        offset += rows * (8 + stringSize + blobSize + indexSizes[8]);
+                        offset += rows * (8 + stringSize + blobSize + indexSizes[(int)TableId.Param]);
                         break;
                     case TableId.ParamPtr:
-                        offset += rows * indexSizes[8];
+                        offset += rows * indexSizes[(int)TableId.Param];
                         break;
                     case TableId.Param:
                         offset += rows * (4 + stringSize);
                         break;
                     case TableId.InterfaceImpl:
-                        offset += rows * (indexSizes[2] + typeDefOrRefSize);
+                        offset += rows * (indexSizes[(int)TableId.TypeDef] + typeDefOrRefSize);
                         break;
                     case TableId.MemberRef:
                         offset += rows * (memberRefParentSize + stringSize + blobSize);
@@ -992,37 +992,37 @@ internal sealed partial class PeMetadataReader : IDisposable
                         offset += rows * (2 + hasDeclSecuritySize + blobSize);
                         break;
                     case TableId.ClassLayout:
-                        offset += rows * (6 + indexSizes[2]);
+                        offset += rows * (6 + indexSizes[(int)TableId.TypeDef]);
                         break;
                     case TableId.FieldLayout:
-                        offset += rows * (4 + indexSizes[4]);
+                        offset += rows * (4 + indexSizes[(int)TableId.Field]);
                         break;
                     case TableId.StandAloneSig:
                         offset += rows * blobSize;
                         break;
                     case TableId.EventMap:
-                        offset += rows * (indexSizes[2] + indexSizes[20]);
+                        offset += rows * (indexSizes[(int)TableId.TypeDef] + indexSizes[(int)TableId.Event]);
                         break;
                     case TableId.EventPtr:
-                        offset += rows * indexSizes[20];
+                        offset += rows * indexSizes[(int)TableId.Event];
                         break;
                     case TableId.Event:
                         offset += rows * (2 + stringSize + typeDefOrRefSize);
                         break;
                     case TableId.PropertyMap:
-                        offset += rows * (indexSizes[2] + indexSizes[23]);
+                        offset += rows * (indexSizes[(int)TableId.TypeDef] + indexSizes[(int)TableId.Property]);
                         break;
                     case TableId.PropertyPtr:
-                        offset += rows * indexSizes[23];
+                        offset += rows * indexSizes[(int)TableId.Property];
                         break;
                     case TableId.Property:
                         offset += rows * (2 + stringSize + blobSize);
                         break;
                     case TableId.MethodSemantics:
-                        offset += rows * (2 + indexSizes[6] + hasSemanticsSize);
+                        offset += rows * (2 + indexSizes[(int)TableId.Method] + hasSemanticsSize);
                         break;
                     case TableId.MethodImpl:
-                        offset += rows * (indexSizes[2] + 2 * methodDefOrRefSize);
+                        offset += rows * (indexSizes[(int)TableId.TypeDef] + 2 * methodDefOrRefSize);
                         break;
                     case TableId.ModuleRef:
                         offset += rows * stringSize;
@@ -1031,10 +1031,10 @@ internal sealed partial class PeMetadataReader : IDisposable
                         offset += rows * blobSize;
                         break;
                     case TableId.ImplMap:
-                        offset += rows * (2 + memberForwardedSize + stringSize + indexSizes[26]);
+                        offset += rows * (2 + memberForwardedSize + stringSize + indexSizes[(int)TableId.ModuleRef]);
                         break;
                     case TableId.FieldRva:
-                        offset += rows * (4 + indexSizes[4]);
+                        offset += rows * (4 + indexSizes[(int)TableId.Field]);
                         break;
                     // Edit-and-continue log and map tables are rejected outright, so images
                     // containing them cannot be opened.
@@ -1055,10 +1055,10 @@ internal sealed partial class PeMetadataReader : IDisposable
                         offset += rows * (12 + 2 * blobSize + 2 * stringSize);
                         break;
                     case TableId.AssemblyRefProcessor:
-                        offset += rows * (4 + indexSizes[35]);
+                        offset += rows * (4 + indexSizes[(int)TableId.AssemblyRef]);
                         break;
                     case TableId.AssemblyRefOS:
-                        offset += rows * (12 + indexSizes[35]);
+                        offset += rows * (12 + indexSizes[(int)TableId.AssemblyRef]);
                         break;
                     case TableId.File:
                         offset += rows * (4 + stringSize + blobSize);
@@ -1070,7 +1070,7 @@ internal sealed partial class PeMetadataReader : IDisposable
                         offset += rows * (8 + stringSize + implementationSize);
                         break;
                     case TableId.NestedClass:
-                        offset += rows * (2 * indexSizes[2]);
+                        offset += rows * (2 * indexSizes[(int)TableId.TypeDef]);
                         break;
                     case TableId.GenericParam:
                         // GenericParam rows differ by schema version. Version 1.0 carries an extra
@@ -1087,7 +1087,7 @@ internal sealed partial class PeMetadataReader : IDisposable
                         offset += rows * (methodDefOrRefSize + blobSize);
                         break;
                     case TableId.GenericParamConstraint:
-                        offset += rows * (indexSizes[42] + typeDefOrRefSize);
+                        offset += rows * (indexSizes[(int)TableId.GenericParam] + typeDefOrRefSize);
                         break;
                     default:
                         throw new MetadataFormatException(ErrorMessages.UnknownTable());
