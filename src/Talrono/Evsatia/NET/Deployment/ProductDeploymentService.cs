@@ -69,7 +69,6 @@ namespace Talrono.Evsatia.NET.Deployment
         ProductDeploymentKind DetermineDeploymentKind()
         {
             // Development is never returned here; only NuGet or Installation.
-            _ = DeploymentPath;
             if (nugetPackagePath != null && IsNuGetPackagePath(nugetPackagePath, true))
                 return ProductDeploymentKind.NuGet;
 
@@ -158,7 +157,7 @@ namespace Talrono.Evsatia.NET.Deployment
 
                 // The package folder name sits one level above the package content path, e.g.
                 // "evsatia.net.tools.2023.4.0".
-                var dn = Path.GetFileName(Path.GetDirectoryName(nugetPackagePath ?? DeploymentPath))!;
+                var dn = Path.GetFileName(Path.GetDirectoryName(nugetPackagePath))!;
 
                 // After the prefix is stripped, "2023.4.0" parses to version 2023.4.0; an
                 // unparsable name gives null.
