@@ -80,4 +80,17 @@ public class LispTests
 		Assert.Equal(": '(1 2)\n: : \"text\"\n: ", output.ToString().Replace("\r\n", "\n"));
 		Assert.Contains("nothing", error.ToString());
 	}
+
+	[Fact]
+	public void TheReplLeavesAnExitOfAnOuterScopeWhereItWas()
+	{
+		var outer = new LispEnvironment();
+		outer.DefineFunction("exit", (Func<object[], object>)LispFunctions.Add);
+		var machine = new LispMachine(null) { Environment = new LispEnvironment(outer) };
+		var repl = new LispRepl(machine) { InputReader = new StringReader("(exit)\n"), OutputWriter = new StringWriter() };
+
+		repl.Run();
+
+		Assert.False(machine.Environment.Defines("exit"));
+	}
 }

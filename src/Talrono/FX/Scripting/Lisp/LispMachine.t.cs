@@ -231,11 +231,12 @@ namespace Talrono.FX.Scripting.Lisp
         {
             var environment = m_Machine.Environment;
 
-            // The previous binding of the exit name is saved so the finally block can restore it
-            // after the loop.
-            bool exitKeywordWasDefined = environment.TryGetValue(
+            // The previous binding of the exit name in this scope is saved so the finally block
+            // can restore it after the loop.
+            object? oldExitKeywordValue = null;
+            bool exitKeywordWasDefined = environment.Defines(ExitKeyword) && environment.TryGetValue(
                 ExitKeyword,
-                out object? oldExitKeywordValue);
+                out oldExitKeywordValue);
 
             try
             {
