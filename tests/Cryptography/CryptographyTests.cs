@@ -15,6 +15,9 @@ public class CryptographyTests
 		// The first outputs of MT19937 seeded with 5489.
 		Assert.Equal(3499211612u, rng.NextUInt32());
 		Assert.Equal(581869302u, rng.NextUInt32());
+		// And the first of MT19937 seeded with the array 0x123, 0x234, 0x345, 0x456.
+		using var fromArray = new MersenneTwisterManaged(new[] { 0x123, 0x234, 0x345, 0x456 });
+		Assert.Equal(1067595299u, fromArray.NextUInt32());
 
 		// Bytes asked for in pieces continue one stream.
 		using var whole = new MersenneTwisterManaged(7);

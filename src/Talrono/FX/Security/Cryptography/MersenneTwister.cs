@@ -254,16 +254,7 @@ namespace Talrono.FX.Security.Cryptography
 
             CheckObjectState();
 
-            // Each word is shifted up by one, wrapping uint.MaxValue to 0, before the array
-            // seeding; identical input therefore still yields a distinct seed from the raw values.
-            CommonInitialize(seed.Select(
-                (item) =>
-                {
-                    var state = (UInt32)item;
-                    if (state == uint.MaxValue)
-                        return 0u;
-                    return state + 1;
-                }).ToArray());
+            CommonInitialize(seed.Select((item) => (UInt32)item).ToArray());
 
             // Indicates the object has been successfully initialized.
             initialized = true;
