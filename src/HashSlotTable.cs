@@ -12,12 +12,13 @@ sealed class HashSlotTable<TKey, TValue> where TKey : IEquatable<TKey>
     readonly IKeyHasher<TKey> keyHasher;
     readonly int valueSize;
 
-    HashSlotTable(BitArray occupied, BitArray deleted, List<(int Key, TValue Value)> entries, IKeyHasher<TKey> keyHasher)
+    HashSlotTable(BitArray occupied, BitArray deleted, List<(int Key, TValue Value)> entries, IKeyHasher<TKey> keyHasher, int valueSize)
     {
         this.occupied = occupied;
         this.deleted = deleted;
         this.entries = entries;
         this.keyHasher = keyHasher;
+        this.valueSize = valueSize;
     }
 
     public HashSlotTable(IKeyHasher<TKey> keyHasher, int capacity, int valueSize)
@@ -194,7 +195,7 @@ sealed class HashSlotTable<TKey, TValue> where TKey : IEquatable<TKey>
         deleted = table.deleted;
     }
 
-    public static HashSlotTable<TKey, TValue> Read(BinaryReader reader, IKeyHasher<TKey> keyHasher, Func<BinaryReader, TValue> readValue)
+    public static HashSlotTable<TKey, TValue> Read(BinaryReader reader, IKeyHasher<TKey> keyHasher, Func<BinaryReader, TValue> readValue, int valueSize)
     {
         SlotHeader header = SlotHeader.Read(reader);
         if (header.Capacity <= 0)
@@ -240,7 +241,7 @@ sealed class HashSlotTable<TKey, TValue> where TKey : IEquatable<TKey>
                 entries[i] = (keyId, value);
             }
 
-        return new(occupied, deleted, entries, keyHasher);
+        return new(occupied, deleted, entries, keyHasher, valueSize);
     }
 
     public IEnumerable<(int Key, TValue Value)> Entries()

@@ -16,12 +16,13 @@ sealed class PersistentHashMap<TKey, TValue> where TKey : IEquatable<TKey>
     readonly IIndexSource<TKey> m_KeyHandler;
     readonly int m_KeySize;
 
-    PersistentHashMap(BitArray usedBits, BitArray removedBits, List<(int Hash, TValue Value)> records, IIndexSource<TKey> keyHandler)
+    PersistentHashMap(BitArray usedBits, BitArray removedBits, List<(int Hash, TValue Value)> records, IIndexSource<TKey> keyHandler, int keySize)
     {
         m_UsedBits = usedBits;
         m_RemovedBits = removedBits;
         m_Records = records;
         m_KeyHandler = keyHandler;
+        m_KeySize = keySize;
     }
 
     public PersistentHashMap(IIndexSource<TKey> keyHandler, int capacity, int keySize)
@@ -205,7 +206,7 @@ sealed class PersistentHashMap<TKey, TValue> where TKey : IEquatable<TKey>
         m_RemovedBits = newMap.m_RemovedBits;
     }
 
-    public static PersistentHashMap<TKey, TValue> Deserialize(BinaryReader reader, IIndexSource<TKey> keyHandler, Func<BinaryReader, TValue> valueRead)
+    public static PersistentHashMap<TKey, TValue> Deserialize(BinaryReader reader, IIndexSource<TKey> keyHandler, Func<BinaryReader, TValue> valueRead, int keySize)
     {
         var header = HashMapHeader.Read(reader);
 
@@ -244,7 +245,7 @@ sealed class PersistentHashMap<TKey, TValue> where TKey : IEquatable<TKey>
             }
         }
 
-        return new PersistentHashMap<TKey, TValue>(usedBits, removedBits, records, keyHandler);
+        return new PersistentHashMap<TKey, TValue>(usedBits, removedBits, records, keyHandler, keySize);
     }
 
     public IEnumerable<(int Hash, TValue Value)> GetEntries()
@@ -305,8 +306,8 @@ sealed class PersistentHashMap<TKey, TValue> where TKey : IEquatable<TKey>
             result += removedBitsArrayLength * sizeof(int);
         }
 
-        // Each entry takes a 4-byte stored key plus keySize bytes for the value, taken as given
-        // from the constructor.
+        // Each entry takes a 4-byte stored key plus keySize bytes for the value, given to the
+        // constructor or to Deserialize.
         result += (sizeof(int) + m_KeySize) * GetCount();
         return result;
     }
