@@ -273,9 +273,9 @@ sealed partial class CharSource(
             return input;
         }
 
-        if ((mode & IToken.ExplicitThis) != 0)
-            WriterHelpers.WriteKeyword(output, "instance");
         if ((mode & IToken.HasThis) != 0)
+            WriterHelpers.WriteKeyword(output, "instance");
+        if ((mode & IToken.ExplicitThis) != 0)
             WriterHelpers.WriteKeyword(output, "explicit");
 
         string methodHeaderOpenBrace = StringTable2.Get(1680915990);
