@@ -63,7 +63,7 @@ namespace Talrono.Evsatia.NET.Deployment
                 return ProductFutureState.Off;
             if (s.Equals("on", StringComparison.OrdinalIgnoreCase))
                 return ProductFutureState.Enabled;
-            if (s.Equals("off", StringComparison.OrdinalIgnoreCase))
+            if (s.Equals("disabled", StringComparison.OrdinalIgnoreCase))
                 return ProductFutureState.Disabled;
 
             return default;
