@@ -2,7 +2,7 @@ using Talrono.FX;
 using System.Collections.Generic;
 using System.Linq;
 
-static class IndexFilters
+static partial class IndexFilters
 {
     /// <summary>
     /// x and y are connected if cc treats them as equal, or if some group holds an item equal to

@@ -1,6 +1,6 @@
 /// <summary>
 /// Holds no members here.
 /// </summary>
-static class IndexFilters
+static partial class IndexFilters
 {
 }
