@@ -65,10 +65,10 @@ static class LispEnvironmentCache
         // The delegate is kept in a local because it is bound twice. It is defined as a function
         // here and stored as a plain value further down, so both names share one delegate
         // instance.
-        var isNonEmptyList = (Func<object, bool>)LispFunctions.IsNonEmptyList;
-        environment.DefineFunction(ResourceStrings.GetString(-1465056530), isNonEmptyList);
+        var isEmptyList = (Func<object, bool>)LispFunctions.IsEmptyList;
+        environment.DefineFunction(ResourceStrings.GetString(-1465056530), isEmptyList);
         environment.DefineFunction(ResourceStrings.GetString(-1465056542), (Func<object, bool>)LispFunctions.IsAtom);
-        environment.DefineFunction(ResourceStrings.GetString(-1465056618), (Func<object, bool>)LispFunctions.IsEmptyList);
+        environment.DefineFunction(ResourceStrings.GetString(-1465056618), (Func<object, bool>)LispFunctions.IsNonEmptyList);
         environment.DefineFunction(ResourceStrings.GetString(-1465056630), (Func<object[], object>)LispFunctions.Add);
         environment.DefineFunction(ResourceStrings.GetString(-1465056638), (Func<object[], object>)LispFunctions.Subtract);
         environment.DefineFunction(ResourceStrings.GetString(-1465056582), (Func<object[], object>)LispFunctions.Multiply);
@@ -95,16 +95,16 @@ static class LispEnvironmentCache
         environment.DefineFunction(ResourceStrings.GetString(-1465054006), (Func<object[], object>)LispFunctions.ArcTangent);
 
         environment[ResourceStrings.GetString(-1465053953)] = emptyList;
-        environment[ResourceStrings.GetString(-1465053965)] = isNonEmptyList;
+        environment[ResourceStrings.GetString(-1465053965)] = isEmptyList;
 
         environment.DefineFunction(ResourceStrings.GetString(-1465053978), ResourceStrings.GetString(-1465054053));
         environment.DefineFunction(ResourceStrings.GetString(-1465054018), (Func<object, object, object>)LispFunctions.Cons);
         environment.DefineFunction(ResourceStrings.GetString(-1465054029), (Func<object[], object>)LispFunctions.First);
-        environment.DefineFunction(ResourceStrings.GetString(-1465054039), (Func<object[], object>)LispFunctions.Second);
+        environment.DefineFunction(ResourceStrings.GetString(-1465054039), (Func<object[], object>)LispFunctions.Rest);
         environment.DefineFunction(ResourceStrings.GetString(-1465053857), (Func<object[], object>)LispFunctions.FirstOfFirst);
         environment.DefineFunction(ResourceStrings.GetString(-1465053868), ResourceStrings.GetString(-1465053879));
         environment.DefineFunction(ResourceStrings.GetString(-1465053928), ResourceStrings.GetString(-1465053939));
-        environment.DefineFunction(ResourceStrings.GetString(-1465053732), (Func<object[], object>)LispFunctions.Third);
+        environment.DefineFunction(ResourceStrings.GetString(-1465053732), (Func<object[], object>)LispFunctions.RestOfRest);
         environment.DefineFunction(ResourceStrings.GetString(-1465053743), (Func<object[], object>)LispFunctions.FirstOfFirstOfFirst);
         environment.DefineFunction(ResourceStrings.GetString(-1465053755), ResourceStrings.GetString(-1465053703));
         environment.DefineFunction(ResourceStrings.GetString(-1465053818), ResourceStrings.GetString(-1465053766));
@@ -112,9 +112,9 @@ static class LispEnvironmentCache
         environment.DefineFunction(ResourceStrings.GetString(-1465053688), ResourceStrings.GetString(-1465053636));
         environment.DefineFunction(ResourceStrings.GetString(-1465053495), ResourceStrings.GetString(-1465053443));
         environment.DefineFunction(ResourceStrings.GetString(-1465053558), ResourceStrings.GetString(-1465053506));
-        environment.DefineFunction(ResourceStrings.GetString(-1465053365), (Func<object[], object>)LispFunctions.Fourth);
+        environment.DefineFunction(ResourceStrings.GetString(-1465053365), (Func<object[], object>)LispFunctions.RestOfRestOfRest);
         environment.DefineFunction(ResourceStrings.GetString(-1465053313), (Func<object[], object>)LispFunctions.FirstOfFirstOfFirstOfFirst);
-        environment.DefineFunction(ResourceStrings.GetString(-1465053326), (Func<object[], object>)LispFunctions.Fifth);
+        environment.DefineFunction(ResourceStrings.GetString(-1465053326), (Func<object[], object>)LispFunctions.RestOfRestOfRestOfRest);
         environment.DefineFunction(ResourceStrings.GetString(-1465053339), (Func<object[], object>)LispFunctions.ReturnSingle);
         environment.DefineFunction(ResourceStrings.GetString(-1465053416), ResourceStrings.GetString(-1465053428));
         environment.DefineFunction(ResourceStrings.GetString(-1465053401), ResourceStrings.GetString(-1465053220));

@@ -323,14 +323,14 @@ static partial class LispEvaluator
             string name = (list.FirstOrDefault() as Symbol)?.GetName();
 
             if (name == ResourceStrings.GetString(-1465055817))
-                return new object[] { ReservedSymbols.ReservedSymbol3, ExpandQuasiquote(depth - 1, LispFunctions.First(new object[] { LispFunctions.Second(new object[] { expression }) }), e) };
+                return new object[] { ReservedSymbols.ReservedSymbol3, ExpandQuasiquote(depth - 1, LispFunctions.First(new object[] { LispFunctions.Rest(new object[] { expression }) }), e) };
 
             // Splicing is recognised only at depth one.
             if (depth == 1 && name == ResourceStrings.GetString(-1465055831))
-                return new object[] { ReservedSymbols.ReservedSymbol4, ExpandQuasiquote(depth - 1, LispFunctions.First(new object[] { LispFunctions.Second(new object[] { expression }) }), e) };
+                return new object[] { ReservedSymbols.ReservedSymbol4, ExpandQuasiquote(depth - 1, LispFunctions.First(new object[] { LispFunctions.Rest(new object[] { expression }) }), e) };
 
             if (name == ResourceStrings.GetString(-1465055762))
-                return new object[] { ReservedSymbols.ReservedSymbol2, ExpandQuasiquote(depth + 1, LispFunctions.First(new object[] { LispFunctions.Second(new object[] { expression }) }), e) };
+                return new object[] { ReservedSymbols.ReservedSymbol2, ExpandQuasiquote(depth + 1, LispFunctions.First(new object[] { LispFunctions.Rest(new object[] { expression }) }), e) };
 
             // Other lists are rebuilt element by element at the same depth.
             return list.Select(x => ExpandQuasiquote(depth, x, e)).ToList();

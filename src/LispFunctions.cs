@@ -196,10 +196,10 @@ static partial class LispFunctions
         return SequenceArg(args, top).Skip(top);
     }
 
-    public static Object Second(Object[] args) => CoreCXR(args, 1);
-    public static Object Third(Object[] args) => CoreCXR(args, 2);
-    public static Object Fourth(Object[] args) => CoreCXR(args, 3);
-    public static Object Fifth(Object[] args) => CoreCXR(args, 4);
+    public static Object Rest(Object[] args) => CoreCXR(args, 1);
+    public static Object RestOfRest(Object[] args) => CoreCXR(args, 2);
+    public static Object RestOfRestOfRest(Object[] args) => CoreCXR(args, 3);
+    public static Object RestOfRestOfRestOfRest(Object[] args) => CoreCXR(args, 4);
 
     public static Object First(Object[] args)
     {
@@ -502,7 +502,7 @@ static partial class LispFunctions
         return null;
     }
 
-    public static Boolean IsNonEmptyList(Object obj)
+    public static Boolean IsEmptyList(Object obj)
     {
         if (obj is IEnumerable<Object> e)
             return !EnumerableExtensions.HasAnyElement(e);
@@ -517,7 +517,7 @@ static partial class LispFunctions
         return false;
     }
 
-    public static Boolean IsEmptyList(Object obj)
+    public static Boolean IsNonEmptyList(Object obj)
     {
         if (obj is IEnumerable<Object> e)
             return EnumerableExtensions.HasAnyElement(e);
