@@ -563,10 +563,7 @@ public sealed partial class ProductInstaller
             EnsureSecureDirectory(dataFolder);
 
             string root = Path.Combine(dataFolder, Literals.InstallerCacheDirectory, pc.ToString(Literals.ProductIdFolderFormat));
-            var directorySecurity = new DirectorySecurity();
-            ApplySecurityRules(directorySecurity);
-            Directory.CreateDirectory(root, directorySecurity);
-            Directory.SetAccessControl(root, directorySecurity);
+            EnsureSecureDirectory(root);
 
             string sourceBackup = Path.Combine(root, Path.GetFileName(sourcePath));
             File.Copy(sourcePath, sourceBackup, true);
