@@ -322,21 +322,9 @@ internal static partial class TermExtensions {
     /// turn. The first name match found wins.
     /// </summary>
     public static TypeSymbol FindByName(this DesignNode node, string name) {
-        if (node.HasAttributes()) {
-            // The selector delegate is created once and kept in a static field, so repeated calls
-            // do not allocate a new one.
-            foreach (TypeSymbol attribute in System.Linq.Enumerable.Select<TypeBinding, TypeSymbol>(node.GetAttributes(), TermExtensions.SelectorCache.CachedSelector ?? (TermExtensions.SelectorCache.CachedSelector = new System.Func<TypeBinding, TypeSymbol>(TermExtensions.SelectorCache.Instance.SelectTerm)))) {
-                if (attribute.GetFullNameValue() == name) {
-                    return attribute;
-                }
-                DesignNode child = attribute as DesignNode;
-                if (child != null) {
-                    TypeSymbol found = FindInAttributes(child, name);
-                    if (found != null) {
-                        return found;
-                    }
-                }
-            }
+        TypeSymbol found = FindInAttributes(node, name);
+        if (found != null) {
+            return found;
         }
         node = node.GetParent() as DesignNode;
         if (node != null) {
@@ -346,6 +334,8 @@ internal static partial class TermExtensions {
     }
     private static TypeSymbol FindInAttributes(DesignNode node, string name) {
         if (node.HasAttributes()) {
+            // The selector delegate is created once and kept in a static field, so repeated calls
+            // do not allocate a new one.
             foreach (TypeSymbol attribute in System.Linq.Enumerable.Select<TypeBinding, TypeSymbol>(node.GetAttributes(), TermExtensions.SelectorCache.CachedSelector ?? (TermExtensions.SelectorCache.CachedSelector = new System.Func<TypeBinding, TypeSymbol>(TermExtensions.SelectorCache.Instance.SelectTerm)))) {
                 if (attribute.GetFullNameValue() == name) {
                     return attribute;
